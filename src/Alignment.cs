@@ -1,0 +1,8 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum Alignment
+	{
+		RightToLeft = 0,
+		LeftToRight = 1
+	}
+}

@@ -1,0 +1,11 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum BidAskClassification
+	{
+		Strong = 0,
+		Positive = 1,
+		Zero = 2,
+		Negative = 3,
+		Weak = 4
+	}
+}

@@ -1,0 +1,10 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum ConnectionType
+	{
+		None,
+		Tcp,
+		Udp,
+		Multicast
+	}
+}

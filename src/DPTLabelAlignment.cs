@@ -1,0 +1,14 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum DPTLabelAlignment
+	{
+		PriceOnRightNoteOnLeft,
+		PriceOnLeftNoteOnRight,
+		PriceNoteOnRight,
+		PriceNoteOnLeft,
+		NoteOnlyOnRight,
+		NoteOnlyOnLeft,
+		NoteOnlyOnRightAndLeft,
+		DoNotShow
+	}
+}

@@ -1,0 +1,8 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum EXAMOALogic
+	{
+		Auto,
+		UserDefined
+	}
+}

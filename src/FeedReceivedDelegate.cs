@@ -1,0 +1,4 @@
+namespace NinjaTrader.TORDETOR
+{
+	public delegate void FeedReceivedDelegate(byte[] recvBuffer, int dataLenth);
+}

@@ -1,0 +1,12 @@
+namespace NinjaTrader.TORDETOR
+{
+	public interface IFeedConsumer
+	{
+		string ConsumerId
+		{
+			get;
+		}
+
+		void OnMarketDataReceived(TORDETORMarketData marketData);
+	}
+}

@@ -1,0 +1,8 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum LiveProfile
+	{
+		FullChart = 0,
+		Session = 1
+	}
+}

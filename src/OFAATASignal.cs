@@ -1,0 +1,9 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum OFAATASignal
+	{
+		None,
+		Buy,
+		Sell
+	}
+}

@@ -1,0 +1,11 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum OFAVC2ColorLogic
+	{
+		Universal = 0,
+		ClusterLogic = 1,
+		POCLogic = 2,
+		ValueLogic = 3,
+		None = 4
+	}
+}

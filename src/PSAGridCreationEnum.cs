@@ -1,0 +1,9 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum PSAGridCreationEnum
+	{
+		SettlementAndOpen,
+		SettlementOnly,
+		OpenOnly
+	}
+}

@@ -1,0 +1,14 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum TORDETORPatternType
+	{
+		ANY,
+		ZERO,
+		STRONG,
+		WEAK,
+		GREATERTHANWEAK,
+		LESSTHANSTRONG,
+		POSITIVETOSTRONG,
+		NEGETIVETOWEAK
+	}
+}

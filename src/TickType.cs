@@ -1,0 +1,12 @@
+namespace NinjaTrader.TORDETOR
+{
+	public enum TickType
+	{
+		Unknown,
+		BelowBid,
+		AtBid,
+		BetweenBidAsk,
+		AtAsk,
+		AboveAsk
+	}
+}
