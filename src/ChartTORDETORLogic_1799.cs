@@ -388,7 +388,7 @@ namespace NinjaTrader.TORDETOR
         {
             if (_candles.Count == 0)
             {
-                bars.Session.GetNextBeginEnd(time, ref _sessionStartTime, ref _sessionEndTime);
+                bars.Session.GetNextBeginEnd(time, out _sessionStartTime, out _sessionEndTime);
             }
 
             TickType tickType = CheckTickType(bid, ask, last);
@@ -402,7 +402,7 @@ namespace NinjaTrader.TORDETOR
 
                 if (time > _sessionEndTime)
                 {
-                    bars.Session.GetNextBeginEnd(time, ref _sessionStartTime, ref _sessionEndTime);
+                    bars.Session.GetNextBeginEnd(time, out _sessionStartTime, out _sessionEndTime);
 
                     _currentCandle.IsClosed = true;
                     if (time >= _sessionStartTime)
@@ -2008,7 +2008,7 @@ namespace NinjaTrader.TORDETOR
                 #endregion
                 #region WVAPLogic
 
-                case OFAVC2ColorLogic.const_4:
+                case OFAVC2ColorLogic.VWAPLogic:
                     if (lastPrice > vwap)
                     {
                         color = "Buy";

@@ -6,6 +6,7 @@ namespace NinjaTrader.TORDETOR
 		ClusterLogic = 1,
 		POCLogic = 2,
 		ValueLogic = 3,
-		None = 4
+		None = 4,
+		VWAPLogic = 5
 	}
 }

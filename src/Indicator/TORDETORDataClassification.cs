@@ -104,7 +104,7 @@ namespace NinjaTrader.Indicator
         #endregion
 
         #region TORDETOR SC Variables
-        private TORDETORTradeSizeFilterType _tradeSizeFilterType = TORDETORTradeSizeFilterType.Standard;
+        private TORDETORTradeSizeFilterType _tradeSizeFilterType = TORDETORTradeSizeFilterType.None;
         private int _tradeSizeFilter = 50;
         private bool _showZeroValues = true;
         private TORDETORLevelValue _strongBidAskLevel = TORDETORLevelValue.Three;

@@ -127,7 +127,7 @@ namespace NinjaTrader.Data
 					if (!isRealtime)
 					{
 						SetLastTickType(close);
-						if (_lastTickType != TickType.None)
+						if (_lastTickType != TickType.Unknown)
 						{
 							if (_historicalData.Count == 0 || (_historicalData.Count > 0 && time >= _historicalData[_historicalData.Count - 1].TimeStamp))
 							{
@@ -171,7 +171,7 @@ namespace NinjaTrader.Data
 			}
 			else
 			{
-				if (_lastTickType == TickType.None)
+				if (_lastTickType == TickType.Unknown)
 				{
 					if (price > _lastPrice)
 					{
@@ -414,7 +414,7 @@ namespace NinjaTrader.Data
 					if (timeStamp >= _objTORDETOR.LastTickTimeStamp)
 					{
 						SetLastTickType(last);
-						if (_lastTickType != TickType.None)
+						if (_lastTickType != TickType.Unknown)
 						{
 							if (bars.Instrument.MasterInstrument.InstrumentType == InstrumentType.Future && bars.Period.BasePeriodValue == 3)
 							{
@@ -570,7 +570,7 @@ namespace NinjaTrader.Data
                 DateTime sessionBegin, sessionEnd = DateTime.MinValue;
 				var toTime = bars.From;
 				sessionBegin = DateTime.MinValue;
-				bars.Session.GetNextBeginEnd(toTime, ref sessionBegin, ref sessionEnd);
+				bars.Session.GetNextBeginEnd(toTime, out sessionBegin, out sessionEnd);
 				if (sessionBegin.Year > 1900)
 				{
 					toTime = sessionBegin;

@@ -191,7 +191,7 @@ namespace NinjaTrader.Indicator
         [Description("Audio .wav File Name")]
         [GridCategory("Parameters")]
         [Gui.Design.DisplayName("\r\r\rAudio .wav File Name ")]
-        [Editor(typeof(TORDETORExhaustionFileBrowseEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor(typeof(TORDETORMomentumFileBrowseEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public string AudioFileFullName
         {
             get { return _audioFileFullName; }

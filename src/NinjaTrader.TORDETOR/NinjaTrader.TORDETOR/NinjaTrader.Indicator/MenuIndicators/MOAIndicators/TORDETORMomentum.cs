@@ -335,7 +335,7 @@ namespace NinjaTrader.Indicator
 
       #region AudioFileFullName
       [Gui.Design.DisplayName("\r\r\rAudio .wav File Name")]
-      [Editor(typeof(TORDETORExhaustionFileBrowseEditor), typeof(UITypeEditor))]
+      [Editor(typeof(TORDETORMomentumFileBrowseEditor), typeof(UITypeEditor))]
       [Description("Audio .wav File Name")]
       [GridCategory("Parameters")]
       public string AudioFileFullName

@@ -1,0 +1,227 @@
+// The example host: does NinjaTrader's part for one chart. It loads the add-on's bars types and chart styles, builds
+// the chosen bars from a tick file's history, starts the chosen indicators, replays the last ticks as live market
+// data (Bid, Ask, Last) with the depth file's updates, and shows the chart with a property grid, or saves it as a PNG.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+using NinjaTrader.Cbi;
+using NinjaTrader.Data;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.Indicator;
+
+namespace Example
+{
+	public static class Program
+	{
+		private static readonly Dictionary<string, string> _options = new Dictionary<string, string>();
+
+		private static string Option(string name, string value)
+		{
+			string given;
+			return _options.TryGetValue(name, out given) ? given : value;
+		}
+
+		[STAThread]
+		public static int Main(string[] args)
+		{
+			for (int i = 0; i + 1 < args.Length; i += 2)
+				_options[args[i].TrimStart('-')] = args[i + 1];
+			if (!_options.ContainsKey("ticks"))
+			{
+				Console.WriteLine("usage: Example.exe --ticks FILE [--depth FILE] [--symbol ES] [--tick-size 0.25] [--point-value 50]\n" +
+					"  [--bars \"TORDETOR™ Bars\"|Tick|Minute] [--value N] [--probe 6] [--rotation 4] [--data-type 2] [--live 300]\n" +
+					"  [--indicators TORDETORDataClassification,...] [--set Indicator.Property=value;...] [--click btnSC,...]\n" +
+					"  [--width 1400] [--height 800] [--bars-back 0] [--png chart.png]");
+				return 2;
+			}
+			foreach (Type type in new[] { typeof(TORDETORBarsType), typeof(BarsType) }.SelectMany(t => t.Assembly.GetTypes()))
+				if (!type.IsAbstract && (typeof(BarsType).IsAssignableFrom(type) || typeof(ChartStyle).IsAssignableFrom(type)))
+					RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+
+			ChartHost host = new ChartHost();
+			Form form = host.Build();
+			string png = Option("png", null);
+			if (png != null)
+			{
+				host.ReplayLive(false);
+				using (Bitmap bitmap = new Bitmap(host.Chart.ChartPanel.Width, host.Chart.ChartPanel.Height))
+				{
+					using (Graphics graphics = Graphics.FromImage(bitmap))
+						host.Chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+					bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+				}
+				Console.WriteLine("saved " + png + ": " + host.Bars.Count + " bars");
+				host.Close();
+				return 0;
+			}
+			form.Shown += delegate { host.ReplayLive(true); };
+			Application.Run(form);
+			host.Close();
+			return 0;
+		}
+
+		/// <summary>One chart: its bars, its chart control with the indicators, the ticks and depth it replays.</summary>
+		private class ChartHost
+		{
+			private List<string[]> _ticks, _depth;
+			private int _live;
+			private Form _form;
+
+			public ChartControl Chart { get; private set; }
+			public Bars Bars { get; private set; }
+
+			public Form Build()
+			{
+				_ticks = File.ReadAllLines(Option("ticks", null)).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')).ToList();
+				_depth = _options.ContainsKey("depth") ? File.ReadAllLines(Option("depth", null)).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')).ToList() : new List<string[]>();
+				_live = Math.Min(_ticks.Count, int.Parse(Option("live", "300")));
+
+				MasterInstrument master = new MasterInstrument(Option("symbol", "ES"), (InstrumentType)Enum.Parse(typeof(InstrumentType), Option("instrument-type", "Future")),
+					Number(Option("tick-size", "0.25")), Number(Option("point-value", "50")));
+				master.SetProviderName(Provider.IQFeed, "@" + master.Name);
+				Instrument instrument = new Instrument(master, DateTime.ParseExact(Option("expiry", "2027-03-19"), "yyyy-MM-dd", CultureInfo.InvariantCulture));
+
+				string barsName = Option("bars", "TORDETOR™ Bars");
+				BarsType prototype = BarsType.Registered.First(b => b.DisplayName.Trim() == barsName || b.GetType().Name == barsName);
+				BarsType barsType = (BarsType)prototype.Clone();
+				ChartStyle chartStyle = ChartStyle.Registered.First(c => barsType.ChartStyleTypesSupported.Contains(c.ChartStyleType) && c.ChartStyleType != ChartStyleType.Box);
+				chartStyle = (ChartStyle)ChartStyle.Registered.First(c => c.DisplayName == Option("chart-style", chartStyle.DisplayName)).Clone();
+				Period period = new Period(prototype.PeriodType, barsType.DefaultValue);
+				DateTime from = Time(_ticks[0][0]).Date;
+				string[] session = Option("session", "09:30-16:15").Split('-');
+				Bars = new Bars(instrument, period, new Session(TimeSpan.Parse(session[0]), TimeSpan.Parse(session[1])), barsType, chartStyle, from, Time(_ticks[_ticks.Count - 1][0]));
+				barsType.ApplyDefaults(Bars.BarsData);
+				period.Value = int.Parse(Option("value", Option("probe", period.Value.ToString())));
+				period.Value2 = int.Parse(Option("rotation", period.Value2.ToString()));
+				period.BasePeriodValue = int.Parse(Option("data-type", "2"));
+
+				Chart = new ChartControl(Bars) { Dock = DockStyle.Fill, BarsBack = int.Parse(Option("bars-back", "0")) };
+				if (period.BasePeriodValue != 1 || !(barsType is TORDETORBarsType))
+					foreach (string[] tick in _ticks.Take(_ticks.Count - _live))
+						barsType.Add(Bars, Number(tick[3]), Number(tick[3]), Number(tick[3]), Number(tick[3]), Time(tick[0]), long.Parse(tick[4]), false);
+
+				PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Right, Width = 330 };
+				ComboBox selector = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+				selector.Items.Add(new PeriodView(barsType, period));
+				foreach (string name in Option("indicators", "TORDETORDataClassification").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					IndicatorBase indicator = (IndicatorBase)Activator.CreateInstance(typeof(TORDETORDataClassification).Assembly.GetType("NinjaTrader.Indicator." + name, true));
+					Chart.AddIndicator(indicator);
+					selector.Items.Add(indicator);
+				}
+				foreach (string setting in Option("set", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] parts = setting.Split(new[] { '=' }, 2);
+					string[] target = parts[0].Split('.');
+					object owner = target[0] == "Period" ? (object)period : Chart.Indicators.First(i => i.GetType().Name == target[0]);
+					PropertyDescriptor property = TypeDescriptor.GetProperties(owner)[target[1]];
+					property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+				}
+				Chart.StartIndicators();
+				selector.SelectedIndexChanged += delegate { grid.SelectedObject = selector.SelectedItem; };
+				selector.SelectedIndex = Math.Min(1, selector.Items.Count - 1);
+				grid.PropertyValueChanged += delegate { Chart.Refresh(); };
+
+				_form = new Form { Text = "TORDETOR example: " + instrument.FullName + " " + barsType.ToString(period), Width = int.Parse(Option("width", "1400")), Height = int.Parse(Option("height", "800")) };
+				Panel side = new Panel { Dock = DockStyle.Right, Width = 330 };
+				side.Controls.Add(grid);
+				side.Controls.Add(selector);
+				grid.Dock = DockStyle.Fill;
+				_form.Controls.Add(Chart);
+				_form.Controls.Add(side);
+				_form.CreateControl();
+				Chart.Size = new Size(_form.ClientSize.Width - side.Width, _form.ClientSize.Height);
+				Chart.PerformLayout();
+				return _form;
+			}
+
+			/// <summary>Replays the live ticks: Bid, Ask and Last to the indicators, then the tick to the bars type, with depth between.</summary>
+			public void ReplayLive(bool paced)
+			{
+				int depthIndex = 0;
+				List<string[]> live = _ticks.Skip(_ticks.Count - _live).ToList();
+				for (int i = 0; i < live.Count; i++)
+				{
+					string[] tick = live[i];
+					DateTime time = Time(tick[0]);
+					for (; depthIndex < _depth.Count && Time(_depth[depthIndex][0]) <= time; depthIndex++)
+					{
+						string[] d = _depth[depthIndex];
+						Chart.OnMarketDepth(new MarketDepthEventArgs((MarketDataType)Enum.Parse(typeof(MarketDataType), d[1]), (Operation)Enum.Parse(typeof(Operation), d[2]),
+							int.Parse(d[3]), Number(d[4]), long.Parse(d[5]), Time(d[0])));
+					}
+					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Bid, Number(tick[1]), 0, time));
+					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Ask, Number(tick[2]), 0, time));
+					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Last, Number(tick[3]), long.Parse(tick[4]), time));
+					Bars.BarsType.Add(Bars, Number(tick[3]), Number(tick[3]), Number(tick[3]), Number(tick[3]), time, long.Parse(tick[4]), true);
+					Chart.AddTickToAddedSeries(Number(tick[3]), time, long.Parse(tick[4]), true);
+					if (i == 0)
+						WaitForHistory();
+					if (paced)
+					{
+						Chart.ChartPanel.Refresh();
+						Application.DoEvents();
+						Thread.Sleep(int.Parse(Option("delay", "20")));
+						if (_form.IsDisposed)
+							return;
+					}
+				}
+				foreach (string name in Option("click", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+					((ToolStrip)Chart.Controls["tsrTool"]).Items[name].PerformClick();
+				Chart.ChartPanel.Refresh();
+			}
+
+			/// <summary>NinjaTrader's chart waits while a TORDETOR bars type replays its stored history on its own thread.</summary>
+			private void WaitForHistory()
+			{
+				TORDETORBarsType tordetor = Bars.BarsType as TORDETORBarsType;
+				if (tordetor == null || _live == _ticks.Count)
+					return;
+				DateTime lastHistorical = Time(_ticks[_ticks.Count - _live - 1][0]);
+				for (int wait = 0; wait < 100 && tordetor.TORDETORLogicObject.LastTickTimeStamp < lastHistorical; wait++)
+					Thread.Sleep(100);
+			}
+
+			public void Close()
+			{
+				foreach (IndicatorBase indicator in Chart.Indicators)
+					Chart.RemoveIndicator(indicator);
+			}
+		}
+
+		/// <summary>The Data Series view of a period: the properties its bars type shows, as NinjaTrader's dialog shows them.</summary>
+		private class PeriodView : CustomTypeDescriptor
+		{
+			private readonly BarsType _barsType;
+			private readonly Period _period;
+
+			public PeriodView(BarsType barsType, Period period)
+			{
+				_barsType = barsType;
+				_period = period;
+			}
+
+			public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) { return _barsType.GetProperties(null, _period, attributes); }
+			public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }
+			public override object GetPropertyOwner(PropertyDescriptor pd) { return _period; }
+			public override string ToString() { return "Data Series: " + _barsType.ToString(_period); }
+		}
+
+		private static double Number(string text)
+		{
+			return double.Parse(text, CultureInfo.InvariantCulture);
+		}
+
+		private static DateTime Time(string text)
+		{
+			return DateTime.ParseExact(text.Trim(), "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+		}
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using NinjaTrader.Cbi;
+using NinjaTrader.Data;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.Indicator;
+
+namespace TORDETOR.Tests
+{
+	/// <summary>Builds a chart as the host does: bars from historical ticks, indicators started, then live ticks.</summary>
+	internal static class TestChart
+	{
+		public static readonly DateTime Day = new DateTime(2026, 12, 7, 10, 0, 0);
+
+		static TestChart()
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TORDETORBarsType).TypeHandle);
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TORDETORChartStyle).TypeHandle);
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TickBarsType).TypeHandle);
+		}
+
+		public static Bars NewBars(int dataType, BarsType barsType = null)
+		{
+			barsType = barsType ?? new TORDETORBarsType();
+			MasterInstrument master = new MasterInstrument("ES", InstrumentType.Future, 0.25, 50);
+			Period period = new Period(barsType.PeriodType, 1);
+			Bars bars = new Bars(new Instrument(master, new DateTime(2027, 3, 19)), period, new Session(new TimeSpan(9, 30, 0), new TimeSpan(16, 15, 0)),
+				barsType, new TORDETORChartStyle(), Day.Date, Day.Date.AddDays(1));
+			barsType.ApplyDefaults(bars.BarsData);
+			period.BasePeriodValue = dataType;
+			return bars;
+		}
+
+		/// <summary>History ticks (prices, a second apart, volume 10), the indicators started, then the first live tick.</summary>
+		public static ChartControl Build(Bars bars, double[] history, params IndicatorBase[] indicators)
+		{
+			DateTime time = Day;
+			foreach (double price in history)
+				bars.BarsType.Add(bars, price, price, price, price, time = time.AddSeconds(1), 10, false);
+			ChartControl chart = new ChartControl(bars) { Size = new Size(1200, 600) };
+			foreach (IndicatorBase indicator in indicators)
+				chart.AddIndicator(indicator);
+			chart.StartIndicators();
+			double last = history[history.Length - 1];
+			Live(chart, last - 0.25, last, last, 1, time.AddSeconds(1));
+			TORDETORBarsType tordetor = bars.BarsType as TORDETORBarsType;
+			for (int wait = 0; tordetor != null && indicators.Length > 0 && wait < 50 && tordetor.TORDETORLogicObject.LastTickTimeStamp < time; wait++)
+				Thread.Sleep(100);
+			return chart;
+		}
+
+		/// <summary>A live tick as NinjaTrader hands it on: Bid, Ask and Last to the indicators, then the tick to the bars type.</summary>
+		public static void Live(ChartControl chart, double bid, double ask, double last, long volume, DateTime time)
+		{
+			chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Bid, bid, 0, time));
+			chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Ask, ask, 0, time));
+			chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Last, last, volume, time));
+			chart.Bars.BarsType.Add(chart.Bars, last, last, last, last, time, volume, true);
+		}
+
+		public static Bitmap Paint(ChartControl chart)
+		{
+			Bitmap bitmap = new Bitmap(chart.Width, chart.Height);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+				chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+			return bitmap;
+		}
+
+		public static int CountPixels(Bitmap bitmap, Func<Color, bool> match)
+		{
+			int count = 0;
+			for (int x = 0; x < bitmap.Width; x++)
+				for (int y = 0; y < bitmap.Height; y++)
+					if (match(bitmap.GetPixel(x, y)))
+						count++;
+			return count;
+		}
+
+		public static double[] Prices(params double[] prices)
+		{
+			return prices;
+		}
+	}
+}
