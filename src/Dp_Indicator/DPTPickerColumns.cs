@@ -43,7 +43,8 @@ namespace NinjaTrader.TORDETOR
     }
 
     /// <summary>
-    /// Combo box cell whose Value is of ValueType, shown and picked by name; an empty cell reads as the column's NullValue.
+    /// Combo box cell whose Value is of ValueType, shown and picked by name (its converter's). An empty cell reads as the
+    /// column's NullValue, so a new row holds it; an empty pick (Mono ends a grid's first combo edit at once) keeps the value.
     /// </summary>
     public abstract class PickerCell : DataGridViewComboBoxCell
     {

@@ -18,6 +18,9 @@ namespace NinjaTrader.Gui.Design
 	{
 		public DisplayNameAttribute(string displayName) : base(displayName) { }
 
+		/// <summary>NinjaTrader orders its grid by the leading "\r"s of a name and shows the name without them.</summary>
+		public override string DisplayName { get { return DisplayNameValue.Replace("\r", ""); } }
+
 		/// <summary>Renames a property of a collection that a GetProperties override returns.</summary>
 		public static void SetDisplayName(PropertyDescriptorCollection properties, string propertyName, string displayName)
 		{
@@ -40,7 +43,7 @@ namespace NinjaTrader.Gui.Design
 				_displayName = displayName;
 			}
 
-			public override string DisplayName { get { return _displayName; } }
+			public override string DisplayName { get { return _displayName.Replace("\r", ""); } }
 			public override Type ComponentType { get { return _inner.ComponentType; } }
 			public override bool IsReadOnly { get { return _inner.IsReadOnly; } }
 			public override Type PropertyType { get { return _inner.PropertyType; } }
