@@ -51,6 +51,7 @@ namespace Example
 			if (png != null)
 			{
 				host.ReplayLive(false);
+				host.WaitForIQFeed();
 				using (Bitmap bitmap = new Bitmap(host.Chart.ChartPanel.Width, host.Chart.ChartPanel.Height))
 				{
 					using (Graphics graphics = Graphics.FromImage(bitmap))
@@ -142,9 +143,25 @@ namespace Example
 				return _form;
 			}
 
+			/// <summary>With Data Type 1 the bars come from IQFeed: the first paint asks for the history, then live ticks come.</summary>
+			public void WaitForIQFeed()
+			{
+				TORDETORBarsType tordetor = Bars.BarsType as TORDETORBarsType;
+				if (tordetor == null || Bars.Period.BasePeriodValue != 1)
+					return;
+				using (Bitmap bitmap = new Bitmap(Chart.ChartPanel.Width, Chart.ChartPanel.Height))
+				using (Graphics graphics = Graphics.FromImage(bitmap))
+					Chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+				for (int wait = 0; wait < 300 && !tordetor.IsHistoricalDownloadCompleted; wait++)
+					Thread.Sleep(100);
+				Thread.Sleep(int.Parse(Option("wait", "5")) * 1000);
+			}
+
 			/// <summary>Replays the live ticks: Bid, Ask and Last to the indicators, then the tick to the bars type, with depth between.</summary>
 			public void ReplayLive(bool paced)
 			{
+				if (Bars.Period.BasePeriodValue == 1 && Bars.BarsType is TORDETORBarsType)
+					_live = 0;
 				int depthIndex = 0;
 				List<string[]> live = _ticks.Skip(_ticks.Count - _live).ToList();
 				for (int i = 0; i < live.Count; i++)

@@ -277,6 +277,7 @@ namespace NinjaTrader.TORDETOR {
 			    }
                 else
                 {
+                    _liveFeedRestarted = false;
                     SendHistoricalRequest(_lastProcessedMarketData.TimeStamp, false);
                 }
 			}		

@@ -116,6 +116,39 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
+		public void A_Level1_restart_during_the_download_asks_once_more_then_completes()
+		{
+			using (Peer lookup = StartHandler())
+			{
+				_handler.SendHistoricalRequest(Eastern(9, 30, 0), false);
+				lookup.ReadLine();
+				_handler.OnLiveFeedRestarted();
+				lookup.Write("c1,2026-12-07 09:30:01,4500.50,3,8,4500.25,4500.50,2,C,43,01,\r\nc1,!ENDMSG!,\r\n");
+
+				Assert.Equal("HTT,@ESZ26,20261207 093001,,,,,1,c1,", lookup.ReadLine());
+				lookup.Write("c1,!ENDMSG!,\r\n");
+				Assert.True(_completed.Wait(5000), "HistoricalDownloadCompleted did not fire");
+			}
+		}
+
+		[Fact]
+		public void IQFeed_symbols_carry_the_futures_month_the_continuous_mark_or_the_option_code()
+		{
+			NinjaTrader.Cbi.MasterInstrument es = new NinjaTrader.Cbi.MasterInstrument("ES", NinjaTrader.Cbi.InstrumentType.Future, 0.25, 50);
+			es.SetProviderName(NinjaTrader.Cbi.Provider.IQFeed, "@ES");
+			Assert.Equal("@ESH27", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(es, new DateTime(2027, 3, 19))));
+			Assert.Equal("@ES#", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(es, DateTime.MinValue)));
+			es.MergePolicy = NinjaTrader.Data.MergePolicy.BackAdjusted;
+			Assert.Equal("@ES#C", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(es, DateTime.MinValue)));
+
+			NinjaTrader.Cbi.MasterInstrument aapl = new NinjaTrader.Cbi.MasterInstrument("AAPL", NinjaTrader.Cbi.InstrumentType.Option, 0.01, 100);
+			NinjaTrader.Cbi.Instrument put = new NinjaTrader.Cbi.Instrument(aapl, new DateTime(2027, 3, 19)) { Right = NinjaTrader.Cbi.Right.Put };
+			Assert.Equal("AAPL2719O", InstrumentConverter.GetIQFeedSymbol(put));
+			Assert.Equal("AAPL", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(
+				new NinjaTrader.Cbi.MasterInstrument("AAPL", NinjaTrader.Cbi.InstrumentType.Stock, 0.01, 1), DateTime.MinValue)));
+		}
+
+		[Fact]
 		public void Provider_connects_again_after_the_connection_drops()
 		{
 			var received = new StringBuilder();
