@@ -304,7 +304,7 @@ namespace NinjaTrader.Indicator
         void PlotExhaustion(Graphics graphics, TORDETOR.TORDETORCandle tordetorCandle, int barIndex, bool exhaustionHigh, bool exhaustionLow)
         {
             //No exhaust to plot
-            if (ShowAfterProbe && tordetorCandle.ProbeDirection == TORDETOR.TORDETORProbeType.None) return;
+            if (ShowAfterProbe && tordetorCandle.ProbeDirection == TORDETOR.TORDETORDirection.None) return;
 
             List<TORDETOR.TORDETORCandleRow> candleRows = tordetorCandle.CandleRows;
             int lastPriceY = this.ChartControl.GetYByValue(this, this.Bars.LastPrice);

@@ -136,6 +136,12 @@ namespace NinjaTrader.Gui.Chart
 			return _bounds.Y + _bounds.Height - (int)((value - _min) / MaxMinusMin(_max, _min) * _bounds.Height) - 1;
 		}
 
+		/// <summary>The y of a value on the indicator's panel; every indicator here draws on the price panel.</summary>
+		public int GetYByValue(IndicatorBase indicator, double value)
+		{
+			return GetYByValue(indicator.Bars, value);
+		}
+
 		public double GetValueByY(int y)
 		{
 			return _min + (_bounds.Y + _bounds.Height - 1 - y) * MaxMinusMin(_max, _min) / _bounds.Height;

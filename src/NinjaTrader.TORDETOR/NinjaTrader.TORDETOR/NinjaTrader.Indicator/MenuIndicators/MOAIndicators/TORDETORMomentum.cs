@@ -350,7 +350,7 @@ namespace NinjaTrader.Indicator
       #region Initialize
       protected override void Initialize()
       {
-         TORDETORBarsType obj = TORDETORBarsType.chartFind();
+         TORDETORBarsType.chartFind();
 
          Name = " TORDETOR/MOA";
          _netVolume = new IntSeries(this);
@@ -549,7 +549,7 @@ namespace NinjaTrader.Indicator
             int x = base.ChartControl.GetXByBarIdx(base.Bars, barIndex) - sideSpace;
             int width = barWidth / 2;
 
-            TORDETORBarsType obj = TORDETORBarsType.chartFind();
+            TORDETORBarsType.chartFind();
             List<double> priceList = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthHighList(tordetorCandle) : GetBuyingMomentum(candleData, initiatingThreshold, terminatingThreshold);
             List<double> list2 = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthLowList(tordetorCandle) : GetSellingMomentum(candleData, initiatingThreshold, terminatingThreshold);
 
