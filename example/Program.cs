@@ -103,6 +103,9 @@ namespace Example
 				period.BasePeriodValue = int.Parse(Option("data-type", "2"));
 
 				Chart = new ChartControl(Bars) { Dock = DockStyle.Fill, BarsBack = int.Parse(Option("bars-back", "0")) };
+				// the chart window, as NinjaTrader's: the chart fills it and add-ons dock their panels into it beside the chart
+				Form chartWindow = new Form { TopLevel = false, FormBorderStyle = FormBorderStyle.None, Dock = DockStyle.Fill, Visible = true };
+				chartWindow.Controls.Add(Chart);
 				if (period.BasePeriodValue != 1 || !(barsType is TORDETORBarsType))
 					foreach (string[] tick in _ticks.Take(_ticks.Count - _live))
 						barsType.Add(Bars, Number(tick[3]), Number(tick[3]), Number(tick[3]), Number(tick[3]), Time(tick[0]), long.Parse(tick[4]), false);
@@ -122,7 +125,10 @@ namespace Example
 					string[] target = parts[0].Split('.');
 					object owner = target[0] == "Period" ? (object)period : Chart.Indicators.First(i => i.GetType().Name == target[0]);
 					PropertyDescriptor property = TypeDescriptor.GetProperties(owner)[target[1]];
-					property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+					if (property.IsReadOnly) // shown read-only (e.g. the DPT File): set as NinjaTrader restores it from a saved workspace
+						owner.GetType().GetProperty(property.Name).SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+					else
+						property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
 				}
 				Chart.StartIndicators();
 				selector.SelectedIndexChanged += delegate { grid.SelectedObject = selector.SelectedItem; };
@@ -134,10 +140,10 @@ namespace Example
 				side.Controls.Add(grid);
 				side.Controls.Add(selector);
 				grid.Dock = DockStyle.Fill;
-				_form.Controls.Add(Chart);
+				_form.Controls.Add(chartWindow);
 				_form.Controls.Add(side);
 				_form.CreateControl();
-				Chart.Size = new Size(_form.ClientSize.Width - side.Width, _form.ClientSize.Height);
+				chartWindow.Size = Chart.Size = new Size(_form.ClientSize.Width - side.Width, _form.ClientSize.Height);
 				Chart.PerformLayout();
 				return _form;
 			}

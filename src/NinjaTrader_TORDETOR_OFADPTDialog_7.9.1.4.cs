@@ -667,7 +667,8 @@ namespace NinjaTrader.TORDETOR
 
 		private void grdDptEntry_UserDeletedRow(object sender, DataGridViewRowEventArgs e)
 		{
-			if (grdDptEntry.Rows.Count == 1)
+			// Mono's grid raises UserDeletedRow as it is created, before Load has added the Color column
+			if (grdDptEntry.Rows.Count == 1 && grdDptEntry.Columns.Contains("Color"))
 			{
 				if (grdDptEntry.Rows[0].Cells[0].Value == null)
 				{

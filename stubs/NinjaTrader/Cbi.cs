@@ -52,7 +52,9 @@ namespace NinjaTrader.Cbi
 
 		public string FormatPrice(double price)
 		{
-			int decimals = Math.Max(0, (int)Math.Ceiling(-Math.Log10(TickSize) - 1e-9));
+			int decimals = 0;
+			while (decimals < 10 && Math.Abs(TickSize * Math.Pow(10, decimals) - Math.Round(TickSize * Math.Pow(10, decimals))) > 1e-9)
+				decimals++;
 			return Round2TickSize(price).ToString("F" + decimals, Globals.CurrentCulture);
 		}
 	}

@@ -416,7 +416,7 @@ namespace NinjaTrader.Indicator
 						_planFile = ((OFADPTDialog)Item[0]).FileName;
 						((OFADPTDialog)Item[0]).DPTLineAdded -= AddDPTLine;
 						((OFADPTDialog)Item[0]).DPTLineRemoved -= RemoveDPTLine;
-						((OFADPTDialog)Item[0]).Event_0 -= PlanRefresh;
+						((OFADPTDialog)Item[0]).DPTFileLoaded -= PlanRefresh;
 					}
 				}
 			}
@@ -684,7 +684,7 @@ namespace NinjaTrader.Indicator
 			{
 			    if (_showHideParamWindowButton.Checked)
 				{
-					if (_planAttachTo == Alignment.Right)
+					if (_planAttachTo == Alignment.RightToLeft)
 						{
 						Item[0].Anchor = AnchorStyles.Right;
 	                    Item[0].Dock = DockStyle.Right;
@@ -703,7 +703,7 @@ namespace NinjaTrader.Indicator
 						_planFile = ((OFADPTDialog)Item[0]).FileName;
 						((OFADPTDialog)Item[0]).DPTLineAdded -= AddDPTLine;
 						((OFADPTDialog)Item[0]).DPTLineRemoved -= RemoveDPTLine;
-						((OFADPTDialog)Item[0]).Event_0 -= PlanRefresh;
+						((OFADPTDialog)Item[0]).DPTFileLoaded -= PlanRefresh;
 					}
 				}
 			}
@@ -714,9 +714,9 @@ namespace NinjaTrader.Indicator
 				
 			    dbox.DPTLineAdded += AddDPTLine;
 				dbox.DPTLineRemoved += RemoveDPTLine;
-				dbox.Event_0 += PlanRefresh;
+				dbox.DPTFileLoaded += PlanRefresh;
 				
-				if (_planAttachTo == Alignment.Right)
+				if (_planAttachTo == Alignment.RightToLeft)
 				{
 					dbox.Anchor =  AnchorStyles.Right;
 				    dbox.Dock = DockStyle.Right;
@@ -808,7 +808,7 @@ namespace NinjaTrader.Indicator
 				    			LoadDPTLines(OFADPTDialog.FileName);
 				
 						    }
-							OFADPTDialog.RefreshPlanFile();
+							OFADPTDialog.DPTDialogLoad();
 					    }
 			    }
 			}
@@ -922,7 +922,7 @@ namespace NinjaTrader.Indicator
 			    {
 					((OFADPTDialog)Item[0]).DPTLineAdded -= AddDPTLine;
 						((OFADPTDialog)Item[0]).DPTLineRemoved -= RemoveDPTLine;
-						((OFADPTDialog)Item[0]).Event_0 -= PlanRefresh;
+						((OFADPTDialog)Item[0]).DPTFileLoaded -= PlanRefresh;
 			    }
 			}
 		}// End Remove DPT 
