@@ -166,6 +166,7 @@ namespace TORDETOR.Tests
 		public void ParameterWindowDocksBesideTheChartPerTheSettingAndHides()
 		{
 			Open(Plan, settings: d => d.PlanAttachTo = Alignment.LeftToRight);
+			Assert.NotNull(((ToolStrip)_chart.Controls["tsrTool"]).Items["btnParamWindow"].Image);
 			Click("btnParamWindow");
 			Assert.Equal(DockStyle.Left, Dialog.Dock);
 			Assert.Equal(Dialog.Right, _chart.Left);
