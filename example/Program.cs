@@ -37,7 +37,7 @@ namespace Example
 			{
 				Console.WriteLine("usage: Example.exe --ticks FILE [--depth FILE] [--symbol ES] [--tick-size 0.25] [--point-value 50]\n" +
 					"  [--bars \"TORDETOR™ Bars\"|Tick|Minute] [--value N] [--probe 6] [--rotation 4] [--data-type 2] [--live 300]\n" +
-					"  [--indicators TORDETORDataClassification,...] [--set Indicator.Property=value;...] [--click btnSC,...]\n" +
+					"  [--indicators TORDETORDataClassification,...] [--set Indicator.Property=value;...] [--add A,...] [--click btnSC,...] [--chart-clicks x,y;...]\n" +
 					"  [--width 1400] [--height 800] [--bars-back 0] [--png chart.png]");
 				return 2;
 			}
@@ -106,6 +106,8 @@ namespace Example
 				if (period.BasePeriodValue != 1 || !(barsType is TORDETORBarsType))
 					foreach (string[] tick in _ticks.Take(_ticks.Count - _live))
 						barsType.Add(Bars, Number(tick[3]), Number(tick[3]), Number(tick[3]), Number(tick[3]), Time(tick[0]), long.Parse(tick[4]), false);
+				foreach (string[] tick in _ticks.Take(_ticks.Count - _live))
+					Chart.AddTickToAddedSeries(Number(tick[3]), Time(tick[0]), long.Parse(tick[4]), false);
 
 				PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Right, Width = 330 };
 				ComboBox selector = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
@@ -116,14 +118,7 @@ namespace Example
 					Chart.AddIndicator(indicator);
 					selector.Items.Add(indicator);
 				}
-				foreach (string setting in Option("set", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-				{
-					string[] parts = setting.Split(new[] { '=' }, 2);
-					string[] target = parts[0].Split('.');
-					object owner = target[0] == "Period" ? (object)period : Chart.Indicators.First(i => i.GetType().Name == target[0]);
-					PropertyDescriptor property = TypeDescriptor.GetProperties(owner)[target[1]];
-					property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
-				}
+				ApplySettings(name => name == "Period" ? (object)period : Chart.Indicators.FirstOrDefault(i => i.GetType().Name == name));
 				Chart.StartIndicators();
 				selector.SelectedIndexChanged += delegate { grid.SelectedObject = selector.SelectedItem; };
 				selector.SelectedIndex = Math.Min(1, selector.Items.Count - 1);
@@ -140,6 +135,21 @@ namespace Example
 				Chart.Size = new Size(_form.ClientSize.Width - side.Width, _form.ClientSize.Height);
 				Chart.PerformLayout();
 				return _form;
+			}
+
+			/// <summary>The --set values for the owners found by name (indicators not on the chart yet are skipped).</summary>
+			private static void ApplySettings(Func<string, object> owners)
+			{
+				foreach (string setting in Option("set", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] parts = setting.Split(new[] { '=' }, 2);
+					string[] target = parts[0].Split('.');
+					object owner = owners(target[0]);
+					if (owner == null)
+						continue;
+					PropertyDescriptor property = TypeDescriptor.GetProperties(owner)[target[1]];
+					property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+				}
 			}
 
 			/// <summary>Replays the live ticks: Bid, Ask and Last to the indicators, then the tick to the bars type, with depth between.</summary>
@@ -173,8 +183,25 @@ namespace Example
 							return;
 					}
 				}
+				foreach (string name in Option("add", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					// as a user adds an indicator to the running chart: it starts on the bars (and candles) built so far
+					IndicatorBase indicator = (IndicatorBase)Activator.CreateInstance(typeof(TORDETORDataClassification).Assembly.GetType("NinjaTrader.Indicator." + name, true));
+					ApplySettings(owner => owner == name ? indicator : null);
+					Chart.AddIndicator(indicator);
+				}
 				foreach (string name in Option("click", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 					((ToolStrip)Chart.Controls["tsrTool"]).Items[name].PerformClick();
+				foreach (string point in Option("chart-clicks", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					// the user clicks on the chart as painted: paint it, then the left click the panel gets at that point
+					using (Bitmap bitmap = new Bitmap(Chart.ChartPanel.Width, Chart.ChartPanel.Height))
+					using (Graphics graphics = Graphics.FromImage(bitmap))
+						Chart.PaintChart(graphics, Chart.ChartPanel.ClientRectangle);
+					string[] xy = point.Split(',');
+					typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+						.Invoke(Chart.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, int.Parse(xy[0]), int.Parse(xy[1]), 0) });
+				}
 				Chart.ChartPanel.Refresh();
 			}
 

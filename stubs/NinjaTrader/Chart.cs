@@ -94,6 +94,7 @@ namespace NinjaTrader.Gui.Chart
 		private const int AxisWidth = 70;
 		private readonly List<IndicatorBase> _indicators = new List<IndicatorBase>();
 		private readonly List<Bars> _addedBars = new List<Bars>();
+		private readonly List<Tuple<double, DateTime, long>> _ticks = new List<Tuple<double, DateTime, long>>();
 		private readonly Dictionary<string, KeyValuePair<string, TextPosition>> _fixedTexts = new Dictionary<string, KeyValuePair<string, TextPosition>>();
 		private Rectangle _bounds;
 		private double _min, _max;
@@ -182,12 +183,40 @@ namespace NinjaTrader.Gui.Chart
 			foreach (Period period in indicator.AddedPeriods)
 			{
 				Bars bars = new Bars(Bars.Instrument, period, Bars.Session, BarsType.GetNewBarsType(period.Id), Bars.BarsData.ChartStyle, Bars.From, Bars.To);
+				// NinjaTrader loads the history of every series before OnStartUp
+				foreach (Tuple<double, DateTime, long> tick in _ticks)
+					bars.BarsType.Add(bars, tick.Item1, tick.Item1, tick.Item1, tick.Item1, tick.Item2, tick.Item3, false);
 				IndicatorBase owner = indicator;
-				bars.BarUpdated += (sender, e) => { Bars primary = owner.Bars; owner.Bars = bars; owner.BarUpdate(bars.Count - 1, !e.IsRealtime); owner.Bars = primary; };
+				bars.BarUpdated += (sender, e) => AddedBarUpdate(owner, bars, bars.Count - 1, !e.IsRealtime);
 				_addedBars.Add(bars);
 				added.Add(bars);
 			}
 			indicator.StartUp(added.ToArray());
+			// then runs the historical bars of all its series through OnBarUpdate, in time order
+			foreach (var bar in new[] { Bars }.Concat(added).SelectMany(b => Enumerable.Range(0, b.Count).Select(i => new { Bars = b, Index = i })).OrderBy(b => b.Bars.GetTime(b.Index)).ToList())
+				if (bar.Bars == Bars)
+				{
+					Bars.CurrentBar = bar.Index;
+					indicator.BarUpdate(bar.Index, true);
+				}
+				else
+					AddedBarUpdate(indicator, bar.Bars, bar.Index, true);
+			foreach (Bars bars in new[] { Bars }.Concat(added))
+				bars.CurrentBar = bars.Count - 1;
+		}
+
+		/// <summary>OnBarUpdate for an added series: Bars, CurrentBar and Historical are that series' while it runs (BarsInProgress 1).</summary>
+		private static void AddedBarUpdate(IndicatorBase owner, Bars bars, int index, bool historical)
+		{
+			Bars primary = owner.Bars;
+			int currentBar = owner.CurrentBar;
+			bool wasHistorical = owner.Historical;
+			bars.CurrentBar = index;
+			owner.Bars = bars;
+			owner.BarUpdate(index, historical);
+			owner.Bars = primary;
+			owner.CurrentBar = currentBar;
+			owner.Historical = wasHistorical;
 		}
 
 		public void RemoveIndicator(IndicatorBase indicator)
@@ -196,9 +225,10 @@ namespace NinjaTrader.Gui.Chart
 				indicator.Terminate();
 		}
 
-		/// <summary>A tick for the bars series that indicators added; the primary bars get theirs from the host.</summary>
+		/// <summary>A tick for the bars series that indicators added (all ticks are kept: a series added later loads them as its history); the primary bars get theirs from the host.</summary>
 		public void AddTickToAddedSeries(double price, DateTime time, long volume, bool isRealtime)
 		{
+			_ticks.Add(Tuple.Create(price, time, volume));
 			foreach (Bars bars in _addedBars)
 				bars.BarsType.Add(bars, price, price, price, price, time, volume, isRealtime);
 		}

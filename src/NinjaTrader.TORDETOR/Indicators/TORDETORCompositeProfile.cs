@@ -441,7 +441,7 @@ namespace NinjaTrader.Indicator
         /// <summary>
         /// Live Profiles.
         /// </summary>
-        [TypeConverter(typeof(LiveProfile))]
+        [TypeConverter(typeof(TORDETORLiveProfileConverter))]
         [GridCategory("Parameters")]
         [Description("Live Profiles.")]
         [DisplayName("Live Profiles")]
@@ -736,7 +736,7 @@ namespace NinjaTrader.Indicator
             {
                 try
                 {
-                    if (this._liveProfiles == LiveProfile.None)
+                    if (this._liveProfiles == LiveProfile.FullChart)
                     {
                         DrawCompositeProfile(graphics, 0, 0, new Point(0, 0), new Point(bounds.Width, bounds.Height));
                     }
@@ -1206,7 +1206,7 @@ namespace NinjaTrader.Indicator
             else
             {
                 var period = BarsArray[BarsArray.Length - 1];
-                for (var barNo = startBar; barNo < endBar; barNo++)
+                for (var barNo = startBar; barNo <= endBar; barNo++)
                 {
                     var barHigh = period.GetHigh(barNo);
                     var barLow = period.GetLow(barNo);
