@@ -1284,7 +1284,6 @@ namespace NinjaTrader.Indicator
                     if (valPlusOne > valMinusOne)
                     {
                         //start using price levels above
-                        maxVolumePriceIndex += maxVolumePriceIndex + step < sortedDictionary.Count ? step : 1;
                         obs += valPlusOne;
                         if (obs > volumeArea && levelsPerStep != 1)
                         {
@@ -1292,10 +1291,10 @@ namespace NinjaTrader.Indicator
                             levelsPerStep = 1;
                             continue;
                         }
+                        maxVolumePriceIndex += maxVolumePriceIndex + step < sortedDictionary.Count ? step : 1;
                     }
                     else
                     {
-                        minVolumePriceIndex -= minVolumePriceIndex - step >= 0 ? step : 1;
                         obs += valMinusOne;
                         if (obs > volumeArea && levelsPerStep != 1)
                         {
@@ -1303,6 +1302,7 @@ namespace NinjaTrader.Indicator
                             levelsPerStep = 1;
                             continue;
                         }
+                        minVolumePriceIndex -= minVolumePriceIndex - step >= 0 ? step : 1;
                     }
                 }
 
