@@ -441,7 +441,7 @@ namespace NinjaTrader.Indicator
         /// <summary>
         /// Live Profiles.
         /// </summary>
-        [TypeConverter(typeof(LiveProfile))]
+        [TypeConverter(typeof(TORDETORLiveProfileConverter))]
         [GridCategory("Parameters")]
         [Description("Live Profiles.")]
         [DisplayName("Live Profiles")]
@@ -736,7 +736,7 @@ namespace NinjaTrader.Indicator
             {
                 try
                 {
-                    if (this._liveProfiles == LiveProfile.None)
+                    if (this._liveProfiles == LiveProfile.FullChart)
                     {
                         DrawCompositeProfile(graphics, 0, 0, new Point(0, 0), new Point(bounds.Width, bounds.Height));
                     }
@@ -1206,7 +1206,7 @@ namespace NinjaTrader.Indicator
             else
             {
                 var period = BarsArray[BarsArray.Length - 1];
-                for (var barNo = startBar; barNo < endBar; barNo++)
+                for (var barNo = startBar; barNo <= endBar; barNo++)
                 {
                     var barHigh = period.GetHigh(barNo);
                     var barLow = period.GetLow(barNo);
@@ -1284,7 +1284,6 @@ namespace NinjaTrader.Indicator
                     if (valPlusOne > valMinusOne)
                     {
                         //start using price levels above
-                        maxVolumePriceIndex += maxVolumePriceIndex + step < sortedDictionary.Count ? step : 1;
                         obs += valPlusOne;
                         if (obs > volumeArea && levelsPerStep != 1)
                         {
@@ -1292,10 +1291,10 @@ namespace NinjaTrader.Indicator
                             levelsPerStep = 1;
                             continue;
                         }
+                        maxVolumePriceIndex += maxVolumePriceIndex + step < sortedDictionary.Count ? step : 1;
                     }
                     else
                     {
-                        minVolumePriceIndex -= minVolumePriceIndex - step >= 0 ? step : 1;
                         obs += valMinusOne;
                         if (obs > volumeArea && levelsPerStep != 1)
                         {
@@ -1303,6 +1302,7 @@ namespace NinjaTrader.Indicator
                             levelsPerStep = 1;
                             continue;
                         }
+                        minVolumePriceIndex -= minVolumePriceIndex - step >= 0 ? step : 1;
                     }
                 }
 
