@@ -109,7 +109,7 @@ namespace NinjaTrader.Gui.Chart
 			LabelFormatTick = "HH:mm:ss";
 			HorizontalGridLinesPen = new Pen(Color.Gainsboro);
 			VerticalGridLines = true;
-			BarSpace = Math.Max(2, bars.BarsData.ChartStyle.BarWidthUI);
+			BarSpace = Math.Max(8, bars.BarsData.ChartStyle.BarWidthUI);
 			ChartPanel = new ChartPanel(this) { Dock = DockStyle.Fill };
 			Controls.Add(ChartPanel);
 			Controls.Add(new ToolStrip { Name = "tsrTool", Dock = DockStyle.Top });
@@ -367,7 +367,7 @@ namespace NinjaTrader.Gui.Chart
 		{
 			UpColor = Color.LimeGreen;
 			DownColor = Color.Red;
-			BarWidth = 5;
+			BarWidth = 3;
 		}
 
 		public override object Clone() { return new CandleStyle { BarWidth = BarWidth }; }
