@@ -46,7 +46,16 @@ namespace Example
 					RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 
 			ChartHost host = new ChartHost();
-			Form form = host.Build();
+			Form form;
+			try
+			{
+				form = host.Build();
+			}
+			catch (ArgumentException e)
+			{
+				Console.Error.WriteLine(e.Message);
+				return 2;
+			}
 			string png = Option("png", null);
 			if (png != null)
 			{
@@ -122,12 +131,30 @@ namespace Example
 					string[] target = parts[0].Split('.');
 					object owner = target[0] == "Period" ? (object)period : Chart.Indicators.First(i => i.GetType().Name == target[0]);
 					PropertyDescriptor property = TypeDescriptor.GetProperties(owner)[target[1]];
-					property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+					if (property == null)
+						throw new ArgumentException("--set " + setting + ": " + owner.GetType().Name + " has no property " + target[1]);
+					try
+					{
+						property.SetValue(owner, property.Converter.ConvertFromInvariantString(parts[1]));
+					}
+					catch (Exception e)
+					{
+						throw new ArgumentException("--set " + setting + ": refused: " + GridView.Reason(e).Message);
+					}
 				}
+				foreach (IndicatorBase indicator in Chart.Indicators)
+					GridView.Attach(indicator);
 				Chart.StartIndicators();
 				selector.SelectedIndexChanged += delegate { grid.SelectedObject = selector.SelectedItem; };
 				selector.SelectedIndex = Math.Min(1, selector.Items.Count - 1);
-				grid.PropertyValueChanged += delegate { Chart.Refresh(); };
+				// NinjaTrader applies an indicator's new settings by starting it again: it then draws with them
+				grid.PropertyValueChanged += delegate
+				{
+					IndicatorBase indicator = grid.SelectedObject as IndicatorBase;
+					if (indicator != null)
+						Chart.ReloadIndicator(indicator);
+					Chart.Refresh();
+				};
 
 				_form = new Form { Text = "TORDETOR example: " + instrument.FullName + " " + barsType.ToString(period), Width = int.Parse(Option("width", "1400")), Height = int.Parse(Option("height", "800")) };
 				Panel side = new Panel { Dock = DockStyle.Right, Width = 330 };
@@ -212,6 +239,89 @@ namespace Example
 			public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }
 			public override object GetPropertyOwner(PropertyDescriptor pd) { return _period; }
 			public override string ToString() { return "Data Series: " + _barsType.ToString(_period); }
+		}
+
+		/// <summary>
+		/// An indicator's properties as NinjaTrader's Indicators dialog shows them in its property grid, for every
+		/// reader of the indicator's properties (Mono's grid reads them again from the indicator after a change):
+		/// a value that a setter refuses (it throws) is kept out and the setter's message is shown, as .NET's grid
+		/// does, where Mono's grid would only drop the value without a word; and the leading "\r"s by which
+		/// NinjaTrader orders names and categories (more come first), after which Mono's grid shows no name, are
+		/// shown as spaces, which keep the order.
+		/// </summary>
+		private class GridView : TypeDescriptionProvider
+		{
+			private GridView(TypeDescriptionProvider parent) : base(parent) { }
+
+			public static void Attach(object component)
+			{
+				TypeDescriptor.AddProvider(new GridView(TypeDescriptor.GetProvider(component)), component);
+			}
+
+			public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, object instance)
+			{
+				return new Descriptor(base.GetTypeDescriptor(objectType, instance));
+			}
+
+			/// <summary>What a setter threw, out of the reflection wrapper.</summary>
+			public static Exception Reason(Exception e)
+			{
+				while (e is System.Reflection.TargetInvocationException && e.InnerException != null)
+					e = e.InnerException;
+				return e;
+			}
+
+			private static string Shown(string name)
+			{
+				string trimmed = (name ?? "").TrimStart('\r');
+				return new string(' ', (name ?? "").Length - trimmed.Length) + trimmed;
+			}
+
+			private class Descriptor : CustomTypeDescriptor
+			{
+				public Descriptor(ICustomTypeDescriptor parent) : base(parent) { }
+
+				public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+				{
+					return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>().Select(p => (PropertyDescriptor)new Property(p)).ToArray());
+				}
+
+				public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }
+			}
+
+			private class Property : PropertyDescriptor
+			{
+				private readonly PropertyDescriptor _inner;
+
+				public Property(PropertyDescriptor inner) : base(inner)
+				{
+					_inner = inner;
+				}
+
+				public override string DisplayName { get { return Shown(_inner.DisplayName); } }
+				public override string Category { get { return Shown(_inner.Category); } }
+				public override Type ComponentType { get { return _inner.ComponentType; } }
+				public override bool IsReadOnly { get { return _inner.IsReadOnly; } }
+				public override Type PropertyType { get { return _inner.PropertyType; } }
+				public override TypeConverter Converter { get { return _inner.Converter; } }
+				public override object GetEditor(Type editorBaseType) { return _inner.GetEditor(editorBaseType); }
+				public override bool CanResetValue(object component) { return _inner.CanResetValue(component); }
+				public override object GetValue(object component) { return _inner.GetValue(component); }
+				public override void ResetValue(object component) { _inner.ResetValue(component); }
+				public override bool ShouldSerializeValue(object component) { return _inner.ShouldSerializeValue(component); }
+
+				public override void SetValue(object component, object value)
+				{
+					try
+					{
+						_inner.SetValue(component, value);
+					}
+					catch (Exception e)
+					{
+						MessageBox.Show(Reason(e).Message, "Property value is not valid", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					}
+				}
+			}
 		}
 
 		private static double Number(string text)

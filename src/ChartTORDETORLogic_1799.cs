@@ -933,7 +933,12 @@ namespace NinjaTrader.TORDETOR
         #endregion
 
         #region Pubilc Methods
-        public void PlotVolumeCluster(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, double vca, int rv, int iv, OFAVCColorPrameter colors, bool showSecondaryColor, bool showAdditionalColor)
+        /// <summary>
+        /// Draws the volume cluster of the painted bars in the panel being painted, for a " TORDETOR/VCA" in its own
+        /// panel, with its own settings (the price panel's cluster is drawn with the candles, with the settings that
+        /// AddVolumeCluster stored).
+        /// </summary>
+        public void PlotVolumeCluster(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, double vca, int rv, int iv, OFAVCColorPrameter colors, bool showSecondaryColor, bool showAdditionalColor, bool showPeriodClassification, bool showGradientColor)
         {
             int firstBarPainted = chartControl.FirstBarPainted;
             int lastBarPainted = chartControl.LastBarPainted;
@@ -943,9 +948,11 @@ namespace NinjaTrader.TORDETOR
             else if (lastBarPainted >= indicator.Bars.Count)
                 lastBarPainted = indicator.Bars.Count;
 
+            List<TORDETORCandle> candles = Candles;
+            lastBarPainted = Math.Min(lastBarPainted, candles.Count);
             for (int i = firstBarPainted; i < lastBarPainted; i++)
             {
-                DrawVolumeCluster(indicator, chartControl, graphics, Candles[i], i, vca, rv, iv, colors, _showSecondaryColor, _showAdditionalColor, IsNarrowChart);
+                DrawVolumeCluster(indicator, chartControl, graphics, candles[i], i, vca, rv, iv, colors, showSecondaryColor, showAdditionalColor, showPeriodClassification, showGradientColor);
             }
         }
 
@@ -1418,7 +1425,7 @@ namespace NinjaTrader.TORDETOR
         #endregion
 
         #region volume cluster
-        public void DrawVolumeCluster(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, TORDETORCandle candle, int barIndex, double vca, int rv, int iv, OFAVCColorPrameter colors, bool showSecondaryColor, bool showAdditionalColor, bool showStructureChartClassification)
+        public void DrawVolumeCluster(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, TORDETORCandle candle, int barIndex, double vca, int rv, int iv, OFAVCColorPrameter colors, bool showSecondaryColor, bool showAdditionalColor, bool showPeriodClassification, bool showGradientColor)
         {
             if (candle.CandleRows.Count >= 3)
             {
@@ -1428,14 +1435,14 @@ namespace NinjaTrader.TORDETOR
                 CalculateVolumeCluster(indicator.Instrument.MasterInstrument.TickSize, candle, vca, rv, iv, out periodClassification, out primaryPrices, out secondaryPrices, out additionalPrices);
 
                 if (showAdditionalColor)
-                    DrawVolumeClusterColor(3, indicator.Bars, chartControl, graphics, barIndex, additionalPrices, candle, periodClassification, colors, _showGradientColorVCA);
+                    DrawVolumeClusterColor(3, indicator.Bars, chartControl, graphics, barIndex, additionalPrices, candle, periodClassification, colors, showGradientColor);
 
                 if (showSecondaryColor)
-                    DrawVolumeClusterColor(2, indicator.Bars, chartControl, graphics, barIndex, secondaryPrices, candle, periodClassification, colors, _showGradientColorVCA);
+                    DrawVolumeClusterColor(2, indicator.Bars, chartControl, graphics, barIndex, secondaryPrices, candle, periodClassification, colors, showGradientColor);
 
-                DrawVolumeClusterColor(1, indicator.Bars, chartControl, graphics, barIndex, primaryPrices, candle, periodClassification, colors, _showGradientColorVCA);
+                DrawVolumeClusterColor(1, indicator.Bars, chartControl, graphics, barIndex, primaryPrices, candle, periodClassification, colors, showGradientColor);
 
-                if (_showPeriodClassification)
+                if (showPeriodClassification)
                     DrawVolumeClusterText(indicator.Bars, chartControl, graphics, barIndex, candle.High, candle.Low, candle.ProbeDirection, periodClassification);
             }
         }

@@ -36,9 +36,15 @@ namespace TORDETOR.Tests
 		/// <summary>History ticks (prices, a second apart, volume 10), the indicators started, then the first live tick.</summary>
 		public static ChartControl Build(Bars bars, double[] history, params IndicatorBase[] indicators)
 		{
+			return Build(bars, history, history.Select(p => 10L).ToArray(), indicators);
+		}
+
+		/// <summary>History ticks (prices a second apart, with their volumes), the indicators started, then the first live tick.</summary>
+		public static ChartControl Build(Bars bars, double[] history, long[] volumes, params IndicatorBase[] indicators)
+		{
 			DateTime time = Day;
-			foreach (double price in history)
-				bars.BarsType.Add(bars, price, price, price, price, time = time.AddSeconds(1), 10, false);
+			for (int i = 0; i < history.Length; i++)
+				bars.BarsType.Add(bars, history[i], history[i], history[i], history[i], time = time.AddSeconds(1), volumes[i], false);
 			ChartControl chart = new ChartControl(bars) { Size = new Size(1200, 600) };
 			foreach (IndicatorBase indicator in indicators)
 				chart.AddIndicator(indicator);

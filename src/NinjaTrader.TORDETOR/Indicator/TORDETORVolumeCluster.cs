@@ -403,7 +403,7 @@ namespace NinjaTrader.Indicator
 				var barsType = Bars.BarsType as TORDETORBarsType;
 				if ((barsType != null) && (barsType.TORDETORLogicObject.Candles.Count > 0))
 				{
-					barsType.TORDETORLogicObject.PlotVolumeCluster(this, ChartControl, graphics, VolumeClusterAverage, _responsiveValue, _initiatingValue, _volumeClusterColors, ShowSecondaryColor, ShowAdditionalColor);
+					barsType.TORDETORLogicObject.PlotVolumeCluster(this, ChartControl, graphics, VolumeClusterAverage, _responsiveValue, _initiatingValue, _volumeClusterColors, ShowSecondaryColor, ShowAdditionalColor, ShowPeriodClassification, UseGradientColor);
 				}
 			}
 		}

@@ -8,6 +8,7 @@ namespace NinjaTrader.TORDETOR
     public class OFAVCColorDialog : Form
     {
         private OFAVCColorPrameter _parameterValue;
+        private int[] _customColor;
         private IContainer components;
         private GroupBox grbBottom;
         private Button btnCancel;
@@ -50,6 +51,7 @@ namespace NinjaTrader.TORDETOR
             InitializeComponent();
 
             _parameterValue = parameterValue;
+            _customColor = parameterValue.CustomColor;
         }
 
         private void OFAVCColorDialog_Load(object sender, EventArgs e)
@@ -79,7 +81,7 @@ namespace NinjaTrader.TORDETOR
         private void btnBIT1_Click(object sender, EventArgs e)
         {
             ColorDialog d = new ColorDialog();
-            d.CustomColors = _parameterValue.CustomColor;
+            d.CustomColors = _customColor;
 
             if (d.ShowDialog() == DialogResult.OK)
             {
@@ -123,7 +125,7 @@ namespace NinjaTrader.TORDETOR
                     }
                 }
 
-                _parameterValue.CustomColor = d.CustomColors;
+                _customColor = d.CustomColors;
             }
         }
 
@@ -214,7 +216,7 @@ namespace NinjaTrader.TORDETOR
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            int[] colorArr = _parameterValue.CustomColor;
+            int[] colorArr = _customColor;
             _parameterValue = new OFAVCColorPrameter();
 
             if (rbtUniversal.Checked)
