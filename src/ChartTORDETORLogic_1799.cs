@@ -948,11 +948,9 @@ namespace NinjaTrader.TORDETOR
             else if (lastBarPainted >= indicator.Bars.Count)
                 lastBarPainted = indicator.Bars.Count;
 
-            List<TORDETORCandle> candles = Candles;
-            lastBarPainted = Math.Min(lastBarPainted, candles.Count);
             for (int i = firstBarPainted; i < lastBarPainted; i++)
             {
-                DrawVolumeCluster(indicator, chartControl, graphics, candles[i], i, vca, rv, iv, colors, showSecondaryColor, showAdditionalColor, showPeriodClassification, showGradientColor);
+                DrawVolumeCluster(indicator, chartControl, graphics, Candles[i], i, vca, rv, iv, colors, showSecondaryColor, showAdditionalColor, showPeriodClassification, showGradientColor);
             }
         }
 

@@ -10,7 +10,6 @@ using Xunit;
 
 namespace TORDETOR.Tests
 {
-	[Collection("Chart")]
 	public class ChartTests
 	{
 		// up six ticks from 4500.25 (the first tick only seeds the guessed bid/ask), then back four ticks

@@ -87,39 +87,20 @@ namespace NinjaTrader.Gui.Chart
 	}
 
 	/// <summary>
-	/// A chart: the "tsrTool" tool strip over a chart panel. It runs its indicators on the bars' events and paints
-	/// them as NinjaTrader does: the height is split into panels, the price panel (1) on top and one strip under it for
-	/// each further panel number that an indicator's PanelUI names. Each panel has its own bounds and min/max; the
-	/// price panel paints the bars through the chart style, then every panel its indicators' Plot by ZOrder, with the
-	/// value axis on the right. GetYByValue and GetValueByY map through the panel being painted, else the price panel.
+	/// A chart: the "tsrTool" tool strip over a chart panel. It runs its indicators on the bars' events and paints the
+	/// bars through the chart style, then each indicator's Plot by ZOrder, with the price axis on the right. As in
+	/// NinjaTrader, an indicator whose PanelUI is over 1 is painted in a panel of that number under the price panel,
+	/// with the panel's own bounds and min/max.
 	/// </summary>
 	public class ChartControl : UserControl
 	{
 		private const int AxisWidth = 70;
 		private readonly List<IndicatorBase> _indicators = new List<IndicatorBase>();
 		private readonly List<Bars> _addedBars = new List<Bars>();
-		private readonly Dictionary<IndicatorBase, Bars[]> _addedBarsOf = new Dictionary<IndicatorBase, Bars[]>();
-		private readonly Dictionary<string, FixedText> _fixedTexts = new Dictionary<string, FixedText>();
-		private PanelScale _pricePanel = new PanelScale { Number = 1, IsPriceScale = true, Bounds = new Rectangle(0, 0, 1, 1), Max = 1 };
-		private PanelScale _panel;
+		private readonly Dictionary<string, KeyValuePair<string, TextPosition>> _fixedTexts = new Dictionary<string, KeyValuePair<string, TextPosition>>();
+		private Rectangle _bounds;
+		private double _min, _max;
 		private bool _started;
-
-		/// <summary>One panel as last painted: its number (1 the price panel), bounds and value range.</summary>
-		private class PanelScale
-		{
-			public int Number;
-			public Rectangle Bounds;
-			public double Min, Max;
-			/// <summary>Whether its axis shows prices: the price panel, or a panel whose indicators plot no values.</summary>
-			public bool IsPriceScale;
-		}
-
-		private class FixedText
-		{
-			public string Text;
-			public TextPosition Position;
-			public int Panel;
-		}
 
 		public ChartControl(Bars bars)
 		{
@@ -131,7 +112,6 @@ namespace NinjaTrader.Gui.Chart
 			HorizontalGridLinesPen = new Pen(Color.Gainsboro);
 			VerticalGridLines = true;
 			BarSpace = Math.Max(2, bars.BarsData.ChartStyle.BarWidthUI);
-			_panel = _pricePanel;
 			ChartPanel = new ChartPanel(this) { Dock = DockStyle.Fill };
 			Controls.Add(ChartPanel);
 			Controls.Add(new ToolStrip { Name = "tsrTool", Dock = DockStyle.Top });
@@ -148,7 +128,7 @@ namespace NinjaTrader.Gui.Chart
 		public int BarSpace { get; set; }
 		public int BarWidth { get { return Bars.BarsData.ChartStyle.BarWidthUI; } }
 		public IndicatorBase[] Indicators { get { return _indicators.ToArray(); } }
-		public int CanvasRight { get { return _pricePanel.Bounds.Right; } }
+		public int CanvasRight { get { return _bounds.Right; } }
 		public int LastBarPainted { get; private set; }
 		public int FirstBarPainted { get; private set; }
 		/// <summary>How many bars the chart is scrolled back from the last one.</summary>
@@ -156,19 +136,17 @@ namespace NinjaTrader.Gui.Chart
 
 		public int GetYByValue(Bars bars, double value)
 		{
-			Rectangle bounds = _panel.Bounds;
-			return bounds.Y + bounds.Height - (int)((value - _panel.Min) / MaxMinusMin(_panel.Max, _panel.Min) * bounds.Height) - 1;
+			return _bounds.Y + _bounds.Height - (int)((value - _min) / MaxMinusMin(_max, _min) * _bounds.Height) - 1;
 		}
 
 		public double GetValueByY(int y)
 		{
-			Rectangle bounds = _panel.Bounds;
-			return _panel.Min + (bounds.Y + bounds.Height - 1 - y) * MaxMinusMin(_panel.Max, _panel.Min) / bounds.Height;
+			return _min + (_bounds.Y + _bounds.Height - 1 - y) * MaxMinusMin(_max, _min) / _bounds.Height;
 		}
 
 		public int GetXByBarIdx(Bars bars, int barIndex)
 		{
-			return _pricePanel.Bounds.Right - BarSpace / 2 - (LastBarPainted - barIndex) * BarSpace;
+			return _bounds.Right - BarSpace / 2 - (LastBarPainted - barIndex) * BarSpace;
 		}
 
 		public int GetXByTime(DateTime time)
@@ -183,17 +161,11 @@ namespace NinjaTrader.Gui.Chart
 		#endregion
 
 		#region The host's part: indicators and market data
-		/// <summary>
-		/// Adds an indicator: Initialize runs, and one that is no overlay goes to a new panel under the others unless it
-		/// was given a panel (PanelUI, the panel number the user sees; 1 is the price panel).
-		/// </summary>
 		public void AddIndicator(IndicatorBase indicator)
 		{
 			indicator.Bars = Bars;
 			indicator.ChartControl = this;
 			indicator.SetUp();
-			if (!indicator.Overlay && indicator.PanelUI <= 1)
-				indicator.PanelUI = _indicators.Select(i => i.PanelUI).Concat(new[] { 1 }).Max() + 1;
 			_indicators.Add(indicator);
 			if (_started)
 				StartUp(indicator);
@@ -218,21 +190,17 @@ namespace NinjaTrader.Gui.Chart
 				_addedBars.Add(bars);
 				added.Add(bars);
 			}
-			_addedBarsOf[indicator] = added.ToArray();
 			indicator.StartUp(added.ToArray());
 		}
 
 		/// <summary>
-		/// What NinjaTrader does when an indicator's settings are applied: the indicator is terminated, started again
-		/// with its new settings and run over the chart's bars, then goes on with the live data.
+		/// What NinjaTrader does when an indicator's changed settings are applied: the indicator is terminated, started
+		/// again with them and run over the chart's bars, then goes on with the live data.
 		/// </summary>
 		public void ReloadIndicator(IndicatorBase indicator)
 		{
-			if (!_started || !_indicators.Contains(indicator))
-				return;
 			indicator.Terminate();
-			Bars[] added;
-			indicator.StartUp(_addedBarsOf.TryGetValue(indicator, out added) ? added : new Bars[0]);
+			indicator.StartUp(indicator.BarsArray.Skip(1).ToArray());
 			for (int i = 0; i < Bars.Count; i++)
 				indicator.BarUpdate(i, true);
 		}
@@ -272,165 +240,122 @@ namespace NinjaTrader.Gui.Chart
 				BeginInvoke((MethodInvoker)ChartPanel.Invalidate);
 		}
 
-		/// <summary>A DrawTextFixed text; it is drawn in the given panel.</summary>
-		internal void SetFixedText(string tag, string text, TextPosition position, int panel)
+		internal void SetFixedText(string tag, string text, TextPosition position)
 		{
-			_fixedTexts[tag] = new FixedText { Text = text, Position = position, Panel = panel };
+			_fixedTexts[tag] = new KeyValuePair<string, TextPosition>(text, position);
 		}
 		#endregion
 
 		#region Painting
-		/// <summary>The panel numbers in use, 1 first: the price panel and each further PanelUI of an indicator.</summary>
-		public int[] PanelNumbers
-		{
-			get { return new[] { 1 }.Concat(_indicators.Select(PanelOf).Where(p => p > 1).Distinct().OrderBy(p => p)).ToArray(); }
-		}
-
-		private static int PanelOf(IndicatorBase indicator)
-		{
-			return Math.Max(1, indicator.PanelUI);
-		}
-
-		/// <summary>The bounds that a panel got when the chart was last painted (empty if it was not painted).</summary>
-		public Rectangle GetPanelBounds(int panel)
-		{
-			PanelScale scale = _panels.FirstOrDefault(p => p.Number == panel);
-			return scale == null ? Rectangle.Empty : scale.Bounds;
-		}
-
-		private List<PanelScale> _panels = new List<PanelScale>();
-
 		/// <summary>
-		/// Paints the whole chart into the graphics: the height is split between the panels (the price panel two
-		/// shares, every other panel one), each gets its grid and axis, the price panel the bars, then each indicator's
-		/// Plot in its own panel with that panel's bounds and min/max.
+		/// Paints the whole chart panel into the graphics: bars, indicators, axis. The price panel gets two shares of
+		/// the height, each further panel one share under it.
 		/// </summary>
 		public void PaintChart(Graphics graphics, Rectangle area)
 		{
 			graphics.Clear(BackColor);
+			int[] panels = _indicators.Select(i => i.PanelUI).Where(p => p > 1).Distinct().OrderBy(p => p).ToArray();
+			_bounds = new Rectangle(area.X, area.Y, Math.Max(1, area.Width - AxisWidth), Math.Max(1, area.Height * 2 / (panels.Length + 2)));
 			int count = Bars.Count;
-			int width = Math.Max(1, area.Width - AxisWidth);
 			LastBarPainted = Math.Max(0, count - 1 - BarsBack);
-			FirstBarPainted = Math.Max(0, LastBarPainted - width / Math.Max(1, BarSpace));
-
-			int[] numbers = PanelNumbers;
-			List<PanelScale> panels = new List<PanelScale>();
-			int shares = numbers.Length + 1, top = area.Y;
-			for (int k = 0; k < numbers.Length; k++)
-			{
-				int height = k == numbers.Length - 1 ? area.Bottom - top : area.Height * (k == 0 ? 2 : 1) / shares;
-				PanelScale panel = new PanelScale { Number = numbers[k], Bounds = new Rectangle(area.X, top, width, Math.Max(1, height)) };
-				ComputeMinMax(panel, count);
-				panels.Add(panel);
-				top += height;
-			}
-			_panels = panels;
-			_pricePanel = panels[0];
-
-			try
-			{
-				foreach (PanelScale panel in panels)
-				{
-					_panel = panel;
-					GraphicsState state = graphics.Save();
-					graphics.SetClip(new Rectangle(area.X, panel.Bounds.Y, area.Width, panel.Bounds.Height), CombineMode.Intersect);
-					PaintGrid(graphics, panel);
-					if (panel.Number == 1)
-					{
-						ChartStyle chartStyle = Bars.BarsData.ChartStyle;
-						chartStyle.PaintBars(this, graphics, Bars, 0, FirstBarPainted, count == 0 ? -1 : LastBarPainted, panel.Bounds, panel.Max, panel.Min);
-					}
-					foreach (IndicatorBase indicator in Indicators.Where(i => PanelOf(i) == panel.Number).OrderBy(i => i.ZOrder))
-						indicator.Plot(graphics, panel.Bounds, panel.Min, panel.Max);
-					PaintFixedTexts(graphics, panel);
-					graphics.Restore(state);
-					if (panel.Number != 1)
-						using (Pen pen = new Pen(AxisColor))
-							graphics.DrawLine(pen, area.X, panel.Bounds.Y, area.Right, panel.Bounds.Y);
-				}
-			}
-			finally
-			{
-				_panel = _pricePanel;
-			}
-		}
-
-		private void PaintFixedTexts(Graphics graphics, PanelScale panel)
-		{
+			FirstBarPainted = Math.Max(0, LastBarPainted - _bounds.Width / Math.Max(1, BarSpace));
+			ComputeMinMax(count, 1);
+			PaintGrid(graphics);
+			ChartStyle chartStyle = Bars.BarsData.ChartStyle;
+			chartStyle.PaintBars(this, graphics, Bars, 0, FirstBarPainted, count == 0 ? -1 : LastBarPainted, _bounds, _max, _min);
+			foreach (IndicatorBase indicator in Indicators.Where(i => i.PanelUI <= 1).OrderBy(i => i.ZOrder))
+				indicator.Plot(graphics, _bounds, _min, _max);
 			using (Brush brush = new SolidBrush(AxisColor))
-				foreach (FixedText text in _fixedTexts.Values.Where(t => Math.Max(1, t.Panel) == panel.Number || (panel.Number == 1 && !_panels.Any(p => p.Number == t.Panel))))
-					graphics.DrawString(text.Text, Font, brush, panel.Bounds, new StringFormat
+				foreach (KeyValuePair<string, TextPosition> text in _fixedTexts.Values)
+					graphics.DrawString(text.Key, Font, brush, _bounds, new StringFormat
 						{
-							Alignment = text.Position == TextPosition.Center ? StringAlignment.Center : text.Position == TextPosition.BottomRight || text.Position == TextPosition.TopRight ? StringAlignment.Far : StringAlignment.Near,
-							LineAlignment = text.Position == TextPosition.Center ? StringAlignment.Center : text.Position == TextPosition.BottomLeft || text.Position == TextPosition.BottomRight ? StringAlignment.Far : StringAlignment.Near
+							Alignment = text.Value == TextPosition.Center ? StringAlignment.Center : text.Value == TextPosition.BottomRight || text.Value == TextPosition.TopRight ? StringAlignment.Far : StringAlignment.Near,
+							LineAlignment = text.Value == TextPosition.Center ? StringAlignment.Center : text.Value == TextPosition.BottomLeft || text.Value == TextPosition.BottomRight ? StringAlignment.Far : StringAlignment.Near
 						});
+			PaintPanels(graphics, area, panels);
 		}
 
 		/// <summary>
-		/// A panel's range over the bars painted: the price panel's from the bars' highs and lows and the values of its
-		/// auto-scaled indicators; another panel's from its auto-scaled indicators' values, or, when they plot none, from
-		/// the bars' prices, the input those indicators are run on.
+		/// Each further panel: a strip under the price panel, its min/max, grid and indicators, clipped to it; then the
+		/// price panel's bounds and min/max again, which GetYByValue and GetValueByY use outside painting.
 		/// </summary>
-		private void ComputeMinMax(PanelScale panel, int count)
+		private void PaintPanels(Graphics graphics, Rectangle area, int[] panels)
 		{
-			double min = double.MaxValue, max = double.MinValue;
-			IndicatorBase[] scaled = _indicators.Where(x => x.AutoScale && PanelOf(x) == panel.Number).ToArray();
+			Rectangle price = _bounds;
+			double min = _min, max = _max;
+			int top = price.Bottom, height = panels.Length == 0 ? 0 : (area.Bottom - top) / panels.Length;
+			foreach (int panel in panels)
+			{
+				_bounds = new Rectangle(price.X, top, price.Width, Math.Max(1, height));
+				ComputeMinMax(Bars.Count, panel);
+				GraphicsState state = graphics.Save();
+				graphics.SetClip(new Rectangle(area.X, top, area.Width, _bounds.Height), CombineMode.Intersect);
+				using (Brush background = new SolidBrush(BackColor))
+					graphics.FillRectangle(background, area.X, top, area.Width, _bounds.Height);
+				PaintGrid(graphics);
+				foreach (IndicatorBase indicator in Indicators.Where(i => i.PanelUI == panel).OrderBy(i => i.ZOrder))
+					indicator.Plot(graphics, _bounds, _min, _max);
+				graphics.Restore(state);
+				using (Pen separator = new Pen(AxisColor))
+					graphics.DrawLine(separator, area.X, top, area.Right, top);
+				top += height;
+			}
+			_bounds = price;
+			_min = min;
+			_max = max;
+		}
+
+		/// <summary>
+		/// A panel's min/max over the bars painted: the price panel's from the bars and its auto-scaled indicators,
+		/// another panel's from its auto-scaled indicators, or the price panel's when they plot no values.
+		/// </summary>
+		private void ComputeMinMax(int count, int panel)
+		{
+			_min = double.MaxValue;
+			_max = double.MinValue;
 			for (int i = FirstBarPainted; i <= LastBarPainted && i < count; i++)
-				foreach (IndicatorBase indicator in scaled)
+			{
+				if (panel == 1)
+				{
+					_min = Math.Min(_min, Bars.GetLow(i));
+					_max = Math.Max(_max, Bars.GetHigh(i));
+				}
+				foreach (IndicatorBase indicator in _indicators.Where(x => x.AutoScale && Math.Max(1, x.PanelUI) == panel))
 					foreach (DataSeries series in indicator.Values)
 						if (series.Get(i) != 0)
 						{
-							min = Math.Min(min, series.Get(i));
-							max = Math.Max(max, series.Get(i));
+							_min = Math.Min(_min, series.Get(i));
+							_max = Math.Max(_max, series.Get(i));
 						}
-			panel.IsPriceScale = panel.Number == 1 || min > max;
-			if (panel.IsPriceScale)
-				for (int i = FirstBarPainted; i <= LastBarPainted && i < count; i++)
-				{
-					min = Math.Min(min, Bars.GetLow(i));
-					max = Math.Max(max, Bars.GetHigh(i));
-				}
-			if (min > max)
-			{
-				min = 0;
-				max = 1;
 			}
-			panel.Min = min;
-			panel.Max = max;
+			if (_min > _max && panel > 1)
+				ComputeMinMax(count, 1);
+			if (_min > _max)
+			{
+				_min = 0;
+				_max = 1;
+			}
 		}
 
-		private void PaintGrid(Graphics graphics, PanelScale panel)
+		private void PaintGrid(Graphics graphics)
 		{
-			double step = panel.IsPriceScale ? Bars.Instrument.MasterInstrument.TickSize : NiceStep((panel.Max - panel.Min) / Math.Max(1, panel.Bounds.Height / 25.0));
-			while ((panel.Max - panel.Min) / step > panel.Bounds.Height / 25.0)
+			double tickSize = Bars.Instrument.MasterInstrument.TickSize;
+			double step = tickSize;
+			while ((_max - _min) / step > _bounds.Height / 25.0)
 				step *= 2;
-			Rectangle bounds = panel.Bounds;
 			using (Brush brush = new SolidBrush(AxisColor))
-				for (double value = Math.Ceiling(panel.Min / step) * step; value <= panel.Max; value += step)
+				for (double price = Math.Ceiling(_min / step) * step; price <= _max; price += step)
 				{
-					int y = GetYByValue(Bars, value);
-					graphics.DrawLine(HorizontalGridLinesPen, bounds.Left, y, bounds.Right, y);
-					string label = panel.IsPriceScale ? Bars.Instrument.MasterInstrument.FormatPrice(value) : value.ToString("0.##", CultureInfo.CurrentCulture);
-					graphics.DrawString(label, Font, brush, bounds.Right + 4, y - Font.Height / 2);
+					int y = GetYByValue(Bars, price);
+					graphics.DrawLine(HorizontalGridLinesPen, _bounds.Left, y, _bounds.Right, y);
+					graphics.DrawString(Bars.Instrument.MasterInstrument.FormatPrice(price), Font, brush, _bounds.Right + 4, y - Font.Height / 2);
 				}
 			if (VerticalGridLines)
 				for (int i = FirstBarPainted; i <= LastBarPainted && i < Bars.Count; i++)
 				{
 					int x = GetXByBarIdx(Bars, i);
-					graphics.DrawLine(HorizontalGridLinesPen, x, bounds.Top, x, bounds.Bottom);
+					graphics.DrawLine(HorizontalGridLinesPen, x, _bounds.Top, x, _bounds.Bottom);
 				}
-		}
-
-		/// <summary>1, 2 or 5 times a power of ten, at least the given step.</summary>
-		private static double NiceStep(double raw)
-		{
-			if (raw <= 0 || double.IsNaN(raw) || double.IsInfinity(raw))
-				return 1;
-			double magnitude = Math.Pow(10, Math.Floor(Math.Log10(raw)));
-			foreach (double factor in new[] { 1.0, 2.0, 5.0 })
-				if (factor * magnitude >= raw)
-					return factor * magnitude;
-			return 10 * magnitude;
 		}
 		#endregion
 	}

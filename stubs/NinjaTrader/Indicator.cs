@@ -175,7 +175,6 @@ namespace NinjaTrader.Indicator
 			CalculateOnBarClose = true;
 			AutoScale = true;
 			PanelUI = 1;
-			DrawOnPricePanel = true;
 			Indicators = new List<IndicatorBase>();
 			Open = new PriceSeries(this, (b, i) => b.GetOpen(i));
 			High = new PriceSeries(this, (b, i) => b.GetHigh(i));
@@ -236,7 +235,6 @@ namespace NinjaTrader.Indicator
 		public bool PriceTypeSupported { get; set; }
 		[Browsable(false), XmlIgnore]
 		public bool Overlay { get; set; }
-		/// <summary>Whether the Draw methods draw on the price panel (NinjaTrader's default) or on the indicator's panel.</summary>
 		[Browsable(false), XmlIgnore]
 		public bool DrawOnPricePanel { get; set; }
 		[Browsable(false), XmlIgnore]
@@ -245,22 +243,9 @@ namespace NinjaTrader.Indicator
 		public int ZOrder { get; set; }
 		[Browsable(false), XmlIgnore]
 		public int BarsRequired { get; set; }
-		/// <summary>
-		/// The panel the indicator is drawn in, as the user sees it in the grid: 1 is the price panel, 2 and on the
-		/// panels under it. The chart gives every panel number in use its own strip.
-		/// </summary>
-		[Category("Visual"), System.ComponentModel.DisplayName("Panel"), Description("The chart panel the indicator is drawn in: 1 is the price panel.")]
-		public int PanelUI
-		{
-			get { return _panelUI; }
-			set
-			{
-				if (value < 1)
-					throw new ArgumentOutOfRangeException("PanelUI", value, "The panel must be 1 (the price panel) or more.");
-				_panelUI = value;
-			}
-		}
-		private int _panelUI;
+		/// <summary>The panel the indicator is in, as the grid shows it: 1 is the price panel, 2 and on the panels under it.</summary>
+		[Category("Visual"), System.ComponentModel.DisplayName("Panel")]
+		public int PanelUI { get; set; }
 		#endregion
 
 		double IDataSeries.this[int barsAgo] { get { return _values.Count > 0 ? _values[0][barsAgo] : Input[barsAgo]; } }
@@ -363,7 +348,7 @@ namespace NinjaTrader.Indicator
 		protected void DrawTextFixed(string tag, string text, TextPosition textPosition)
 		{
 			if (ChartControl != null)
-				ChartControl.SetFixedText(tag, text, textPosition, DrawOnPricePanel ? 1 : PanelUI);
+				ChartControl.SetFixedText(tag, text, textPosition);
 		}
 
 		/// <summary>NinjaTrader plays the file in real time; this machine has no sound device, so it says what it would play.</summary>

@@ -8,7 +8,6 @@ namespace NinjaTrader.TORDETOR
     public class OFAVCColorDialog : Form
     {
         private OFAVCColorPrameter _parameterValue;
-        private int[] _customColor;
         private IContainer components;
         private GroupBox grbBottom;
         private Button btnCancel;
@@ -51,7 +50,6 @@ namespace NinjaTrader.TORDETOR
             InitializeComponent();
 
             _parameterValue = parameterValue;
-            _customColor = parameterValue.CustomColor;
         }
 
         private void OFAVCColorDialog_Load(object sender, EventArgs e)
@@ -81,7 +79,7 @@ namespace NinjaTrader.TORDETOR
         private void btnBIT1_Click(object sender, EventArgs e)
         {
             ColorDialog d = new ColorDialog();
-            d.CustomColors = _customColor;
+            d.CustomColors = _parameterValue.CustomColor;
 
             if (d.ShowDialog() == DialogResult.OK)
             {
@@ -125,7 +123,7 @@ namespace NinjaTrader.TORDETOR
                     }
                 }
 
-                _customColor = d.CustomColors;
+                _parameterValue.CustomColor = d.CustomColors;
             }
         }
 
@@ -216,7 +214,7 @@ namespace NinjaTrader.TORDETOR
 
         private void btnOk_Click(object sender, EventArgs e)
         {
-            int[] colorArr = _customColor;
+            int[] colorArr = _parameterValue.CustomColor;
             _parameterValue = new OFAVCColorPrameter();
 
             if (rbtUniversal.Checked)
