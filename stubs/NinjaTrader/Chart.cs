@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
@@ -87,7 +88,9 @@ namespace NinjaTrader.Gui.Chart
 
 	/// <summary>
 	/// A chart: the "tsrTool" tool strip over a chart panel. It runs its indicators on the bars' events and paints the
-	/// bars through the chart style, then each indicator's Plot by ZOrder, with the price axis on the right.
+	/// bars through the chart style, then each indicator's Plot by ZOrder, with the price axis on the right. As in
+	/// NinjaTrader, an indicator whose PanelUI is over 1 is painted in a panel of that number under the price panel,
+	/// with the panel's own bounds and min/max.
 	/// </summary>
 	public class ChartControl : UserControl
 	{
@@ -225,6 +228,18 @@ namespace NinjaTrader.Gui.Chart
 			owner.Historical = wasHistorical;
 		}
 
+		/// <summary>
+		/// What NinjaTrader does when an indicator's changed settings are applied: the indicator is terminated, started
+		/// again with them and run over the chart's bars, then goes on with the live data.
+		/// </summary>
+		public void ReloadIndicator(IndicatorBase indicator)
+		{
+			indicator.Terminate();
+			indicator.StartUp(indicator.BarsArray.Skip(1).ToArray());
+			for (int i = 0; i < Bars.Count; i++)
+				indicator.BarUpdate(i, true);
+		}
+
 		public void RemoveIndicator(IndicatorBase indicator)
 		{
 			if (_indicators.Remove(indicator))
@@ -268,19 +283,23 @@ namespace NinjaTrader.Gui.Chart
 		#endregion
 
 		#region Painting
-		/// <summary>Paints the whole chart panel into the graphics: bars, indicators, axis.</summary>
+		/// <summary>
+		/// Paints the whole chart panel into the graphics: bars, indicators, axis. The price panel gets two shares of
+		/// the height, each further panel one share under it.
+		/// </summary>
 		public void PaintChart(Graphics graphics, Rectangle area)
 		{
 			graphics.Clear(BackColor);
-			_bounds = new Rectangle(area.X, area.Y, Math.Max(1, area.Width - AxisWidth), Math.Max(1, area.Height));
+			int[] panels = _indicators.Select(i => i.PanelUI).Where(p => p > 1).Distinct().OrderBy(p => p).ToArray();
+			_bounds = new Rectangle(area.X, area.Y, Math.Max(1, area.Width - AxisWidth), Math.Max(1, area.Height * 2 / (panels.Length + 2)));
 			int count = Bars.Count;
 			LastBarPainted = Math.Max(0, count - 1 - BarsBack);
 			FirstBarPainted = Math.Max(0, LastBarPainted - _bounds.Width / Math.Max(1, BarSpace));
-			ComputeMinMax(count);
+			ComputeMinMax(count, 1);
 			PaintGrid(graphics);
 			ChartStyle chartStyle = Bars.BarsData.ChartStyle;
 			chartStyle.PaintBars(this, graphics, Bars, 0, FirstBarPainted, count == 0 ? -1 : LastBarPainted, _bounds, _max, _min);
-			foreach (IndicatorBase indicator in Indicators.OrderBy(i => i.ZOrder))
+			foreach (IndicatorBase indicator in Indicators.Where(i => i.PanelUI <= 1).OrderBy(i => i.ZOrder))
 				indicator.Plot(graphics, _bounds, _min, _max);
 			using (Brush brush = new SolidBrush(AxisColor))
 				foreach (KeyValuePair<string, TextPosition> text in _fixedTexts.Values)
@@ -289,17 +308,55 @@ namespace NinjaTrader.Gui.Chart
 							Alignment = text.Value == TextPosition.Center ? StringAlignment.Center : text.Value == TextPosition.BottomRight || text.Value == TextPosition.TopRight ? StringAlignment.Far : StringAlignment.Near,
 							LineAlignment = text.Value == TextPosition.Center ? StringAlignment.Center : text.Value == TextPosition.BottomLeft || text.Value == TextPosition.BottomRight ? StringAlignment.Far : StringAlignment.Near
 						});
+			PaintPanels(graphics, area, panels);
 		}
 
-		private void ComputeMinMax(int count)
+		/// <summary>
+		/// Each further panel: a strip under the price panel, its min/max, grid and indicators, clipped to it; then the
+		/// price panel's bounds and min/max again, which GetYByValue and GetValueByY use outside painting.
+		/// </summary>
+		private void PaintPanels(Graphics graphics, Rectangle area, int[] panels)
+		{
+			Rectangle price = _bounds;
+			double min = _min, max = _max;
+			int top = price.Bottom, height = panels.Length == 0 ? 0 : (area.Bottom - top) / panels.Length;
+			foreach (int panel in panels)
+			{
+				_bounds = new Rectangle(price.X, top, price.Width, Math.Max(1, height));
+				ComputeMinMax(Bars.Count, panel);
+				GraphicsState state = graphics.Save();
+				graphics.SetClip(new Rectangle(area.X, top, area.Width, _bounds.Height), CombineMode.Intersect);
+				using (Brush background = new SolidBrush(BackColor))
+					graphics.FillRectangle(background, area.X, top, area.Width, _bounds.Height);
+				PaintGrid(graphics);
+				foreach (IndicatorBase indicator in Indicators.Where(i => i.PanelUI == panel).OrderBy(i => i.ZOrder))
+					indicator.Plot(graphics, _bounds, _min, _max);
+				graphics.Restore(state);
+				using (Pen separator = new Pen(AxisColor))
+					graphics.DrawLine(separator, area.X, top, area.Right, top);
+				top += height;
+			}
+			_bounds = price;
+			_min = min;
+			_max = max;
+		}
+
+		/// <summary>
+		/// A panel's min/max over the bars painted: the price panel's from the bars and its auto-scaled indicators,
+		/// another panel's from its auto-scaled indicators, or the price panel's when they plot no values.
+		/// </summary>
+		private void ComputeMinMax(int count, int panel)
 		{
 			_min = double.MaxValue;
 			_max = double.MinValue;
 			for (int i = FirstBarPainted; i <= LastBarPainted && i < count; i++)
 			{
-				_min = Math.Min(_min, Bars.GetLow(i));
-				_max = Math.Max(_max, Bars.GetHigh(i));
-				foreach (IndicatorBase indicator in _indicators.Where(x => x.AutoScale && x.Overlay))
+				if (panel == 1)
+				{
+					_min = Math.Min(_min, Bars.GetLow(i));
+					_max = Math.Max(_max, Bars.GetHigh(i));
+				}
+				foreach (IndicatorBase indicator in _indicators.Where(x => x.AutoScale && Math.Max(1, x.PanelUI) == panel))
 					foreach (DataSeries series in indicator.Values)
 						if (series.Get(i) != 0)
 						{
@@ -307,6 +364,8 @@ namespace NinjaTrader.Gui.Chart
 							_max = Math.Max(_max, series.Get(i));
 						}
 			}
+			if (_min > _max && panel > 1)
+				ComputeMinMax(count, 1);
 			if (_min > _max)
 			{
 				_min = 0;

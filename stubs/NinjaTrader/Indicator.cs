@@ -243,7 +243,8 @@ namespace NinjaTrader.Indicator
 		public int ZOrder { get; set; }
 		[Browsable(false), XmlIgnore]
 		public int BarsRequired { get; set; }
-		[Browsable(false), XmlIgnore]
+		/// <summary>The panel the indicator is in, as the grid shows it: 1 is the price panel, 2 and on the panels under it.</summary>
+		[Category("Visual"), System.ComponentModel.DisplayName("Panel")]
 		public int PanelUI { get; set; }
 		#endregion
 
