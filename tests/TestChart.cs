@@ -7,6 +7,9 @@ using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
 
+// libgdiplus draws text through Pango, which crashes the process when charts paint on several threads at once
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TORDETOR.Tests
 {
 	/// <summary>Builds a chart as the host does: bars from historical ticks, indicators started, then live ticks.</summary>
