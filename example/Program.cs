@@ -61,12 +61,8 @@ namespace Example
 			{
 				host.ReplayLive(false);
 				host.WaitForIQFeed();
-				using (Bitmap bitmap = new Bitmap(host.Chart.ChartPanel.Width, host.Chart.ChartPanel.Height))
-				{
-					using (Graphics graphics = Graphics.FromImage(bitmap))
-						host.Chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+				using (Bitmap bitmap = host.Paint())
 					bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
-				}
 				Console.WriteLine("saved " + png + ": " + host.Bars.Count + " bars");
 				host.Close();
 				return 0;
@@ -159,15 +155,22 @@ namespace Example
 				return _form;
 			}
 
+			/// <summary>The chart panel painted into a bitmap (Mono's DrawToBitmap gives a blank one).</summary>
+			public Bitmap Paint()
+			{
+				Bitmap bitmap = new Bitmap(Chart.ChartPanel.Width, Chart.ChartPanel.Height);
+				using (Graphics graphics = Graphics.FromImage(bitmap))
+					Chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+				return bitmap;
+			}
+
 			/// <summary>With Data Type 1 the bars come from IQFeed: the first paint asks for the history, then live ticks come.</summary>
 			public void WaitForIQFeed()
 			{
 				TORDETORBarsType tordetor = Bars.BarsType as TORDETORBarsType;
 				if (tordetor == null || Bars.Period.BasePeriodValue != 1)
 					return;
-				using (Bitmap bitmap = new Bitmap(Chart.ChartPanel.Width, Chart.ChartPanel.Height))
-				using (Graphics graphics = Graphics.FromImage(bitmap))
-					Chart.PaintChart(graphics, new Rectangle(Point.Empty, bitmap.Size));
+				Paint().Dispose();
 				for (int wait = 0; wait < 300 && !tordetor.IsHistoricalDownloadCompleted; wait++)
 					Thread.Sleep(100);
 				Thread.Sleep(int.Parse(Option("wait", "5")) * 1000);
@@ -245,9 +248,7 @@ namespace Example
 				foreach (string point in Option("chart-clicks", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					// the user clicks on the chart as painted: paint it, then the left click the panel gets at that point
-					using (Bitmap bitmap = new Bitmap(Chart.ChartPanel.Width, Chart.ChartPanel.Height))
-					using (Graphics graphics = Graphics.FromImage(bitmap))
-						Chart.PaintChart(graphics, Chart.ChartPanel.ClientRectangle);
+					Paint().Dispose();
 					string[] xy = point.Split(',');
 					typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 						.Invoke(Chart.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, int.Parse(xy[0]), int.Parse(xy[1]), 0) });

@@ -257,6 +257,13 @@ namespace NinjaTrader.Data
 			bars.Update(open, high, low, close, time, volume, isRealtime);
 		}
 
+		/// <summary>Merges a tick into the last bar: its high, low, close, time, and the volume added.</summary>
+		protected void UpdateLastBar(Bars bars, double high, double low, double close, DateTime time, long volume, bool isRealtime)
+		{
+			int last = bars.Count - 1;
+			UpdateBar(bars, bars.GetOpen(last), Math.Max(high, bars.GetHigh(last)), Math.Min(low, bars.GetLow(last)), close, time, bars.GetVolume(last) + volume, isRealtime);
+		}
+
 		public virtual void ApplyDefaults(BarsData barsData) { }
 		public virtual PeriodType BuiltFrom { get { return PeriodType.Tick; } }
 		public virtual string ChartDataBoxDate(DateTime time) { return time.ToString("d", Globals.CurrentCulture); }
@@ -289,8 +296,7 @@ namespace NinjaTrader.Data
 			if (bars.Count == 0 || bars.TickCount >= bars.Period.Value)
 				AddBar(bars, open, high, low, close, time, volume, isRealtime);
 			else
-				UpdateBar(bars, bars.GetOpen(bars.Count - 1), Math.Max(high, bars.GetHigh(bars.Count - 1)), Math.Min(low, bars.GetLow(bars.Count - 1)),
-					close, time, bars.GetVolume(bars.Count - 1) + volume, isRealtime);
+				UpdateLastBar(bars, high, low, close, time, volume, isRealtime);
 		}
 
 		public override object Clone() { return new TickBarsType(); }
@@ -311,8 +317,7 @@ namespace NinjaTrader.Data
 			if (bars.Count == 0 || barTime > bars.GetTime(bars.Count - 1))
 				AddBar(bars, open, high, low, close, barTime, volume, isRealtime);
 			else
-				UpdateBar(bars, bars.GetOpen(bars.Count - 1), Math.Max(high, bars.GetHigh(bars.Count - 1)), Math.Min(low, bars.GetLow(bars.Count - 1)),
-					close, barTime, bars.GetVolume(bars.Count - 1) + volume, isRealtime);
+				UpdateLastBar(bars, high, low, close, barTime, volume, isRealtime);
 		}
 
 		public override object Clone() { return new MinuteBarsType(); }
