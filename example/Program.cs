@@ -21,6 +21,7 @@ namespace Example
 	public static class Program
 	{
 		private static readonly Dictionary<string, string> _options = new Dictionary<string, string>();
+		private static ApplicationContext _window;
 
 		private static string Option(string name, string value)
 		{
@@ -46,38 +47,59 @@ namespace Example
 					RuntimeHelpers.RunClassConstructor(type.TypeHandle);
 
 			ChartHost host = new ChartHost();
-			Form form;
+			string png = Option("png", null);
 			try
 			{
-				form = host.Build();
+				Form form = host.Build();
+				if (png == null)
+				{
+					Application.Run(_window = new ApplicationContext(Windowed(host, form)));
+					return 0;
+				}
+				host.ReplayLive(false);
 			}
 			catch (ArgumentException e)
 			{
-				Console.Error.WriteLine(e.Message);
-				return 2;
+				return Refused(e);
 			}
-			string png = Option("png", null);
-			if (png != null)
-			{
-				host.ReplayLive(false);
-				host.WaitForIQFeed();
-				using (Bitmap bitmap = host.Paint())
-					bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
-				Console.WriteLine("saved " + png + ": " + host.Bars.Count + " bars");
-				host.Close();
-				return 0;
-			}
-			form.Shown += delegate { host.ReplayLive(true); };
-			Application.Run(form);
+			host.WaitForIQFeed();
+			using (Bitmap bitmap = host.Paint())
+				bitmap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+			Console.WriteLine("saved " + png + ": " + host.Bars.Count + " bars");
 			host.Close();
 			return 0;
+		}
+
+		/// <summary>An option the chart cannot take: its message, and exit code 2.</summary>
+		private static int Refused(ArgumentException e)
+		{
+			Console.Error.WriteLine(e.Message);
+			return 2;
+		}
+
+		/// <summary>The chart's window: replays the live ticks once shown, removes the indicators once closed.</summary>
+		private static Form Windowed(ChartHost host, Form form)
+		{
+			form.Shown += delegate
+			{
+				try
+				{
+					host.ReplayLive(true);
+				}
+				catch (ArgumentException e)
+				{
+					Environment.Exit(Refused(e));
+				}
+			};
+			form.FormClosed += delegate { host.Close(); };
+			return form;
 		}
 
 		/// <summary>One chart: its bars, its chart control with the indicators, the ticks and depth it replays.</summary>
 		private class ChartHost
 		{
 			private List<string[]> _ticks, _depth;
-			private int _live;
+			private int _live, _depthIndex;
 			private Form _form;
 
 			public ChartControl Chart { get; private set; }
@@ -133,12 +155,17 @@ namespace Example
 				Chart.StartIndicators();
 				selector.SelectedIndexChanged += delegate { grid.SelectedObject = selector.SelectedItem; };
 				selector.SelectedIndex = Math.Min(1, selector.Items.Count - 1);
-				// NinjaTrader applies an indicator's new settings by starting it again: it then draws with them
+				// NinjaTrader applies an indicator's new settings by starting it again: it then draws with them;
+				// a new data series reloads the chart's bars with the new period and starts the indicators again on them
 				grid.PropertyValueChanged += delegate
 				{
 					IndicatorBase indicator = grid.SelectedObject as IndicatorBase;
-					if (indicator != null)
-						Chart.ReloadIndicator(indicator);
+					if (indicator == null)
+					{
+						Reload(period);
+						return;
+					}
+					Chart.ReloadIndicator(indicator);
 					Chart.Refresh();
 				};
 
@@ -153,6 +180,19 @@ namespace Example
 				chartWindow.Size = Chart.Size = new Size(_form.ClientSize.Width - side.Width, _form.ClientSize.Height);
 				Chart.PerformLayout();
 				return _form;
+			}
+
+			/// <summary>The chart built again from the tick file with the new period and the other options it was started with, in a new window.</summary>
+			private void Reload(Period period)
+			{
+				_options["value"] = period.Value.ToString();
+				_options["rotation"] = period.Value2.ToString();
+				_options["data-type"] = period.BasePeriodValue.ToString();
+				_options["set"] = string.Join(";", Option("set", "").Split(';').Where(s => !s.StartsWith("Period.")));
+				ChartHost host = new ChartHost();
+				_window.MainForm = Windowed(host, host.Build());
+				_window.MainForm.Show();
+				_form.Close();
 			}
 
 			/// <summary>The chart panel painted into a bitmap (Mono's DrawToBitmap gives a blank one).</summary>
@@ -208,18 +248,12 @@ namespace Example
 			{
 				if (Bars.Period.BasePeriodValue == 1 && Bars.BarsType is TORDETORBarsType)
 					_live = 0;
-				int depthIndex = 0;
 				List<string[]> live = _ticks.Skip(_ticks.Count - _live).ToList();
 				for (int i = 0; i < live.Count; i++)
 				{
 					string[] tick = live[i];
 					DateTime time = Time(tick[0]);
-					for (; depthIndex < _depth.Count && Time(_depth[depthIndex][0]) <= time; depthIndex++)
-					{
-						string[] d = _depth[depthIndex];
-						Chart.OnMarketDepth(new MarketDepthEventArgs((MarketDataType)Enum.Parse(typeof(MarketDataType), d[1]), (Operation)Enum.Parse(typeof(Operation), d[2]),
-							int.Parse(d[3]), Number(d[4]), long.Parse(d[5]), Time(d[0])));
-					}
+					ApplyDepth(time);
 					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Bid, Number(tick[1]), 0, time));
 					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Ask, Number(tick[2]), 0, time));
 					Chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Last, Number(tick[3]), long.Parse(tick[4]), time));
@@ -236,6 +270,7 @@ namespace Example
 							return;
 					}
 				}
+				ApplyDepth(DateTime.MaxValue);
 				foreach (string name in Option("add", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					// as a user adds an indicator to the running chart: it starts on the bars (and candles) built so far
@@ -244,7 +279,12 @@ namespace Example
 					Chart.AddIndicator(indicator);
 				}
 				foreach (string name in Option("click", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
-					((ToolStrip)Chart.Controls["tsrTool"]).Items[name].PerformClick();
+				{
+					ToolStripItem button = ((ToolStrip)Chart.Controls["tsrTool"]).Items[name];
+					if (button == null)
+						throw new ArgumentException("--click " + name + ": the chart has no such button");
+					button.PerformClick();
+				}
 				foreach (string point in Option("chart-clicks", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					// the user clicks on the chart as painted: paint it, then the left click the panel gets at that point
@@ -254,6 +294,17 @@ namespace Example
 						.Invoke(Chart.ChartPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, int.Parse(xy[0]), int.Parse(xy[1]), 0) });
 				}
 				Chart.ChartPanel.Refresh();
+			}
+
+			/// <summary>The depth file's updates up to the time, to the indicators.</summary>
+			private void ApplyDepth(DateTime until)
+			{
+				for (; _depthIndex < _depth.Count && Time(_depth[_depthIndex][0]) <= until; _depthIndex++)
+				{
+					string[] d = _depth[_depthIndex];
+					Chart.OnMarketDepth(new MarketDepthEventArgs((MarketDataType)Enum.Parse(typeof(MarketDataType), d[1]), (Operation)Enum.Parse(typeof(Operation), d[2]),
+						int.Parse(d[3]), Number(d[4]), long.Parse(d[5]), Time(d[0])));
+				}
 			}
 
 			/// <summary>NinjaTrader's chart waits while a TORDETOR bars type replays its stored history on its own thread.</summary>
@@ -286,14 +337,14 @@ namespace Example
 				_period = period;
 			}
 
-			public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) { return _barsType.GetProperties(null, _period, attributes); }
+			public override PropertyDescriptorCollection GetProperties(Attribute[] attributes) { return GridView.Shown(_barsType.GetProperties(null, _period, attributes)); }
 			public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }
 			public override object GetPropertyOwner(PropertyDescriptor pd) { return _period; }
 			public override string ToString() { return "Data Series: " + _barsType.ToString(_period); }
 		}
 
 		/// <summary>
-		/// An indicator's properties as NinjaTrader's Indicators dialog shows them in its property grid, for every
+		/// An indicator's properties (and the data series') as NinjaTrader's dialogs show them in their property grid, for every
 		/// reader of the indicator's properties (Mono's grid reads them again from the indicator after a change):
 		/// a value that a setter refuses (it throws) is kept out and the setter's message is shown, as .NET's grid
 		/// does, where Mono's grid would only drop the value without a word; and the leading "\r"s by which
@@ -322,6 +373,12 @@ namespace Example
 				return e;
 			}
 
+			/// <summary>The properties as the grid shows them.</summary>
+			public static PropertyDescriptorCollection Shown(PropertyDescriptorCollection properties)
+			{
+				return new PropertyDescriptorCollection(properties.Cast<PropertyDescriptor>().Select(p => (PropertyDescriptor)new Property(p)).ToArray());
+			}
+
 			private static string Shown(string name)
 			{
 				string trimmed = (name ?? "").TrimStart('\r');
@@ -334,7 +391,7 @@ namespace Example
 
 				public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
 				{
-					return new PropertyDescriptorCollection(base.GetProperties(attributes).Cast<PropertyDescriptor>().Select(p => (PropertyDescriptor)new Property(p)).ToArray());
+					return Shown(base.GetProperties(attributes));
 				}
 
 				public override PropertyDescriptorCollection GetProperties() { return GetProperties(null); }

@@ -1936,12 +1936,12 @@ namespace NinjaTrader.TORDETOR
 
                 CalculateVolumeCluster2(barIndex, tickSize, candle, vap, vca, bars, out primaryPrices, out vpoc, out vwap, out vah, out val, out cah, out cal, out clusterAreaPrices, out valueAreaPrices);
 
-                DrawVolumeClusterColor2(1, bars, chartControl, graphics, barIndex, primaryPrices, candle, colors, _showGradientColorVCA2, vpoc, vwap, vah, val, cah, cal, clusterAreaPrices, valueAreaPrices);
+                DrawVolumeClusterColor2(1, bars, chartControl, graphics, barIndex, primaryPrices, candle, colors, _showGradientColorVCA2, _vc2ColorLogic, _showPOC, _showCluster, _showValueArea, _showVWAP, vpoc, vwap, vah, val, cah, cal, clusterAreaPrices, valueAreaPrices);
             }
 
         }
 
-        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool _showGradientColor, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
+        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool _showGradientColor, OFAVC2ColorLogic _vc2ColorLogic, bool _showPOC, bool _showCluster, bool _showValueArea, bool _showVWAP, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
         {
             Brush brush = null;
 
@@ -2133,7 +2133,7 @@ namespace NinjaTrader.TORDETOR
         }
 
 
-        public void PlotVolumeCluster2(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, int vca, OFAVC2ColorPrameter colors, int vap, bool showPOC, bool showCluster, bool showValueArea, bool showVWAP)
+        public void PlotVolumeCluster2(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, int vca, OFAVC2ColorPrameter colors, int vap, bool showPOC, bool showCluster, bool showValueArea, bool showVWAP, bool showGradientColor, OFAVC2ColorLogic colorLogic)
         {
             int firstBarPainted = chartControl.FirstBarPainted;
             int lastBarPainted = chartControl.LastBarPainted;
@@ -2145,7 +2145,7 @@ namespace NinjaTrader.TORDETOR
 
             for (int i = firstBarPainted; i < lastBarPainted; i++)
             {
-                DrawVolumeCluster2(indicator, chartControl, graphics, Candles[i], i, vca, colors, vap);
+                DrawVolumeCluster2(indicator, chartControl, graphics, Candles[i], i, vca, colors, vap, showPOC, showCluster, showValueArea, showVWAP, showGradientColor, colorLogic);
             }
         }
 
@@ -2185,7 +2185,7 @@ namespace NinjaTrader.TORDETOR
             return 0;
         }
 
-        public void DrawVolumeCluster2(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, TORDETORCandle candle, int barIndex, int vca, OFAVC2ColorPrameter colors, int vap)
+        public void DrawVolumeCluster2(IndicatorBase indicator, ChartControl chartControl, Graphics graphics, TORDETORCandle candle, int barIndex, int vca, OFAVC2ColorPrameter colors, int vap, bool showPOC, bool showCluster, bool showValueArea, bool showVWAP, bool showGradientColor, OFAVC2ColorLogic colorLogic)
         {
             if (candle.CandleRows.Count >= 3)
             {
@@ -2197,7 +2197,7 @@ namespace NinjaTrader.TORDETOR
 
                 CalculateVolumeCluster2(barIndex, tickSize, candle, vap, vca, indicator.Bars, out primaryPrices, out vpoc, out vwap, out vah, out val, out cah, out cal, out clusterAreaPrices, out valueAreaPrices);
 
-                DrawVolumeClusterColor2(1, indicator.Bars, chartControl, graphics, barIndex, primaryPrices, candle, colors, _showGradientColorVCA2, vpoc, vwap, vah, val, cah, cal, clusterAreaPrices, valueAreaPrices);
+                DrawVolumeClusterColor2(1, indicator.Bars, chartControl, graphics, barIndex, primaryPrices, candle, colors, showGradientColor, colorLogic, showPOC, showCluster, showValueArea, showVWAP, vpoc, vwap, vah, val, cah, cal, clusterAreaPrices, valueAreaPrices);
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
@@ -94,6 +97,30 @@ namespace TORDETOR.Tests
 			// ask 30 over bid 10 one tick below: (30 - 10) / 10 = 2, strong; then bid 11 under ask 30: (11 - 30) / 30, weak
 			Assert.Equal(BidAskClassification.Strong, ninja.BarPrice.Single(p => p.Price == 4500.75).AskClassification);
 			Assert.Equal(BidAskClassification.Weak, ninja.BarPrice.Single(p => p.Price == 4500.5).BidClassification);
+		}
+
+		[Fact]
+		public void DataSeriesListsProbeRotationAndDataTypeInThatOrder()
+		{
+			Bars bars = TestChart.NewBars(2);
+			// NinjaTrader orders the grid by the names' leading "\r"s, more first
+			string[] names = bars.BarsType.GetProperties(null, bars.Period, null).Cast<PropertyDescriptor>().Select(p => p.DisplayName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+			Assert.Equal(new[] { "Probe", "Rotation", "Data Type" }, names.Take(3).Select(n => n.TrimStart('\r')));
+		}
+
+		[Fact]
+		public void StatsLineShowsHowFarTheTickBarIs()
+		{
+			Bars bars = TestChart.NewBars(4, new TickBarsType());
+			bars.Period.Value = 5;
+			TORDETORDataClassification ninja = new TORDETORDataClassification();
+			// six ticks: a bar of five, then one; the first live tick makes two of five, the next three
+			ChartControl chart = TestChart.Build(bars, ProbeUpThenRotation.Take(6).ToArray(), ninja);
+			ninja.ShowStats = true;
+			TestChart.Live(chart, 4501, 4501.25, 4501.25, 1, TestChart.Day.AddMinutes(1));
+
+			var texts = (Dictionary<string, KeyValuePair<string, TextPosition>>)typeof(ChartControl).GetField("_fixedTexts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+			Assert.Contains("%Complete: 60", texts["jtRealStats"].Key);
 		}
 
 		[Fact]

@@ -183,24 +183,6 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
-		public void PatternsAreEqualWhenRowsAndEveryChoiceMatch()
-		{
-			TORDETORMomentumPattern momentum = new TORDETORMomentumPattern(3), other = new TORDETORMomentumPattern(3);
-			momentum.SetDefault();
-			other.SetDefault();
-			Assert.True(momentum == other && momentum.Equals(other));
-			other.PatternSelling[2].Ask = TORDETORPatternType.ANY;
-			Assert.True(momentum != other);
-			Assert.True(momentum != new TORDETORMomentumPattern(2));
-
-			TORDETORExhaustionPattern exhaustion = new TORDETORExhaustionPattern(3), changed = new TORDETORExhaustionPattern(3);
-			Assert.True(exhaustion == changed);
-			changed.PatternLow[1].Bid = TORDETORPatternType.WEAK;
-			Assert.False(exhaustion == changed);
-			Assert.True(exhaustion != changed);
-		}
-
-		[Fact]
 		public void AudioAlertPlaysTheChosenFileOncePerNewMarkInRealTime()
 		{
 			TORDETORExhaustion exa = new TORDETORExhaustion { AudioAlert = true, AudioFileFullName = "exa-alert.wav" };

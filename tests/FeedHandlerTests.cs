@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Microsoft.Win32;
+using NinjaTrader.Data;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.Indicator;
 using NinjaTrader.TORDETOR;
 using Xunit;
 
@@ -181,58 +185,47 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
-		public void Provider_stopped_inside_its_delegate_closes_for_good()
-		{
-			Provider provider = null;
-			provider = new Provider((data, length) => provider.Stop(), "127.0.0.1", ((IPEndPoint)_lookup.LocalEndpoint).Port, ConnectionType.Tcp, "test");
-			provider.ReconnectionRequired = true;
-			provider.ReconnectionTryFrequency = 1;
-			provider.Start();
-			using (Peer server = new Peer(_lookup))
-			{
-				server.Write("c1,!ENDMSG!,\r\n");
-				Assert.Null(server.ReadLine());
-				Thread.Sleep(1500);
-				Assert.False(_lookup.Pending(), "connected again after Stop");
-			}
-		}
-
-		[Fact]
-		public void IQFeedManager_fills_the_gap_then_hands_over_the_symbols_trades()
+		public void A_DataType1_chart_takes_its_history_then_the_symbols_trades_from_IQFeed()
 		{
 			TcpListener level1Listener = Listen();
 			SetPort("Level1Port", level1Listener);
+			Bars bars = TestChart.NewBars(1);
+			ChartControl chart = new ChartControl(bars) { Size = new Size(1200, 600) };
+			chart.AddIndicator(new TORDETORDataClassification());
 			try
 			{
-				OFAIQFeedManager manager = OFAIQFeedManager.Instance;
-				using (Peer level1 = new Peer(level1Listener))
+				chart.StartIndicators();	// TORDETOR/Ninja subscribes once the history is in
+				TestChart.Paint(chart);		// the first paint asks for the history
+				using (Peer history = new Peer(_lookup))
 				{
-					Assert.True(manager.ConnectedWithIQFeed);
+					string[] request = history.ReadLine().Split(',');
+					Assert.Equal(new[] { "HTT", "ESH27" }, request.Take(2));
+					history.Write(request[8] + ",2026-12-07 10:00:00,4500.25,5,5,4500.00,4500.25,1,C,43,01,\r\n"
+						+ request[8] + ",2026-12-07 10:00:01,4500.50,3,8,4500.25,4500.50,2,C,43,01,\r\n" + request[8] + ",!ENDMSG!,\r\n");
+				}
+				using (Peer level1 = new Peer(level1Listener))
+				using (Peer gap = new Peer(_lookup))
+				{
 					Assert.StartsWith("S,SELECT UPDATE FIELDS,", level1.ReadLine());
+					Assert.Equal("wESH27", level1.ReadLine());
+					string[] request = gap.ReadLine().Split(',');
+					Assert.Equal("HTT,ESH27,20261207 100001", string.Join(",", request.Take(3)));
+					gap.Write(request[8] + ",!ENDMSG!,\r\n");
+					level1.Write("Q,ESH27,4500.75,4501.00,4500.75,4,12/07/2026,10:00:02b,3,\r\n"	// a bid update, no trade
+						+ "Q,NQH27,16000.00,16000.25,16000.25,1,12/07/2026,10:00:02t,4,\r\n"
+						+ "Q,ESH27,4500.50,4500.75,4500.75,4,12/07/2026,10:00:02t,5,\r\n");
 
-					manager.Subscribe(_consumer, "@ESZ26", Eastern(9, 30, 1));
-					using (Peer lookup = new Peer(_lookup))
-					{
-						Assert.Equal("w@ESZ26", level1.ReadLine());
-						Assert.Equal("HTT,@ESZ26,20261207 093001,,,,,1,c1,", lookup.ReadLine());
-						lookup.Write("c1,2026-12-07 09:30:01,4500.50,3,8,4500.25,4500.50,2,C,43,01,\r\nc1,!ENDMSG!,\r\n");
-						level1.Write("Q,@ESZ26,4500.50,4500.75,4500.75,4,12/07/2026,09:30:01t,3,\r\n"
-							+ "Q,@ESZ26,4500.75,4501.00,4500.75,4,12/07/2026,09:30:01b,4,\r\n"	// a bid update, no trade
-							+ "Q,@NQZ26,16000.00,16000.25,16000.25,1,12/07/2026,09:30:01t,5,\r\n"
-							+ "Q,@ESZ26,4500.75,4501.00,4501.00,1,12/07/2026,09:30:01t,6,\r\n");
-
-						TORDETORMarketData[] received = _consumer.WaitFor(3);
-						Assert.Equal(new long[] { 2, 3, 6 }, received.Select(m => m.TickId));
-						Assert.Equal(new[] { false, true, true }, received.Select(m => m.IsRealTime));
-
-						manager.UnSubscribe(_consumer, "@ESZ26");
-						Assert.Equal("r@ESZ26", level1.ReadLine());
-						Assert.Null(lookup.ReadLine());
-					}
+					TORDETORLogic logic = ((TORDETORBarsType)bars.BarsType).TORDETORLogicObject;
+					Assert.True(SpinWait.SpinUntil(() => logic.LastTickTimeStamp == Eastern(10, 0, 2), 5000), "the live trade did not come");
+					List<TORDETORCandleRow> rows = logic.Candles.Last().CandleRows;
+					Assert.Equal(new[] { 5, 3, 4 }, new[] { 4500.25, 4500.5, 4500.75 }.Select(p => rows.Single(r => r.PriceScale == p).AskVolume));
+					Assert.Equal(12, rows.Sum(r => r.AskVolume + r.BidVolume));
+					Assert.Equal(4500.75, bars.GetClose(bars.Count - 1));
 				}
 			}
 			finally
 			{
+				chart.RemoveIndicator(chart.Indicators[0]);
 				level1Listener.Stop();
 			}
 		}

@@ -176,7 +176,7 @@ namespace TORDETOR.Tests
 			}
 			TORDETORCompositeProfile cpa = new TORDETORCompositeProfile
 			{
-				LiveProfiles = LiveProfile.Session, Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Blue,
+				LiveProfiles = LiveProfile.Session, Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red,
 				PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
 			};
 			chart.AddIndicator(cpa);
@@ -184,8 +184,9 @@ namespace TORDETOR.Tests
 			TestChart.Paint(chart);
 
 			int yesterday = chart.GetXByTime(day1.Date.AddHours(9.5)) + 5, today = chart.GetXByTime(day2.Date.AddHours(9.5)) + 5;
-			Assert.Equal("B-", Rows(chart, yesterday, false, 4500, 4505));
-			Assert.Equal("-B", Rows(chart, today, false, 4500, 4505));
+			// each session's value area (70 %): the POC and the next row, 4500 - 4500.25 and 4505 - 4505.25
+			Assert.Equal("RR-", Rows(chart, yesterday, false, 4500, 4500.25, 4505));
+			Assert.Equal("-RRB", Rows(chart, today, false, 4500, 4505, 4505.25, 4506));
 			Assert.Equal("-", Rows(chart, today, false, 4504));
 
 			chart.OnMarketData(new MarketDataEventArgs(MarketDataType.Last, 4504, 10, day2.AddMinutes(20)));

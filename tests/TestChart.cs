@@ -86,10 +86,5 @@ namespace TORDETOR.Tests
 						count++;
 			return count;
 		}
-
-		public static double[] Prices(params double[] prices)
-		{
-			return prices;
-		}
 	}
 }

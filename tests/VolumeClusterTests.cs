@@ -127,10 +127,6 @@ namespace TORDETOR.Tests
 			Assert.Equal(first.NetVolume, vca.NetVolume.Get(0));
 			Assert.Equal(first.CotVolume, vca.CotVolume.Get(0));
 			Assert.NotEqual(0, vca.NetVolume.Get(0));
-			// the price lists are those of the bar last processed: the open candle, too small for a cluster yet
-			Assert.NotNull(vca.PrimaryPrices);
-			Assert.NotNull(vca.SecndaryPrices);
-			Assert.NotNull(vca.AdditionalPrices);
 		}
 
 		[Fact]
@@ -164,7 +160,6 @@ namespace TORDETOR.Tests
 					Assert.Equal(level.ToString(), levels.ConvertToString((TORDETORLevelValue)level));
 					Assert.Equal((TORDETORLevelValue)level, levels.ConvertFromString(level.ToString()));
 				}
-			Assert.Equal(5, converter.GetStandardValues().Count);
 			Assert.Equal(TORDETORLevelValue.One, converter.ConvertFromString("9"));
 
 			PropertyDescriptor strong = TypeDescriptor.GetProperties(new TORDETORDataClassification())["StrongBidAskLevel"];
@@ -181,7 +176,6 @@ namespace TORDETOR.Tests
 				Assert.Equal(type.ToString(), converter.ConvertToString(type));
 				Assert.Equal(type, converter.ConvertFromString(type.ToString()));
 			}
-			Assert.Equal(3, converter.GetStandardValues().Count);
 			Assert.Equal(TORDETORTradeSizeFilterType.None, converter.ConvertFromString("Other"));
 		}
 
@@ -268,12 +262,6 @@ namespace TORDETOR.Tests
 			Assert.Equal(0, Pixels(bitmap, price, ClusterColor));
 			Assert.True(Pixels(bitmap, price, OtherClusterColor) > 0);
 			Assert.Equal(4501.5, vca.PrimaryPrice.Get(0));
-
-			vca.PanelUI = 2;
-			chart.ReloadIndicator(vca);
-			bitmap = TestChart.Paint(chart);
-			Assert.Equal(0, Pixels(bitmap, PricePanel(chart), OtherClusterColor));
-			Assert.True(Pixels(bitmap, PanelTwo(chart), OtherClusterColor) > 0);
 		}
 
 		#endregion

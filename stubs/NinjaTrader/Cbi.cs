@@ -7,13 +7,13 @@ using System.Globalization;
 
 namespace NinjaTrader.Cbi
 {
-	public enum InstrumentType { Stock, Future, Index, Currency, Option }
+	public enum InstrumentType { Stock, Future, Index, Option }
 
-	public enum Provider { Simulator, IQFeed, Kinetick, Replay }
+	public enum Provider { IQFeed }
 
 	public enum Right { Call, Put }
 
-	public enum LogLevel { Information, Warning, Alert, Error }
+	public enum LogLevel { Warning, Error }
 
 	public class MasterInstrument
 	{

@@ -16,8 +16,7 @@ namespace NinjaTrader.Gui.Chart
 {
 	public enum ChartStyleType
 	{
-		Box, CandleStick, HiLoBars, LineOnClose, OHLC, PointAndFigure, Kagi, OpenClose,
-		Custom0, Custom1, Custom2, Custom3, Custom4, Custom5, Custom6, Custom7, Custom8, Custom9
+		Box, CandleStick, Custom9
 	}
 
 	/// <summary>How a chart paints its bars; NinjaTrader finds the registered styles by their type.</summary>
@@ -46,16 +45,6 @@ namespace NinjaTrader.Gui.Chart
 		public static ChartStyle[] Registered
 		{
 			get { lock (_registered) return _registered.ToArray(); }
-		}
-
-		/// <summary>A new instance of the chart style registered for the type.</summary>
-		public static ChartStyle GetNewChartStyle(ChartStyleType chartStyleType)
-		{
-			lock (_registered)
-			{
-				ChartStyle chartStyle = _registered.FirstOrDefault(c => c.ChartStyleType == chartStyleType);
-				return chartStyle == null ? null : (ChartStyle)chartStyle.Clone();
-			}
 		}
 
 		[Browsable(false)]
@@ -144,11 +133,6 @@ namespace NinjaTrader.Gui.Chart
 		public int GetYByValue(IndicatorBase indicator, double value)
 		{
 			return GetYByValue(indicator.Bars, value);
-		}
-
-		public double GetValueByY(int y)
-		{
-			return _min + (_bounds.Y + _bounds.Height - 1 - y) * MaxMinusMin(_max, _min) / _bounds.Height;
 		}
 
 		public int GetXByBarIdx(Bars bars, int barIndex)

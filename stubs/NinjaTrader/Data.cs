@@ -12,17 +12,16 @@ namespace NinjaTrader.Data
 {
 	public enum PeriodType
 	{
-		Tick, Volume, Range, Second, Minute, Day, Week, Month, Year, Kagi, Renko, PointAndFigure, LineBreak,
-		Custom0, Custom1, Custom2, Custom3, Custom4, Custom5, Custom6, Custom7, Custom8, Custom9
+		Tick, Minute, Custom0, Custom1, Custom2, Custom3, Custom4, Custom5, Custom6, Custom7, Custom8, Custom9
 	}
 
-	public enum MergePolicy { DoNotMerge, MergeNonBackAdjusted, BackAdjusted }
+	public enum MergePolicy { DoNotMerge, BackAdjusted }
 
-	public enum PointAndFigurePriceType { Close, HighsAndLows }
+	public enum PointAndFigurePriceType { }
 
-	public enum ReversalType { Tick, Percent }
+	public enum ReversalType { }
 
-	public enum MarketDataType { Ask, Bid, Last, DailyHigh, DailyLow, DailyVolume, LastClose, Opening }
+	public enum MarketDataType { Ask, Bid, Last }
 
 	public enum Operation { Insert, Update, Remove }
 
@@ -301,6 +300,9 @@ namespace NinjaTrader.Data
 
 		public override object Clone() { return new TickBarsType(); }
 		public override string DisplayName { get { return "Tick"; } }
+
+		/// <summary>The ticks of the bar so far out of the ticks a bar has.</summary>
+		public override double GetPercentComplete(Bars bars, DateTime now) { return bars.TickCount / (double)bars.Period.Value; }
 	}
 
 	/// <summary>NinjaTrader's own Minute bars: a bar every Period.Value minutes, stamped with its end time.</summary>
@@ -322,6 +324,13 @@ namespace NinjaTrader.Data
 
 		public override object Clone() { return new MinuteBarsType(); }
 		public override string DisplayName { get { return "Minute"; } }
+
+		/// <summary>The time into the bar out of the bar's length; a bar whose end has passed is complete.</summary>
+		public override double GetPercentComplete(Bars bars, DateTime now)
+		{
+			TimeSpan length = TimeSpan.FromMinutes(bars.Period.Value);
+			return Math.Min(1, (now - (bars.GetTime(bars.Count - 1) - length)).Ticks / (double)length.Ticks);
+		}
 	}
 
 	public class MarketDataEventArgs : EventArgs

@@ -16,10 +16,8 @@ namespace NinjaTrader.Gui.Design
 	[AttributeUsage(AttributeTargets.All)]
 	public class DisplayNameAttribute : System.ComponentModel.DisplayNameAttribute
 	{
+		/// <summary>A name's leading "\r"s order NinjaTrader's grid: the more, the higher.</summary>
 		public DisplayNameAttribute(string displayName) : base(displayName) { }
-
-		/// <summary>NinjaTrader orders its grid by the leading "\r"s of a name and shows the name without them.</summary>
-		public override string DisplayName { get { return DisplayNameValue.Replace("\r", ""); } }
 
 		/// <summary>Renames a property of a collection that a GetProperties override returns.</summary>
 		public static void SetDisplayName(PropertyDescriptorCollection properties, string propertyName, string displayName)
@@ -43,7 +41,7 @@ namespace NinjaTrader.Gui.Design
 				_displayName = displayName;
 			}
 
-			public override string DisplayName { get { return _displayName.Replace("\r", ""); } }
+			public override string DisplayName { get { return _displayName; } }
 			public override Type ComponentType { get { return _inner.ComponentType; } }
 			public override bool IsReadOnly { get { return _inner.IsReadOnly; } }
 			public override Type PropertyType { get { return _inner.PropertyType; } }
@@ -59,8 +57,7 @@ namespace NinjaTrader.Gui.Design
 	[AttributeUsage(AttributeTargets.All)]
 	public class WizardConditionAttribute : Attribute
 	{
-		public WizardConditionAttribute(string condition) { Condition = condition; }
-		public string Condition { get; private set; }
+		public WizardConditionAttribute(string condition) { }
 	}
 
 	/// <summary>Colours as strings for NinjaTrader's XML settings.</summary>

@@ -25,7 +25,6 @@ namespace NinjaTrader.Data
 	{
 		private readonly IndicatorBase _owner;
 		private readonly List<T> _values = new List<T>();
-		private readonly List<bool> _isSet = new List<bool>();
 
 		protected ValueSeries(IndicatorBase owner)
 		{
@@ -54,18 +53,8 @@ namespace NinjaTrader.Data
 			if (index < 0)
 				return;
 			while (_values.Count <= index)
-			{
 				_values.Add(default(T));
-				_isSet.Add(false);
-			}
 			_values[index] = value;
-			_isSet[index] = true;
-		}
-
-		public bool ContainsValue(int barsAgo)
-		{
-			int index = _owner.CurrentBar - barsAgo;
-			return index >= 0 && index < _isSet.Count && _isSet[index];
 		}
 
 		/// <summary>The value at an absolute bar index, as the chart reads it.</summary>
@@ -126,9 +115,9 @@ namespace NinjaTrader.Data
 
 namespace NinjaTrader.Gui.Chart
 {
-	public enum PlotStyle { Line, Bar, Block, Cross, Dot, Hash, Square, TriangleDown, TriangleUp }
+	public enum PlotStyle { Square }
 
-	public enum TextPosition { BottomLeft, BottomRight, Center, TopLeft, TopRight }
+	public enum TextPosition { BottomLeft, BottomRight, Center, TopRight }
 
 	public class Plot
 	{
@@ -160,7 +149,6 @@ namespace NinjaTrader.Indicator
 	/// </summary>
 	public abstract class IndicatorBase : IDataSeries
 	{
-		private readonly List<Plot> _plots = new List<Plot>();
 		private readonly List<DataSeries> _values = new List<DataSeries>();
 		private readonly List<Bars> _barsArray = new List<Bars>();
 		private readonly List<Period> _addedPeriods = new List<Period>();
@@ -213,8 +201,6 @@ namespace NinjaTrader.Indicator
 		public TimeSeries Time { get; private set; }
 		[Browsable(false), XmlIgnore]
 		public DataSeries[] Values { get { return _values.ToArray(); } }
-		[Browsable(false), XmlIgnore]
-		public Plot[] Plots { get { return _plots.ToArray(); } }
 		[Browsable(false), XmlIgnore]
 		public List<IndicatorBase> Indicators { get; private set; }
 		[Browsable(false), XmlIgnore]
@@ -322,7 +308,6 @@ namespace NinjaTrader.Indicator
 
 		protected void Add(Plot plot)
 		{
-			_plots.Add(plot);
 			_values.Add(new DataSeries(this));
 		}
 
