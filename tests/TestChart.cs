@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using NinjaTrader.Cbi;
 using NinjaTrader.Data;
@@ -54,8 +55,10 @@ namespace TORDETOR.Tests
 			chart.StartIndicators();
 			double last = history[history.Length - 1];
 			Live(chart, last - 0.25, last, last, 1, time.AddSeconds(1));
+			// TORDETOR/Ninja replays the history on its own thread; live ticks count once it has finished
 			TORDETORBarsType tordetor = bars.BarsType as TORDETORBarsType;
-			for (int wait = 0; tordetor != null && indicators.Length > 0 && wait < 50 && tordetor.TORDETORLogicObject.LastTickTimeStamp < time; wait++)
+			FieldInfo processed = typeof(TORDETORBarsType).GetField("_isHistoricalProcessed", BindingFlags.NonPublic | BindingFlags.Instance);
+			for (int wait = 0; tordetor != null && indicators.Length > 0 && wait < 50 && !(bool)processed.GetValue(tordetor); wait++)
 				Thread.Sleep(100);
 			return chart;
 		}
