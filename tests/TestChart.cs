@@ -80,6 +80,20 @@ namespace TORDETOR.Tests
 			return bitmap;
 		}
 
+		// with one panel under it, the price panel has two thirds of the chart's height
+		public static Rectangle PricePanel(ChartControl chart) { return new Rectangle(0, 0, chart.Width, chart.Height * 2 / 3); }
+		public static Rectangle PanelTwo(ChartControl chart) { return new Rectangle(0, chart.Height * 2 / 3, chart.Width, chart.Height - chart.Height * 2 / 3); }
+
+		public static int Pixels(Bitmap bitmap, Rectangle area, Color color)
+		{
+			int count = 0;
+			for (int x = Math.Max(0, area.Left); x < Math.Min(bitmap.Width, area.Right); x++)
+				for (int y = Math.Max(0, area.Top); y < Math.Min(bitmap.Height, area.Bottom); y++)
+					if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+						count++;
+			return count;
+		}
+
 		public static int CountPixels(Bitmap bitmap, Func<Color, bool> match)
 		{
 			int count = 0;

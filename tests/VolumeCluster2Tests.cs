@@ -56,11 +56,8 @@ namespace TORDETOR.Tests
 			ChartControl chart = TestChart.Build(TestChart.NewBars(4), OneCandle, new TORDETORDataClassification(), vc2);
 			Bitmap bitmap = TestChart.Paint(chart);
 
-			// the price panel has two thirds of the height, panel two the rest
-			int top = chart.Height * 2 / 3;
-			Func<Color, bool> poc = c => c.ToArgb() == Buy.ToArgb();
-			Assert.Equal(0, TestChart.CountPixels(bitmap.Clone(new Rectangle(0, 0, chart.Width, top), bitmap.PixelFormat), poc));
-			Assert.True(TestChart.CountPixels(bitmap.Clone(new Rectangle(0, top, chart.Width, chart.Height - top), bitmap.PixelFormat), poc) > 0);
+			Assert.Equal(0, TestChart.Pixels(bitmap, TestChart.PricePanel(chart), Buy));
+			Assert.True(TestChart.Pixels(bitmap, TestChart.PanelTwo(chart), Buy) > 0);
 		}
 
 		[Fact]

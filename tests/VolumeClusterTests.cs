@@ -202,20 +202,6 @@ namespace TORDETOR.Tests
 			return TestChart.Build(TestChart.NewBars(4), ProbeUp, Volumes(8, 200), new TORDETORDataClassification(), vca);
 		}
 
-		// with one panel under it, the price panel has two thirds of the chart's height
-		private static Rectangle PricePanel(ChartControl chart) { return new Rectangle(0, 0, chart.Width, chart.Height * 2 / 3); }
-		private static Rectangle PanelTwo(ChartControl chart) { return new Rectangle(0, chart.Height * 2 / 3, chart.Width, chart.Height - chart.Height * 2 / 3); }
-
-		private static int Pixels(Bitmap bitmap, Rectangle area, Color color)
-		{
-			int count = 0;
-			for (int x = Math.Max(0, area.Left); x < Math.Min(bitmap.Width, area.Right); x++)
-				for (int y = Math.Max(0, area.Top); y < Math.Min(bitmap.Height, area.Bottom); y++)
-					if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
-						count++;
-			return count;
-		}
-
 		[Fact]
 		public void OnThePricePanelTheClusterRowsAreColouredInsideTheCandles()
 		{
@@ -227,10 +213,10 @@ namespace TORDETOR.Tests
 			// the primary row of the first candle (4501.5), between the candle's x bounds
 			int x = chart.GetXByBarIdx(chart.Bars, 0), y = chart.GetYByValue(chart.Bars, 4501.5);
 			Assert.Equal(ClusterColor.ToArgb(), bitmap.GetPixel(x - 2, y).ToArgb());
-			Assert.Equal(0, Pixels(bitmap, new Rectangle(0, y - 40, x - chart.BarSpace / 2, 80), ClusterColor));
+			Assert.Equal(0, TestChart.Pixels(bitmap, new Rectangle(0, y - 40, x - chart.BarSpace / 2, 80), ClusterColor));
 
 			chart.RemoveIndicator(vca);
-			Assert.Equal(0, Pixels(TestChart.Paint(chart), price, ClusterColor));
+			Assert.Equal(0, TestChart.Pixels(TestChart.Paint(chart), price, ClusterColor));
 		}
 
 		[Fact]
@@ -240,12 +226,12 @@ namespace TORDETOR.Tests
 			ChartControl chart = Chart(vca);
 			Bitmap bitmap = TestChart.Paint(chart);
 
-			Rectangle price = PricePanel(chart), own = PanelTwo(chart);
-			Assert.Equal(0, Pixels(bitmap, price, ClusterColor));
-			Assert.True(Pixels(bitmap, own, ClusterColor) > 0);
+			Rectangle price = TestChart.PricePanel(chart), own = TestChart.PanelTwo(chart);
+			Assert.Equal(0, TestChart.Pixels(bitmap, price, ClusterColor));
+			Assert.True(TestChart.Pixels(bitmap, own, ClusterColor) > 0);
 			// the candles stay in the price panel
-			Assert.True(Pixels(bitmap, price, Color.Green) > 0);
-			Assert.Equal(0, Pixels(bitmap, own, Color.Green));
+			Assert.True(TestChart.Pixels(bitmap, price, Color.Green) > 0);
+			Assert.Equal(0, TestChart.Pixels(bitmap, own, Color.Green));
 		}
 
 		[Fact]
@@ -254,13 +240,13 @@ namespace TORDETOR.Tests
 			TORDETORVolumeCluster vca = new TORDETORVolumeCluster { VolumeClusterColors = Colors(ClusterColor), UseGradientColor = false };
 			ChartControl chart = Chart(vca);
 			Rectangle price = new Rectangle(Point.Empty, chart.Size);
-			Assert.True(Pixels(TestChart.Paint(chart), price, ClusterColor) > 0);
+			Assert.True(TestChart.Pixels(TestChart.Paint(chart), price, ClusterColor) > 0);
 
 			vca.VolumeClusterColors = Colors(OtherClusterColor);
 			chart.ReloadIndicator(vca);
 			Bitmap bitmap = TestChart.Paint(chart);
-			Assert.Equal(0, Pixels(bitmap, price, ClusterColor));
-			Assert.True(Pixels(bitmap, price, OtherClusterColor) > 0);
+			Assert.Equal(0, TestChart.Pixels(bitmap, price, ClusterColor));
+			Assert.True(TestChart.Pixels(bitmap, price, OtherClusterColor) > 0);
 			Assert.Equal(4501.5, vca.PrimaryPrice.Get(0));
 		}
 
