@@ -1,6 +1,7 @@
 namespace NinjaTrader.TORDETOR
 {
     using System;
+    using System.Globalization;
 
     using NinjaTrader.Cbi;
 
@@ -101,6 +102,8 @@ namespace NinjaTrader.TORDETOR
             {
                 symbol += (char)(('M') - 1 + instrument.Expiry.Month);
             }
+
+            symbol += instrument.StrikePrice.ToString(CultureInfo.InvariantCulture);
 
             return symbol;
         }

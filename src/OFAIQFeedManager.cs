@@ -50,9 +50,9 @@ namespace NinjaTrader.TORDETOR
 			{
 				watched = _feedHandlers.Any(h => h.Symbol == symbol);
 				_feedHandlers.Add(feedHandler);
+				if (!watched)
+					_providerLevel1.SendData("w" + symbol + "\r\n");
 			}
-			if (!watched)
-				_providerLevel1.SendData("w" + symbol + "\r\n");
 			feedHandler.SendHistoricalRequest(from, false);
 		}
 
@@ -65,12 +65,12 @@ namespace NinjaTrader.TORDETOR
 				feedHandler = _feedHandlers.FirstOrDefault(h => h.FeedConsumer == consumer && h.Symbol == symbol);
 				_feedHandlers.Remove(feedHandler);
 				watched = _feedHandlers.Any(h => h.Symbol == symbol);
+				if (feedHandler != null && !watched)
+					_providerLevel1.SendData("r" + symbol + "\r\n");
 			}
 			if (feedHandler == null)
 				return;
 			feedHandler.Dispose();
-			if (!watched)
-				_providerLevel1.SendData("r" + symbol + "\r\n");
 		}
 
 		private void _providerLevel1_SocketReconnected(object sender, EventArgs e)

@@ -159,9 +159,10 @@ namespace NinjaTrader.TORDETOR {
 					port = Convert.ToInt32(subSoftwareTree.GetValue("LookupPort", "9100"));
 					break;
 				case IqFeedPortType.Admin:
-					port = Convert.ToInt32(subSoftwareTree.GetValue("AdminPort", "9200"));
+					port = Convert.ToInt32(subSoftwareTree.GetValue("AdminPort", "9300"));
 					break;
 			}
+			subSoftwareTree.Close();
 			
 			return port;
 		}
@@ -247,6 +248,9 @@ namespace NinjaTrader.TORDETOR {
 					TickId = Convert.ToInt64(tokens[7]),
 					IsRealTime = false
 				};
+				// a re-request starts at the last processed second inclusive: skip the ticks of it already sent
+				if (historicMarketData.TickId <= _lastProcessedMarketData.TickId && !(historicMarketData.TimeStamp > _lastProcessedMarketData.TimeStamp))
+					return;
 		
 				if (this.FeedConsumer != null) {
 				    this.FeedConsumer.OnMarketDataReceived(historicMarketData);
@@ -343,7 +347,8 @@ namespace NinjaTrader.TORDETOR {
 		{
 			_isDisposed = true;
 			
-			_providerHistorical.Stop();
+			if (_providerHistorical != null)
+				_providerHistorical.Stop();
 			
 			_receivedLiveTicks.Clear();
             _receivedLiveTicks = null;

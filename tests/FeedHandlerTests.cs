@@ -112,7 +112,8 @@ namespace TORDETOR.Tests
 
 				Assert.Equal("HTT,@ESZ26,20261207 093001,,,,,1,c1,", lookup.ReadLine());
 				Assert.False(_completed.IsSet);
-				lookup.Write("c1,2026-12-07 09:30:03,4500.25,1,9,4500.25,4500.50,3,C,43,01,\r\n"
+				lookup.Write("c1,2026-12-07 09:30:01,4500.50,3,8,4500.25,4500.50,2,C,43,01,\r\n"	// the asked second again
+					+ "c1,2026-12-07 09:30:03,4500.25,1,9,4500.25,4500.50,3,C,43,01,\r\n"
 					+ "c1,2026-12-07 09:30:04,4500.75,2,11,4500.50,4500.75,4,C,43,01,\r\nc1,!ENDMSG!,\r\n");
 				Assert.True(_completed.Wait(5000), "HistoricalDownloadCompleted did not fire");
 				Assert.Equal(new long[] { 2, 3, 4 }, _consumer.WaitFor(3).Select(m => m.TickId));
@@ -146,8 +147,8 @@ namespace TORDETOR.Tests
 			Assert.Equal("@ES#C", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(es, DateTime.MinValue)));
 
 			NinjaTrader.Cbi.MasterInstrument aapl = new NinjaTrader.Cbi.MasterInstrument("AAPL", NinjaTrader.Cbi.InstrumentType.Option, 0.01, 100);
-			NinjaTrader.Cbi.Instrument put = new NinjaTrader.Cbi.Instrument(aapl, new DateTime(2027, 3, 19)) { Right = NinjaTrader.Cbi.Right.Put };
-			Assert.Equal("AAPL2719O", InstrumentConverter.GetIQFeedSymbol(put));
+			NinjaTrader.Cbi.Instrument put = new NinjaTrader.Cbi.Instrument(aapl, new DateTime(2027, 3, 19)) { Right = NinjaTrader.Cbi.Right.Put, StrikePrice = 172.5 };
+			Assert.Equal("AAPL2719O172.5", InstrumentConverter.GetIQFeedSymbol(put));
 			Assert.Equal("AAPL", InstrumentConverter.GetIQFeedSymbol(new NinjaTrader.Cbi.Instrument(
 				new NinjaTrader.Cbi.MasterInstrument("AAPL", NinjaTrader.Cbi.InstrumentType.Stock, 0.01, 1), DateTime.MinValue)));
 		}

@@ -74,6 +74,7 @@ namespace NinjaTrader.Cbi
 		public DateTime Expiry { get; private set; }
 		public string FullName { get; private set; }
 		public Right Right { get; set; }
+		public double StrikePrice { get; set; }
 
 		public override string ToString()
 		{
