@@ -222,8 +222,8 @@ namespace NinjaTrader.TORDETOR
             int highY = chartControl.GetYByValue(bars, candle.High) - yMargin;
             int lowY = chartControl.GetYByValue(bars, candle.Low) - yMargin;
             int x = chartControl.GetXByBarIdx(bars, barIndex) - halfWidth;
-            Brush brush = new SolidBrush(chartControl.BackColor);
-            graphics.FillRectangle(brush, new Rectangle(x, highY, halfWidth * 2, lowY + height - highY));
+            using (Brush brush = new SolidBrush(chartControl.BackColor))
+                graphics.FillRectangle(brush, new Rectangle(x, highY, halfWidth * 2, lowY + height - highY));
         }
 
         private void DrawStatusMessage(ChartControl chartControl, Graphics graphics, Rectangle bounds, bool isDirectIQFeed, bool isHistoricalDownloadCompleted, DateTime lastHistoricalTickTime)
@@ -810,7 +810,7 @@ namespace NinjaTrader.TORDETOR
 
                 if (_candles.Count > 0)
                 {
-                    for (int i = fromIdx; i < toIdx; i++)
+                    for (int i = fromIdx; i < toIdx && i < _candles.Count; i++)
                     {
                         EraseCandleArea(chartControl, graphics, bars, _candles[i], i);
                     }
@@ -948,7 +948,7 @@ namespace NinjaTrader.TORDETOR
             else if (lastBarPainted >= indicator.Bars.Count)
                 lastBarPainted = indicator.Bars.Count;
 
-            for (int i = firstBarPainted; i < lastBarPainted; i++)
+            for (int i = firstBarPainted; i < lastBarPainted && i < Candles.Count; i++)
             {
                 DrawVolumeCluster(indicator, chartControl, graphics, Candles[i], i, vca, rv, iv, colors, showSecondaryColor, showAdditionalColor, showPeriodClassification, showGradientColor);
             }
@@ -2143,7 +2143,7 @@ namespace NinjaTrader.TORDETOR
             else if (lastBarPainted >= indicator.Bars.Count)
                 lastBarPainted = indicator.Bars.Count;
 
-            for (int i = firstBarPainted; i < lastBarPainted; i++)
+            for (int i = firstBarPainted; i < lastBarPainted && i < Candles.Count; i++)
             {
                 DrawVolumeCluster2(indicator, chartControl, graphics, Candles[i], i, vca, colors, vap, showPOC, showCluster, showValueArea, showVWAP, showGradientColor, colorLogic);
             }
@@ -2346,7 +2346,7 @@ namespace NinjaTrader.TORDETOR
                 }
                 if (volumeUp <= 0 && volumeDn <= 0)
                 {
-                    if ((currentIndex + priceClassification) <= volumeProfile.Count)
+                    if ((currentIndex + priceClassification) < volumeProfile.Count)
                     {
                         currentIndex = currentIndex + priceClassification;
                     }
@@ -2406,7 +2406,7 @@ namespace NinjaTrader.TORDETOR
                 }
                 if (volumeUp <= 0 && volumeDn <= 0)
                 {
-                    if ((indexUp + priceClassification) <= volumeProfile.Count)
+                    if ((indexUp + priceClassification) < volumeProfile.Count)
                     {
                         indexUp = indexUp + priceClassification;
                     }

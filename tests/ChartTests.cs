@@ -178,6 +178,55 @@ namespace TORDETOR.Tests
 			Assert.Equal(0, Differences(before, removed));
 		}
 
+		[Fact]
+		public void HistogramDrawsWithTheColoursSetBeforeTheIndicatorStartsAgain()
+		{
+			Color bestOffer = Color.FromArgb(1, 2, 3);
+			TORDETORDataClassification ninja = new TORDETORDataClassification();
+			ChartControl chart = TestChart.Build(TestChart.NewBars(4), ProbeUpThenRotation, ninja);
+			ninja.LevelIILevel1_BestOfferColor = bestOffer;
+			ninja.HistogramOpacity = 255;
+			chart.ReloadIndicator(ninja);
+
+			chart.OnMarketDepth(new MarketDepthEventArgs(MarketDataType.Ask, Operation.Insert, 0, 4501, 300, TestChart.Day));
+			Assert.True(TestChart.CountPixels(TestChart.Paint(chart), c => c.ToArgb() == bestOffer.ToArgb()) > 0);
+		}
+
+		[Fact]
+		public void TwoNinjasStartedTogetherBuildTheCandlesOnce()
+		{
+			Bars bars = TestChart.NewBars(4);
+			TestChart.Build(bars, ProbeUpThenRotation, new TORDETORDataClassification(), new TORDETORDataClassification());
+
+			Assert.Equal(2, bars.Count);
+		}
+
+		[Fact]
+		public void RemovingASecondNinjaLeavesTheFirstOnesButton()
+		{
+			ChartControl chart = TestChart.Build(TestChart.NewBars(4), ProbeUpThenRotation, new TORDETORDataClassification());
+			TORDETORDataClassification second = new TORDETORDataClassification();
+			chart.AddIndicator(second);
+
+			chart.RemoveIndicator(second);
+			Assert.NotNull(((ToolStrip)chart.Controls["tsrTool"]).Items["btnSC"]);
+		}
+
+		[Fact]
+		public void CandleProfileAreasStayInsideTheCandleWhenItsTopRowHasNoVolume()
+		{
+			Bars bars = TestChart.NewBars(3);
+			// volumes divided by the point value: 4501 x0, 4500.75 x45, 4500.5 and 4500.25 left empty, 4500 x40 (the first tick only seeds)
+			TestChart.Build(bars, new[] { 4500.25, 4501, 4500.75, 4500 }, new long[] { 10, 10, 2250, 2000 }, new TORDETORDataClassification());
+			TORDETORLogic logic = Logic(bars);
+			List<double> primary, clusterArea, valueArea;
+			double poc, vwap, vah, val, cah, cal;
+
+			logic.CalculateVolumeCluster2(0, 0.25, logic.Candles[0], 70, 70, bars, out primary, out poc, out vwap, out vah, out val, out cah, out cal, out clusterArea, out valueArea);
+
+			Assert.Equal(new[] { 4500, 4500.75, 4500, 4500.75 }, new[] { cal, cah, val, vah });
+		}
+
 		private static int Differences(Bitmap a, Bitmap b)
 		{
 			int count = 0;

@@ -1218,8 +1218,6 @@ namespace NinjaTrader.Indicator
             higherVolBrush = new SolidBrush(higherVolColor);
             lowerVolBrush = new SolidBrush(lowerVolColor);
             sameVolBrush = new SolidBrush(sameVolColor);
-            outlinePen = new Pen(outlineColor);
-            textBrush = new SolidBrush(textColor);
             levelIILevel1_BestBidBrush = new SolidBrush(LevelIILevel1_BestBidColor);
             levelIILevel1_BestOfferBrush = new SolidBrush(LevelIILevel1_BestOfferColor);
             levelIILevel2Brush = new SolidBrush(LevelIILevel2Color);
@@ -1260,8 +1258,6 @@ namespace NinjaTrader.Indicator
             levelIIHistogramHeight = 6;         // Height of the level II bars
             drawPriceLine = false;
             outlineHistBars = true;
-            bidBrushes = new Brush[] { new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel1_BestBidColor)), new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel2_10BidColor)) };
-            offerBrushes = new Brush[] { new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel1_BestOfferColor)), new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel2_10OfferColor)) };
             priceLinePen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
             showHighLowSameVolume = false;
             showBidAskVolume = false;
@@ -1373,7 +1369,7 @@ namespace NinjaTrader.Indicator
                             {
                                 _price.BidClassification = TORDETOR.BidAskClassification.Negative;
                             }
-                            else if (_price.BidRatio < TTV)
+                            else if (_price.BidRatio <= TTV)
                             {
                                 _price.BidClassification = TORDETOR.BidAskClassification.Weak;
                             }
@@ -1397,7 +1393,7 @@ namespace NinjaTrader.Indicator
                             {
                                 _price.AskClassification = TORDETOR.BidAskClassification.Negative;
                             }
-                            else if (_price.AskRatio < TTV)
+                            else if (_price.AskRatio <= TTV)
                             {
                                 _price.AskClassification = TORDETOR.BidAskClassification.Weak;
                             }
@@ -1442,7 +1438,7 @@ namespace NinjaTrader.Indicator
                         else if (lastIndex >= Bars.Count)
                             lastIndex = Bars.Count;
 
-                        for (i = firstIndex; i < lastIndex; ++i)
+                        for (i = firstIndex; i < lastIndex && i < type.TORDETORLogicObject.Candles.Count; ++i)
                         {
                             type.TORDETORLogicObject.DrawCandle(ChartControl, graphics, Bars, type.TORDETORLogicObject.Candles[i], i);
                         }
@@ -1753,6 +1749,11 @@ namespace NinjaTrader.Indicator
         {
             try
             {
+                // the histogram's brushes, from the user's settings
+                outlinePen = new Pen(outlineColor);
+                textBrush = new SolidBrush(textColor);
+                bidBrushes = new Brush[] { new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel1_BestBidColor)), new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel2_10BidColor)) };
+                offerBrushes = new Brush[] { new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel1_BestOfferColor)), new SolidBrush(Color.FromArgb(HistogramOpacity, levelIILevel2_10OfferColor)) };
                 #region TORDETOR
                 CreateButtonInTSTool();
                 ZOrder = 200;
@@ -1773,6 +1774,8 @@ namespace NinjaTrader.Indicator
                                 return;
                             }
                         }
+                        if (ChartControl.Indicators[i] == this)
+                            break;
                     }
 
                     TORDETORBarsType type = Bars.BarsType as TORDETORBarsType;
@@ -1795,13 +1798,16 @@ namespace NinjaTrader.Indicator
 
                 #endregion
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NinjaTrader.Cbi.LogEventArgs.ProcessEventArgs(new Cbi.LogEventArgs("Error in TORDETORDataClassification OnStartUp : " + ex.Message, NinjaTrader.Cbi.LogLevel.Error));
             }
         }
 
         protected override void OnTermination()
         {
+            if (_isDuplicate)
+                return;
 
             TORDETORBarsType type = Bars.BarsType as TORDETORBarsType;
             if (type != null)

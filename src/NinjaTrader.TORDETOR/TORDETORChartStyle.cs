@@ -107,6 +107,8 @@ namespace NinjaTrader.Gui.Chart
 				Brush brush = new SolidBrush(chartControl.AxisColor);
 				string _stText = string.Format("TORDETOR™ Chart Style does not support ({0}) Period Type. Please select (TORDETOR™ Bars) as Period Type", bars.BarsType.DisplayName);
 				graphics.DrawString(_stText, chartControl.Font, brush, bounds, sf);
+				brush.Dispose();
+				sf.Dispose();
 			}
 		}
 

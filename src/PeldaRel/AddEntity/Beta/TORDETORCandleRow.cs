@@ -30,7 +30,7 @@ namespace NinjaTrader.TORDETOR
 
         public int GetHashCode(TORDETORCandleRow obj)
         {
-            return this.Key.GetHashCode();
+            return obj.Key.GetHashCode();
         }
     }
 }

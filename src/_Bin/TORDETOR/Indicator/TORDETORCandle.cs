@@ -42,7 +42,7 @@ namespace NinjaTrader.TORDETOR
             {
                 if (_barPrice.Values != null)
                     try
-                    { return _barPrice.Values.ToList(); }
+                    { lock (_syncLock) return _barPrice.Values.ToList(); }
                     catch (Exception ex)
                     { return null;}
                 else
@@ -369,14 +369,14 @@ namespace NinjaTrader.TORDETOR
                         barPrice.BidRatio = candleRow.BidRatio;
                     }
 
+                    _high = last > _high ? last : _high;
+                    _low = last < _low ? last : _low;
+
                     if (!_isProbeIdentified && Convert.ToInt32((High - Low) / tickSize) >= probe)
                     {
                         _isProbeIdentified = true;
                         _probeDirection = last >= _open ? TORDETORDirection.Up : TORDETORDirection.Down;
                     }
-
-                    _high = last > _high ? last : _high;
-                    _low = last < _low ? last : _low;
 
                     _close = last;
                     _totalVolume += _volume;
