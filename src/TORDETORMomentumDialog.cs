@@ -117,6 +117,10 @@ namespace NinjaTrader.TORDETOR
 
         void SetRows(int rows)
         {
+            for (int i = this.panMiddle.Controls.Count - 1; i >= 0; i--)
+                this.panMiddle.Controls[i].Dispose();
+            for (int i = this.panSMMiddle.Controls.Count - 1; i >= 0; i--)
+                this.panSMMiddle.Controls[i].Dispose();
             this.panMiddle.Controls.Clear();
             this.panSMMiddle.Controls.Clear();
 

@@ -153,6 +153,32 @@ namespace TORDETOR.Tests
 			Assert.Empty(moa.BuyingMomentum);
 		}
 
+		[Fact]
+		public void MomentumPatternsCompareWithNullWithoutThrowing()
+		{
+			TORDETORMomentumPattern pattern = new TORDETORMomentumPattern(3);
+			Assert.False(pattern == null);
+			Assert.True(pattern != null);
+			Assert.False(null == pattern);
+		}
+
+		[Fact]
+		public void AMomentumPatternEqualsNoNullNorOtherObject()
+		{
+			TORDETORMomentumPattern pattern = new TORDETORMomentumPattern(3);
+			Assert.False(pattern.Equals(null));
+			Assert.False(pattern.Equals(new TORDETORExhaustionPattern(3)));
+		}
+
+		[Fact]
+		public void ExhaustionPatternsCompareWithNullWithoutThrowing()
+		{
+			TORDETORExhaustionPattern pattern = new TORDETORExhaustionPattern(3);
+			Assert.False(pattern == null);
+			Assert.True(pattern != null);
+			Assert.False(null == pattern);
+		}
+
 		/// <summary>Opens the "Momentum" property's editor as the indicator dialog does, acts on the dialog and presses the button named.</summary>
 		private static TORDETORMomentumPattern EditMomentum(TORDETORMomentum moa, Func<TORDETORMomentumDialog, string> act)
 		{

@@ -4,9 +4,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Drawing.Design;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
+using System.Xml.Serialization;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
@@ -147,6 +149,19 @@ namespace TORDETOR.Tests
 			vca.InitiatingValue = 9;
 			responsive.SetValue(vca, 7);
 			Assert.Equal(7, vca.ResponsiveValue);
+		}
+
+		[Fact]
+		public void SavedSpreadsOverTheDefaultInitiatingSpreadLoadBack()
+		{
+			// NinjaTrader saves an indicator's settings with the XmlSerializer and restores them in the same order
+			XmlSerializer serializer = new XmlSerializer(typeof(TORDETORVolumeCluster));
+			TORDETORVolumeCluster saved = new TORDETORVolumeCluster { InitiatingValue = 10, ResponsiveValue = 8 };
+			StringWriter xml = new StringWriter();
+			serializer.Serialize(xml, saved);
+			TORDETORVolumeCluster loaded = (TORDETORVolumeCluster)serializer.Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(8, loaded.ResponsiveValue);
+			Assert.Equal(10, loaded.InitiatingValue);
 		}
 
 		[Fact]

@@ -270,7 +270,7 @@ namespace NinjaTrader.Indicator
                     if (endIdx >= 0 && endIdx < this.Bars.Count) endIdx++;
                     else if (endIdx >= this.Bars.Count) endIdx = this.Bars.Count;
 
-                    for (int barIndex = startIdx; barIndex < endIdx; barIndex++)
+                    for (int barIndex = startIdx; barIndex < endIdx && barIndex < tordetorBarsType.TORDETORLogicObject.Candles.Count; barIndex++)
                     {
                         TORDETOR.TORDETORCandle candle = tordetorBarsType.TORDETORLogicObject.Candles[barIndex];
                         bool isExhausationHigh = tordetorBarsType.TORDETORLogicObject.IsExhaustionHigh(candle.CandleRows, this.ExhaustionPattern, this.EXALogic);
@@ -319,6 +319,7 @@ namespace NinjaTrader.Indicator
             int x = this.ChartControl.GetXByBarIdx(this.Bars, barIndex) - barWidth;
 
             Pen borderPen = new Pen(this.ChartControl.AxisColor, 2);
+            borderPen.Dispose(); // nothing draws with it: the exhaustion colours' pens below take its place
 
             if (exhaustionHigh)
             {

@@ -99,6 +99,7 @@ namespace NinjaTrader.Indicator
 						{
 							value = picker.ParameterValue;
 						}
+						picker.Dispose();
 					}
 				}
 			}
@@ -154,6 +155,7 @@ namespace NinjaTrader.Indicator
 		[GridCategory("Parameters")]
 		[Gui.Design.DisplayNameAttribute("\r\r\r\r\r\rResponsive Spread")]
 		[Description("Responsive Value")]
+		[XmlIgnore()]
 		public int ResponsiveValue
 		{
 			get { return _responsiveValue; }
@@ -163,6 +165,15 @@ namespace NinjaTrader.Indicator
 					throw new Exception("Responsive value must be less than initiating value");
 				_responsiveValue = value;
 			}
+		}
+
+		// saved settings give the responsive spread back before the initiating spread, so it is restored unchecked
+		[Browsable(false)]
+		[XmlElement("ResponsiveValue")]
+		public int ResponsiveValueSerialize
+		{
+			get { return _responsiveValue; }
+			set { _responsiveValue = value; }
 		}
 
 		[GridCategory("Parameters")]

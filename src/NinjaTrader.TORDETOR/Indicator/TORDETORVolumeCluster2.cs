@@ -42,6 +42,7 @@ namespace NinjaTrader.Indicator
 						{
 							value = picker.ParameterValue;
 						}
+						picker.Dispose();
 					}
 				}
 			}

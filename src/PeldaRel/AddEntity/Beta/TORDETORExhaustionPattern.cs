@@ -53,6 +53,10 @@ namespace NinjaTrader.TORDETOR
         #region Compare Operators
         public static bool operator ==(TORDETORExhaustionPattern p1, TORDETORExhaustionPattern p2)
         {
+            if (ReferenceEquals(p1, p2))
+                return true;
+            if (ReferenceEquals(p1, null) || ReferenceEquals(p2, null))
+                return false;
             if (p1.Rows == p2.Rows)
             {
                 for (var i = 0; i < p1.Rows; i++)
@@ -77,6 +81,10 @@ namespace NinjaTrader.TORDETOR
         }
         public static bool operator !=(TORDETORExhaustionPattern p1, TORDETORExhaustionPattern p2)
         {
+            if (ReferenceEquals(p1, p2))
+                return false;
+            if (ReferenceEquals(p1, null) || ReferenceEquals(p2, null))
+                return true;
             if (p1.Rows == p2.Rows)
             {
                 for (var i = 0; i < p1.Rows; i++)
@@ -101,14 +109,14 @@ namespace NinjaTrader.TORDETOR
         }
         public override bool Equals(object obj)
         {
-            TORDETORExhaustionPattern p2 = (TORDETORExhaustionPattern)obj;
+            TORDETORExhaustionPattern p2 = obj as TORDETORExhaustionPattern;
 
             return this == p2;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.Rows;
         }
         #endregion
 

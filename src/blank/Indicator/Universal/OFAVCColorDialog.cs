@@ -125,6 +125,7 @@ namespace NinjaTrader.TORDETOR
 
                 _parameterValue.CustomColor = d.CustomColors;
             }
+            d.Dispose();
         }
 
         private void setValues()

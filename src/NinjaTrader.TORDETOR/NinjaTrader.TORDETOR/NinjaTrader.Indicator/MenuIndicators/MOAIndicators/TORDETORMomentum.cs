@@ -41,6 +41,7 @@ namespace NinjaTrader.Indicator
                {
                   value = dlg.ParameterValue;
                }
+               dlg.Dispose();
             }
          }
          return value; // can also replace the wrapper object here
@@ -525,7 +526,7 @@ namespace NinjaTrader.Indicator
                   lastBar = Bars.Count;
                }
 
-               for (int i = firstBar; i < lastBar; i++)
+               for (int i = firstBar; i < lastBar && i < tordetorBarsType.TORDETORLogicObject.Candles.Count; i++)
                {
                   TORDETORCandle ofacandle = tordetorBarsType.TORDETORLogicObject.Candles[i];
                   OnRender(graphics, ofacandle, i, tordetorBarsType.TORDETORLogicObject.IsNarrowChart, tordetorBarsType.TORDETORLogicObject.InitiatingThreshold, tordetorBarsType.TORDETORLogicObject.TerminatingThreshold);
@@ -569,6 +570,7 @@ namespace NinjaTrader.Indicator
                      rectangle = new Rectangle(x+ (sideSpace * 2), y, width, rowHeight);
                   }
                   this.drawCircle(graphics, rectangle, brush, TORDETORDirection.Up, base.ChartControl.Font, isNarrowChart, this.BuyingMomentumWidth);
+                  brush.Dispose();
                }
             }
             if (list2.Count > 0)
@@ -588,6 +590,7 @@ namespace NinjaTrader.Indicator
                      rectangle2 = new Rectangle(x- width, y2, width, rowHeight);
                   }
                   this.drawCircle(graphics, rectangle2, brush2, TORDETORDirection.Down, base.ChartControl.Font, isNarrowChart, this.SellingMomentumWidth);
+                  brush2.Dispose();
                }
             }
          }
