@@ -67,6 +67,38 @@ namespace TORDETOR.Tests
 			return new TORDETORVolumeProfile { VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red, Color_0 = Color.Lime, VWAPLine = new Pen(Color.Black, 2) };
 		}
 
+		// after the seed tick: 4500.25 x1, 4500.5 x3, 4501 x4 (POC), 4501.5 x1 (+1 live), nothing traded at 4500.75 and 4501.25:
+		// the value area grows over the empty levels to the top; VWAP 4500.81 rounded to 4500.75
+		private static readonly double[] GappedProfile = { 4500, 4500.25, 4500.5, 4500.5, 4500.5, 4501, 4501, 4501, 4501, 4501.5 };
+
+		private static TORDETORCompositeProfile Cpa(LiveProfile liveProfiles)
+		{
+			return new TORDETORCompositeProfile
+			{
+				LiveProfiles = liveProfiles, Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red,
+				ShowVWAPLine = true, Color_0 = Color.Black, PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
+			};
+		}
+
+		/// <summary>The CPA started on a minute chart of the ticks (minute of the session, price, volume), its 1-minute series fed the same; x of the session's start.</summary>
+		private static ChartControl CpaOnMinuteBars(TORDETORCompositeProfile cpa, out int sessionX, params (int minute, double price, long volume)[] ticks)
+		{
+			MasterInstrument master = new MasterInstrument("ES", InstrumentType.Future, 0.25, 50);
+			Bars bars = new Bars(new Instrument(master, new DateTime(2027, 3, 19)), new Period(PeriodType.Minute, 1), new Session(new TimeSpan(9, 30, 0), new TimeSpan(16, 15, 0)),
+				new MinuteBarsType(), new CandleStyle(), TestChart.Day.Date, TestChart.Day.Date.AddDays(1));
+			ChartControl chart = new ChartControl(bars) { Size = new Size(1200, 600), BarSpace = 40 };
+			foreach (var tick in ticks)
+			{
+				bars.BarsType.Add(bars, tick.price, tick.price, tick.price, tick.price, TestChart.Day.AddMinutes(tick.minute), tick.volume, false);
+				chart.AddTickToAddedSeries(tick.price, TestChart.Day.AddMinutes(tick.minute), tick.volume, false);
+			}
+			chart.AddIndicator(cpa);
+			chart.StartIndicators();
+			TestChart.Paint(chart);
+			sessionX = chart.GetXByTime(TestChart.Day.Date.AddHours(9.5)) + 5;
+			return chart;
+		}
+
 		[Fact]
 		public void VpaSelectionToTheLastBarDrawsItsProfileAcrossTheChart()
 		{
@@ -118,6 +150,35 @@ namespace TORDETOR.Tests
 			Raise(profile.CloseButton, "OnClick", EventArgs.Empty);
 			Assert.Empty(vpa.VolumeProfileDataCollection);
 			Assert.False(chart.ChartPanel.Controls.Contains(profile.CloseButton));
+		}
+
+		[Fact]
+		public void VpaSelectionClickedFromRightOfTheLastBarLeftwardsReachesTheLastBar()
+		{
+			Bars bars = TestChart.NewBars(4);
+			TORDETORVolumeProfile vpa = Vpa();
+			vpa.LiveAlignment = LiveAlignment.LeftToRight;
+			ChartControl chart = TestChart.Build(bars, KnownProfile, new TORDETORDataClassification(), vpa);
+
+			Tool(chart, "btnVPA1").PerformClick();
+			ClickBars(chart, bars.Count + 1, 0);
+
+			Assert.Equal(bars.Count - 1, vpa.VolumeProfileDataCollection[0].ToIndex);
+			Assert.Equal("K", Rows(chart, 200, true, 4501));
+		}
+
+		[Fact]
+		public void VpaValueAreaReachingTheTopPastEmptyLevelsStillDrawsItsLines()
+		{
+			Bars bars = TestChart.NewBars(4);
+			TORDETORVolumeProfile vpa = Vpa();
+			vpa.LiveAlignment = LiveAlignment.LeftToRight;
+			ChartControl chart = TestChart.Build(bars, GappedProfile, new TORDETORDataClassification(), vpa);
+
+			Tool(chart, "btnVPA1").PerformClick();
+			ClickBars(chart, 0, bars.Count - 1);
+
+			Assert.Equal("K", Rows(chart, 200, true, 4500.75));
 		}
 
 		[Fact]
@@ -194,6 +255,44 @@ namespace TORDETOR.Tests
 			chart.AddTickToAddedSeries(4504, day2.AddMinutes(20), 10, true);
 			TestChart.Paint(chart);
 			Assert.Equal("B", Rows(chart, chart.GetXByTime(day2.Date.AddHours(9.5)) + 5, false, 4504));
+		}
+
+		[Fact]
+		public void CpaFullChartValueAreaReachingTheTopPastEmptyLevelsStillDrawsItsLines()
+		{
+			ChartControl chart = TestChart.Build(TestChart.NewBars(4), GappedProfile, new TORDETORDataClassification());
+			chart.AddIndicator(Cpa(LiveProfile.FullChart));
+
+			Assert.Equal("K", Rows(chart, 200, true, 4500.75));
+		}
+
+		[Fact]
+		public void CpaSessionValueAreaReachingTheTopPastEmptyLevelsStillDrawsItsLines()
+		{
+			int x;
+			// the gapped profile, one minute bar a level
+			ChartControl chart = CpaOnMinuteBars(Cpa(LiveProfile.Session), out x, (0, 4500.25, 10), (1, 4500.5, 30), (2, 4501, 40), (3, 4501.5, 11));
+
+			Assert.Equal("K", Rows(chart, x + 100, true, 4500.75));
+		}
+
+		[Fact]
+		public void CpaFullChartSpreadsAMinuteBarsVolumeOverAllItsLevels()
+		{
+			int x;
+			// one bar from 4500 to 4500.5, volume 30: 10 at each of its three levels
+			ChartControl chart = CpaOnMinuteBars(Cpa(LiveProfile.FullChart), out x, (0, 4500, 10), (0, 4500.5, 20));
+
+			Assert.Equal("RR", Rows(chart, 3, false, 4500.25, 4500.5));
+		}
+
+		[Fact]
+		public void CpaSessionSpreadsAMinuteBarsVolumeOverAllItsLevels()
+		{
+			int x;
+			ChartControl chart = CpaOnMinuteBars(Cpa(LiveProfile.Session), out x, (0, 4500, 10), (0, 4500.5, 20));
+
+			Assert.Equal("RR", Rows(chart, x, false, 4500.25, 4500.5));
 		}
 
 		[Fact]

@@ -958,13 +958,12 @@ namespace NinjaTrader.Indicator {
                     if (_X2 > _X1) {
                         fromIndex = GetBarIndex(_X1);
                         toIndex = GetBarIndex(_X2);
-
-                        if (toIndex > CurrentBar) {
-                            toIndex = CurrentBar;
-                        }
                     } else {
                         fromIndex = GetBarIndex(_X2);
                         toIndex = GetBarIndex(_X1);
+                    }
+                    if (toIndex > CurrentBar) {
+                        toIndex = CurrentBar;
                     }
                     double highestPrice = GetHigh(fromIndex, toIndex);
                     double lowestPrice = GetLow(fromIndex, toIndex);
@@ -1187,7 +1186,8 @@ namespace NinjaTrader.Indicator {
                 sumPower += point.Value * ((xData - mean) * (xData - mean));
             }
 
-            stdDev = Math.Sqrt((double)volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
+            if (volumeProfile.Count > 1)
+                stdDev = Math.Sqrt((double)volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
 
             return mean;
         }
@@ -1382,10 +1382,12 @@ namespace NinjaTrader.Indicator {
             graphics.DrawLines(this.SelectionLine, highPriceRightArrow.ToArray());
             graphics.DrawLines(this.SelectionLine, lowPriceBorder.ToArray());
 
-            graphics.DrawString(highPrice.ToString(), ChartControl.Font, new System.Drawing.SolidBrush(ChartControl.AxisColor),
+            System.Drawing.SolidBrush axisBrush = new System.Drawing.SolidBrush(ChartControl.AxisColor);
+            graphics.DrawString(highPrice.ToString(), ChartControl.Font, axisBrush,
                                 new PointF(startX + bandWidth / 2 - highPriceTextWidth / 2, startY - fontHeight / 2));
-            graphics.DrawString(lowPrice.ToString(), ChartControl.Font, new System.Drawing.SolidBrush(ChartControl.AxisColor),
+            graphics.DrawString(lowPrice.ToString(), ChartControl.Font, axisBrush,
                                  new PointF(startX + bandWidth / 2 - lowPriceTextWidth / 2, endY - fontHeight / 2));
+            axisBrush.Dispose();
         }
 
         /// <summary>
@@ -1460,7 +1462,7 @@ namespace NinjaTrader.Indicator {
                                     : volumeProfile.ElementAt(pocIndex1 - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (cpocIndex + countThreshold <= volumeProfile.Count)
+                    if (cpocIndex + countThreshold < volumeProfile.Count)
                         cpocIndex += countThreshold;
                     else
                         pocIndex1 -= countThreshold;
@@ -1482,8 +1484,8 @@ namespace NinjaTrader.Indicator {
 
                     min_vol += decreaseVolume;
                 }
-                if (cpocIndex >= volumeProfile.Count && pocIndex1 < 0) {
-                    cpocIndex = volumeProfile.Count;
+                if (cpocIndex + countThreshold >= volumeProfile.Count && pocIndex1 < 0) {
+                    cpocIndex = volumeProfile.Count - 1;
                     pocIndex1 = 0;
                     break;
                 }
@@ -1504,7 +1506,7 @@ namespace NinjaTrader.Indicator {
                                     : volumeProfile.ElementAt(index2 - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (index1 + countThreshold <= volumeProfile.Count)
+                    if (index1 + countThreshold < volumeProfile.Count)
                         index1 += countThreshold;
                     else
                         index2 -= countThreshold;
@@ -1523,8 +1525,8 @@ namespace NinjaTrader.Indicator {
                     index2 -= (index2 - countThreshold >= 0) ? countThreshold : 1;
                     min_vol += decreaseVolume;
                 }
-                if (index1 >= volumeProfile.Count && index2 < 0) {
-                    index1 = volumeProfile.Count;
+                if (index1 + countThreshold >= volumeProfile.Count && index2 < 0) {
+                    index1 = volumeProfile.Count - 1;
                     index2 = 0;
                     break;
                 }
@@ -1609,7 +1611,9 @@ namespace NinjaTrader.Indicator {
                             b.InterpolationColors = cb;
                             b.GammaCorrection = false;
                             graphics.FillRectangle(b, rc);
-                            graphics.DrawRectangle(new System.Drawing.Pen(System.Drawing.Color.FromArgb(80, fillColor)), rc);
+                            b.Dispose();
+                            using (System.Drawing.Pen rcPen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(80, fillColor)))
+                                graphics.DrawRectangle(rcPen, rc);
                         }
 
                     }
@@ -1760,7 +1764,8 @@ namespace NinjaTrader.Indicator {
                     vpocPriceArrow.Add(new System.Drawing.Point(startingPoint.X, startingPoint.Y + fontHeight));
 
                     graphics.DrawPolygon(this.SelectionLine, vpocPriceArrow.ToArray());
-                    graphics.DrawString(text, ChartControl.Font, new System.Drawing.SolidBrush(color), startingPoint);
+                    using (System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(color))
+                        graphics.DrawString(text, ChartControl.Font, textBrush, startingPoint);
                 } else {
                     startingPoint = new Point(point.X + textWidth + fontHeight, point.Y - fontHeight / 2);
                     vpocPriceArrow.Add(startingPoint);
@@ -1770,7 +1775,8 @@ namespace NinjaTrader.Indicator {
                     vpocPriceArrow.Add(new System.Drawing.Point(startingPoint.X, startingPoint.Y + fontHeight));
                     graphics.DrawPolygon(this.SelectionLine, vpocPriceArrow.ToArray());
                     startingPoint = new Point(point.X + fontHeight, point.Y - fontHeight / 2);
-                    graphics.DrawString(text, ChartControl.Font, new System.Drawing.SolidBrush(color), startingPoint);
+                    using (System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(color))
+                        graphics.DrawString(text, ChartControl.Font, textBrush, startingPoint);
                 }
             }
         }
@@ -1873,12 +1879,12 @@ namespace NinjaTrader.Indicator {
                         if (_X2 > _X1) {
                             volumeProfileData.FromIndex = GetBarIndex(_X1);
                             volumeProfileData.ToIndex = GetBarIndex(_X2);
-                            if (volumeProfileData.ToIndex > CurrentBar) {
-                                volumeProfileData.ToIndex = CurrentBar;
-                            }
                         } else {
                             volumeProfileData.FromIndex = GetBarIndex(_X2);
                             volumeProfileData.ToIndex = GetBarIndex(_X1);
+                        }
+                        if (volumeProfileData.ToIndex > CurrentBar) {
+                            volumeProfileData.ToIndex = CurrentBar;
                         }
                         if (volumeProfileData.ToIndex == CurrentBar) {
                             volumeProfileData.IsDynamic = true;
@@ -1959,6 +1965,9 @@ namespace NinjaTrader.Indicator {
                     ChartControl.ChartPanel.Controls.Remove(volumeProfile.CloseButton);
                     ChartControl.ChartPanel.Controls.Remove(volumeProfile.LeftDragButton);
                     ChartControl.ChartPanel.Controls.Remove(volumeProfile.RightDragButton);
+                    volumeProfile.CloseButton.Dispose();
+                    volumeProfile.LeftDragButton.Dispose();
+                    volumeProfile.RightDragButton.Dispose();
 
                     _volumeProfileCharts.Remove(volumeProfile);
 
@@ -1994,6 +2003,7 @@ namespace NinjaTrader.Indicator {
                 _isShowVPA = false;
                 _volumeProfileButton.Enabled = false;
             }
+            if (ChartControl != null) ChartControl.Refresh();
         }
 
         #endregion

@@ -671,7 +671,7 @@ namespace NinjaTrader.Indicator
                 var volumePerPrice = 0L;
                 if ((high - low) != 0)
                 {
-                    volumePerPrice = Convert.ToInt64(volume / ((high - low) / tmpTickSize));
+                    volumePerPrice = volume / (Convert.ToInt64((high - low) / tmpTickSize) + 1);
                 }
                 else
                 {
@@ -683,7 +683,7 @@ namespace NinjaTrader.Indicator
                     var priceKey = Convert.ToInt64(priceScale * MULTIPLR);
                     var tmpVolPerPrice = 0L;
 
-                    if (priceScale == high)
+                    if (priceScale + tmpTickSize > high)
                         tmpVolPerPrice = volume - usedVolume;
                     else
                         tmpVolPerPrice = volumePerPrice;
@@ -946,7 +946,7 @@ namespace NinjaTrader.Indicator
 
                 if (valPlusOne <= 0 && valMinusOne <= 0)
                 {
-                    if (maxVolumePriceIndex + step <= _volumeProfiles.Count)
+                    if (maxVolumePriceIndex + step < _volumeProfiles.Count)
                     {
                         maxVolumePriceIndex = maxVolumePriceIndex + step;
                     }
@@ -980,9 +980,9 @@ namespace NinjaTrader.Indicator
                     }
                 }
 
-                if (maxVolumePriceIndex >= _volumeProfiles.Count && minVolumePriceIndex < 0)
+                if (maxVolumePriceIndex + step >= _volumeProfiles.Count && minVolumePriceIndex < 0)
                 {
-                    maxVolumePriceIndex = _volumeProfiles.Count;
+                    maxVolumePriceIndex = _volumeProfiles.Count - 1;
                     minVolumePriceIndex = 0;
                     break;
                 }
@@ -1029,7 +1029,9 @@ namespace NinjaTrader.Indicator
                         linearGradientBrush.InterpolationColors = colorBlend;
                         linearGradientBrush.GammaCorrection = false;
                         graphics.FillRectangle(linearGradientBrush, rect);
-                        graphics.DrawRectangle(new Pen(Color.FromArgb(80, fillColor)), rect);
+                        linearGradientBrush.Dispose();
+                        using (Pen rectPen = new Pen(Color.FromArgb(80, fillColor)))
+                            graphics.DrawRectangle(rectPen, rect);
                     }
                 }
 
@@ -1052,7 +1054,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (this._showVAHLine)
                     {
-                        graphics.DrawLine(new Pen(this.VAHColor, 2), x, point2);
+                        using (Pen linePen = new Pen(this.VAHColor, 2))
+                            graphics.DrawLine(linePen, x, point2);
                     }
                     if (this._showArrowLabels)
                     {
@@ -1078,7 +1081,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (this._showVALLine)
                     {
-                        graphics.DrawLine(new Pen(this.VALColor, 2), point3, point4);
+                        using (Pen linePen = new Pen(this.VALColor, 2))
+                            graphics.DrawLine(linePen, point3, point4);
                     }
                     if (this._showArrowLabels)
                     {
@@ -1105,7 +1109,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (this.ShowVWAPLine)
                     {
-                        graphics.DrawLine(new Pen(this.Color_0, 2), pointStart, pointEnd);
+                        using (Pen linePen = new Pen(this.Color_0, 2))
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (this._showArrowLabels)
                     {
@@ -1216,7 +1221,7 @@ namespace NinjaTrader.Indicator
                     var barVolumePerPrice = 0L;
                     if ((barHigh - barLow) != 0)
                     {
-                        barVolumePerPrice = Convert.ToInt64(barVolume / ((barHigh - barLow) / tmpTickSize));
+                        barVolumePerPrice = barVolume / (Convert.ToInt64((barHigh - barLow) / tmpTickSize) + 1);
                     }
                     else
                     {
@@ -1228,7 +1233,7 @@ namespace NinjaTrader.Indicator
                         var priceKey = Convert.ToInt64(priceScale * MULTIPLR);
                         var tmpVolPerPrice = 0L;
 
-                        if (priceScale == barHigh)
+                        if (priceScale + tmpTickSize > barHigh)
                             tmpVolPerPrice = barVolume - tmpUsedVol;
                         else
                             tmpVolPerPrice = barVolumePerPrice;
@@ -1270,7 +1275,7 @@ namespace NinjaTrader.Indicator
 
                 if (valPlusOne <= 0 && valMinusOne <= 0)
                 {
-                    if (maxVolumePriceIndex + step <= sortedDictionary.Count)
+                    if (maxVolumePriceIndex + step < sortedDictionary.Count)
                     {
                         maxVolumePriceIndex = maxVolumePriceIndex + step;
                     }
@@ -1306,9 +1311,9 @@ namespace NinjaTrader.Indicator
                     }
                 }
 
-                if (maxVolumePriceIndex >= sortedDictionary.Count && minVolumePriceIndex < 0)
+                if (maxVolumePriceIndex + step >= sortedDictionary.Count && minVolumePriceIndex < 0)
                 {
-                    maxVolumePriceIndex = sortedDictionary.Count;
+                    maxVolumePriceIndex = sortedDictionary.Count - 1;
                     minVolumePriceIndex = 0;
                     break;
                 }
@@ -1355,7 +1360,9 @@ namespace NinjaTrader.Indicator
                         linearGradientBrush.InterpolationColors = colorBlend;
                         linearGradientBrush.GammaCorrection = false;
                         graphics.FillRectangle(linearGradientBrush, rect);
-                        graphics.DrawRectangle(new Pen(Color.FromArgb(80, fillColor)), rect);
+                        linearGradientBrush.Dispose();
+                        using (Pen rectPen = new Pen(Color.FromArgb(80, fillColor)))
+                            graphics.DrawRectangle(rectPen, rect);
                     }
                 }
 
@@ -1379,7 +1386,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (_showVAHLine)
                     {
-                        graphics.DrawLine(new Pen(VAHColor, 2), pointStart, pointEnd);
+                        using (Pen linePen = new Pen(VAHColor, 2))
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (_showArrowLabels)
                     {
@@ -1406,7 +1414,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (_showVALLine)
                     {
-                        graphics.DrawLine(new Pen(VALColor, 2), pointStart, pointEnd);
+                        using (Pen linePen = new Pen(VALColor, 2))
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (_showArrowLabels)
                     {
@@ -1433,7 +1442,8 @@ namespace NinjaTrader.Indicator
                     }
                     if (ShowVWAPLine)
                     {
-                        graphics.DrawLine(new Pen(Color_0, 2), pointStart, pointEnd);
+                        using (Pen linePen = new Pen(Color_0, 2))
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (_showArrowLabels)
                     {
@@ -1542,7 +1552,8 @@ namespace NinjaTrader.Indicator
                     graphics.DrawPolygon(pen, listRight.ToArray());
 
                     //write price
-                    graphics.DrawString(tmpMsg, font, pen.Brush, new System.Drawing.Point(endPoint.X - textWidth, tmpYVal - font.Height / 2));
+                    using (Brush textBrush = pen.Brush)
+                        graphics.DrawString(tmpMsg, font, textBrush, new System.Drawing.Point(endPoint.X - textWidth, tmpYVal - font.Height / 2));
                 }
                 else
                 {
@@ -1557,9 +1568,11 @@ namespace NinjaTrader.Indicator
                     graphics.DrawPolygon(pen, listLeft.ToArray());
 
                     //write price
-                    graphics.DrawString(tmpMsg, font, pen.Brush, new System.Drawing.Point(startPoint.X + 2, tmpYVal - font.Height / 2));
+                    using (Brush textBrush = pen.Brush)
+                        graphics.DrawString(tmpMsg, font, textBrush, new System.Drawing.Point(startPoint.X + 2, tmpYVal - font.Height / 2));
                 }
             }
+            font.Dispose();
         }
 
         private void DrawArrowLabel(Graphics graphics, Point startPoint, Point endPoint, string text, Color color)
@@ -1580,7 +1593,8 @@ namespace NinjaTrader.Indicator
                     list.Add(new Point(point.X - textWidth - (height / 2 + 4), point.Y + height / 2));
                     list.Add(new Point(point.X - textWidth, point.Y));
                     graphics.DrawPolygon(this.SelectionLine, list.ToArray());
-                    graphics.DrawString(text, ChartControl.Font, new SolidBrush(color), new Point(point.X - textWidth, point.Y));
+                    using (SolidBrush textBrush = new SolidBrush(color))
+                        graphics.DrawString(text, ChartControl.Font, textBrush, new Point(point.X - textWidth, point.Y));
                     return;
                 }
                 list.Add(new Point(startPoint.X, startPoint.Y - height / 2));
@@ -1590,7 +1604,8 @@ namespace NinjaTrader.Indicator
                 list.Add(new Point(startPoint.X, startPoint.Y + height / 2));
                 graphics.DrawPolygon(this.SelectionLine, list.ToArray());
                 point = new Point(startPoint.X + 2, startPoint.Y - height / 2);
-                graphics.DrawString(text, ChartControl.Font, new SolidBrush(color), point);
+                using (SolidBrush textBrush = new SolidBrush(color))
+                    graphics.DrawString(text, ChartControl.Font, textBrush, point);
             }
         }
 
