@@ -270,23 +270,24 @@ namespace NinjaTrader.TORDETOR
 				{
 					string fileData			= "";
 	
-					grdDptEntry.Sort(grdDptEntry.Columns["colPrice"], ListSortDirection.Descending);
+					Func<DataGridViewRow, decimal> price	= r => Convert.ToString(r.Cells["colPrice"].Value).Contains('\'') ? TickValueToDecimalValue(Convert.ToString(r.Cells["colPrice"].Value)) : Convert.ToDecimal(r.Cells["colPrice"].Value);
+					grdDptEntry.Sort(Comparer<DataGridViewRow>.Create((a, b) => price(b).CompareTo(price(a))));
 					for (int i = 0; i < grdDptEntry.Rows.Count; i++)
 					{
 						float val				= 0;
 						string strValue			= Convert.ToString(grdDptEntry[0, i].Value);
 						if (strValue.Contains('\''))
 						{
-							fileData			+= string.Join(",", new string[] { Convert.ToString(grdDptEntry["colPrice", i].Value), ((Color)grdDptEntry["Color", i].Value).Name, Convert.ToString(grdDptEntry["Style", i].Value), Convert.ToString(grdDptEntry["colNotes", i].Value), Convert.ToString(grdDptEntry["colIndex", i].Value) });
+							fileData			+= string.Join(",", new string[] { Convert.ToString(grdDptEntry["colPrice", i].Value), ((Color)grdDptEntry["Color", i].Value).Name, Convert.ToString(grdDptEntry["Style", i].Value), EscapeField(Convert.ToString(grdDptEntry["colNotes", i].Value)), Convert.ToString(grdDptEntry["colIndex", i].Value) });
 							fileData			+= "|";
 						}
 						else if (float.TryParse(strValue, out val))
 						{
-							fileData			+= string.Join(",", new string[] { Convert.ToString(grdDptEntry["colPrice", i].Value), ((Color)grdDptEntry["Color", i].Value).Name, Convert.ToString(grdDptEntry["Style", i].Value), Convert.ToString(grdDptEntry["colNotes", i].Value), Convert.ToString(grdDptEntry["colIndex", i].Value) });
+							fileData			+= string.Join(",", new string[] { Convert.ToString(grdDptEntry["colPrice", i].Value), ((Color)grdDptEntry["Color", i].Value).Name, Convert.ToString(grdDptEntry["Style", i].Value), EscapeField(Convert.ToString(grdDptEntry["colNotes", i].Value)), Convert.ToString(grdDptEntry["colIndex", i].Value) });
 							fileData			+= "|";
 						}
 					}
-					fileData				+= txtNotes.Text;
+					fileData				+= EscapeField(txtNotes.Text);
 
 					File.WriteAllText(_fileName, fileData);
 
@@ -295,9 +296,20 @@ namespace NinjaTrader.TORDETOR
 				}
 				catch (Exception ex)
 				{
-					ex.ToString();
+					MessageBox.Show(ex.Message);
 				}
 			}
+		}
+
+		/// <summary>A field as the plan file keeps it: its ',' and '|' separators (and the '%' that escapes them) as %2C, %7C and %25.</summary>
+		internal static string EscapeField(string text)
+		{
+			return text.Replace("%", "%25").Replace(",", "%2C").Replace("|", "%7C");
+		}
+
+		internal static string UnescapeField(string text)
+		{
+			return text.Replace("%2C", ",").Replace("%7C", "|").Replace("%25", "%");
 		}
 
 		private void ValidateFileEntries()
@@ -313,7 +325,7 @@ namespace NinjaTrader.TORDETOR
 					string[] lines			= System.IO.File.ReadAllText(_fileName).Split('|');
 					for (int i = 0; i < lines.Length; i++)
 					{
-						string[] symbols	= lines[i].Split(',');
+						string[] symbols	= Array.ConvertAll(lines[i].Split(','), UnescapeField);
 
 						if (symbols.Length == 3)
 						{
@@ -403,7 +415,7 @@ namespace NinjaTrader.TORDETOR
 					string[] lines					= fileData.Split('|');
 					foreach (string line in lines)
 					{
-                        string[] symbols = line.Split(',');
+                        string[] symbols = Array.ConvertAll(line.Split(','), UnescapeField);
 						if (symbols.Length == 1)
 							txtNotes.Text			= symbols[0];
 					}
@@ -513,7 +525,7 @@ namespace NinjaTrader.TORDETOR
 				_fileName = fileName;
 			}
 
-			if(System.IO.File.Exists(_fileName))
+			if(System.IO.File.Exists(fileName))
 			{
 				_dptLines.Clear();
 				LoadDPTDialog();
@@ -548,7 +560,7 @@ namespace NinjaTrader.TORDETOR
 					string[] lines				= fileData.Split('|');
 					foreach (string line in lines)
 					{
-                        string[] symbols = line.Split(',');
+                        string[] symbols = Array.ConvertAll(line.Split(','), UnescapeField);
 
 						if (symbols.Length == 3)
 						{
@@ -616,7 +628,7 @@ namespace NinjaTrader.TORDETOR
 			}
 			catch (Exception ex)
 			{
-				ex.ToString();
+				MessageBox.Show(ex.Message);
 			}
 		}
 

@@ -81,7 +81,7 @@ namespace TORDETOR.Tests
 			return LeaveRow(row);
 		}
 
-		/// <summary>Answers the next file dialog with the file name, as the user would.</summary>
+		/// <summary>Answers the next file dialog with the file name, as the user would, or cancels it (null).</summary>
 		private static void AnswerFileDialog(string fileName)
 		{
 			Form owner = Application.OpenForms.Cast<Form>().Last();
@@ -92,8 +92,9 @@ namespace TORDETOR.Tests
 				if (dialog == null)
 					return;
 				timer.Stop();
-				Find<ComboBox>(dialog).First(c => !c.Text.Contains("(")).Text = fileName;
-				Find<Button>(dialog).First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+				if (fileName != null)
+					Find<ComboBox>(dialog).First(c => !c.Text.Contains("(")).Text = fileName;
+				Find<Button>(dialog).First(b => fileName == null ? b.Text == "Cancel" : b.Text == "Save" || b.Text == "Open").PerformClick();
 			};
 			timer.Start();
 		}
@@ -239,6 +240,36 @@ namespace TORDETOR.Tests
 			Click("btnParamWindow");
 			Assert.Equal(saved, _dpt.PlanFile);
 			File.Delete(saved);
+		}
+
+		[Fact]
+		public void NotesWithCommasAndBarsAreSavedAndReadBackWhole()
+		{
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".otp");
+			Open(Plan);
+			Click("btnParamWindow");
+			Grid["colNotes", 0].Value = "Top, first";
+			Dialog.Controls["txtNotes"].Text = "Sell 4501.50, buy 4500.50 | else wait";
+
+			AnswerFileDialog(saved);
+			((Button)Dialog.Controls["btnSave"]).PerformClick();
+			Click("btnReload");
+			Assert.Contains("4501.5,Blue,Solid,Top, first,0", Lines());
+			Assert.Equal("Sell 4501.50, buy 4500.50 | else wait", Dialog.Controls["txtNotes"].Text);
+			File.Delete(saved);
+		}
+
+		[Fact]
+		public void CancellingLoadKeepsTheEditedLevels()
+		{
+			Open(Plan);
+			Click("btnParamWindow");
+			AddRow("4500.75");
+
+			AnswerFileDialog(null);
+			((Button)Dialog.Controls["btnLoad"]).PerformClick();
+			Assert.Contains("4500.75", Lines());
+			Assert.Equal(5, Grid.Rows.Count);
 		}
 
 		[Fact]

@@ -331,7 +331,7 @@ namespace NinjaTrader.Indicator
 			}
 			set
 			{
-				_levelBandOpacity = value;
+				_levelBandOpacity = Math.Min(255, Math.Max(0, value));
 			}
 		}
 
@@ -452,15 +452,18 @@ namespace NinjaTrader.Indicator
 							Pen pen = new Pen(colorH, Convert.ToSingle(((_levelBandHighlightWidth * 2) + 6)));
 							pen.DashStyle = _levelBandHighlightStyle;
 							graphics.DrawLine(pen, new Point(bounds.X, yLine), new Point(bounds.Width,yLine));
+							pen.Dispose();
 						}
 						Pen pens;
 						pens = new Pen(color, 2);
 						pens.DashStyle = priceLine.Style;
 						graphics.DrawLine(pens, new Point(bounds.X, yLine), new Point(bounds.Width,yLine));
+						pens.Dispose();
 						PlanDraw(graphics, bounds, yLine,  priceLine.Price, priceLine.Notes, color);													
 													  
                     }
 					}
+					font.Dispose();
                 }
 				catch(Exception ex)
 				{
@@ -555,6 +558,7 @@ namespace NinjaTrader.Indicator
 					break;
 				}
 			}
+			font.Dispose();
 		}
 
         int PriceLabel(Graphics graphics, Point point1, String price1, Color color ,Font font)
@@ -567,9 +571,12 @@ namespace NinjaTrader.Indicator
             myArray.Add(new Point(point1.X - width, point1.Y + font.Height));
             myArray.Add(new Point(point1.X - width - (font.Height / 2), point1.Y + (font.Height / 2)));
             myArray.Add(new Point(point1.X - width, point1.Y));
-            graphics.FillPolygon(new SolidBrush(ChartControl.BackColor), myArray.ToArray());
-            graphics.DrawPolygon(new Pen(color), myArray.ToArray());
-            graphics.DrawString(price1,font, new SolidBrush(_labelTextColor), new Point(point1.X - width, point1.Y));
+            using (SolidBrush back = new SolidBrush(ChartControl.BackColor))
+                graphics.FillPolygon(back, myArray.ToArray());
+            using (Pen pen = new Pen(color))
+                graphics.DrawPolygon(pen, myArray.ToArray());
+            using (SolidBrush text = new SolidBrush(_labelTextColor))
+                graphics.DrawString(price1,font, text, new Point(point1.X - width, point1.Y));
             return width + (font.Height / 2);
         }
 		int NotesLabel(Graphics graphics, Point point1, String price1, Color color,Font font)
@@ -583,9 +590,12 @@ namespace NinjaTrader.Indicator
 			myArray.Add(new Point(point1.X + width, point1.Y + font.Height));
 			myArray.Add(new Point(point1.X + width + (font.Height / 2), point1.Y + (font.Height / 2)));
 			myArray.Add(new Point(point1.X + width, point1.Y));
-			graphics.FillPolygon(new SolidBrush(ChartControl.BackColor), myArray.ToArray());
-			graphics.DrawPolygon(new Pen(color), myArray.ToArray());
-			graphics.DrawString(price1,font, new SolidBrush(_labelTextColor), new Point(point1.X, point1.Y));
+			using (SolidBrush back = new SolidBrush(ChartControl.BackColor))
+				graphics.FillPolygon(back, myArray.ToArray());
+			using (Pen pen = new Pen(color))
+				graphics.DrawPolygon(pen, myArray.ToArray());
+			using (SolidBrush text = new SolidBrush(_labelTextColor))
+				graphics.DrawString(price1,font, text, new Point(point1.X, point1.Y));
             return width + (font.Height / 2);
         }
 
@@ -705,6 +715,7 @@ namespace NinjaTrader.Indicator
 						((OFADPTDialog)Item[0]).DPTLineRemoved -= RemoveDPTLine;
 						((OFADPTDialog)Item[0]).DPTFileLoaded -= PlanRefresh;
 					}
+					Item[0].Dispose();
 				}
 			}
 			else
@@ -849,7 +860,7 @@ namespace NinjaTrader.Indicator
 					string[] data = text.Split(new char[] { '|' });
 					foreach(string line in data)
 					{	
-						string[] param = line.Split(new char[] { ',' });
+						string[] param = Array.ConvertAll(line.Split(new char[] { ',' }), OFADPTDialog.UnescapeField);
 						if (param.Length == 3)
 						{
         					double priceLine = 0;
@@ -907,7 +918,7 @@ namespace NinjaTrader.Indicator
 			}
 			catch (Exception ex)
 			{
-
+				Log("DPT File " + filename + ": " + ex.Message, LogLevel.Error);
 			}
         }// End load file
 
