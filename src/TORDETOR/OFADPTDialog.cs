@@ -128,15 +128,14 @@ namespace NinjaTrader.TORDETOR
 		
 		private decimal TickValueToDecimalValue(string strValue)
 		{
-			string strPrice			= strValue;
-			var strNinthTick		= Convert.ToInt32(strPrice.Substring(strPrice.IndexOf('\'') + 1));
+			var fractional			= Convert.ToInt32(strValue.Substring(strValue.IndexOf('\'') + 1));
 			double tickSize			= _instrument.MasterInstrument.TickSize;
-			var whole32s			= Convert.ToInt32(strPrice.Substring(0, strPrice.IndexOf('\'')));
+			var wholeNum			= Convert.ToInt32(strValue.Substring(0, strValue.IndexOf('\'')));
 			
 			if (tickSize == 0.03125)
-				strNinthTick *= 10;
+				fractional *= 10;
 			
-			return Convert.ToDecimal(strNinthTick) / 320 + whole32s;
+			return Convert.ToDecimal(fractional) / 320 + wholeNum;
 
 		}
 
@@ -259,8 +258,7 @@ namespace NinjaTrader.TORDETOR
 
 		private void Save()
 		{
-			string fileName = "";
-			fileName		= DisplaySaveFileDialog();
+			string fileName = DisplaySaveFileDialog();
 
 			if (fileName != string.Empty)
 			{
@@ -336,25 +334,25 @@ namespace NinjaTrader.TORDETOR
 						}
 						else if (symbols.Length == 4)
 						{
-							long glInuxID = Convert.ToInt64(symbols[3]);
+							long lineIndex = Convert.ToInt64(symbols[3]);
 
-							if (_indexCounter < glInuxID)
-								_indexCounter		= glInuxID;
+							if (_indexCounter < lineIndex)
+								_indexCounter		= lineIndex;
 
 							if (!symbols[0].Contains('\''))
 							{
-								string tesvr = _instrument.MasterInstrument.FormatPrice(Convert.ToDouble(symbols[0]));
-								grdDptEntry.Rows.Add(new object[] { tesvr, Color.FromName(symbols[1]), DashStyle.Solid, symbols[2], symbols[3] });
+								string priceText = _instrument.MasterInstrument.FormatPrice(Convert.ToDouble(symbols[0]));
+								grdDptEntry.Rows.Add(new object[] { priceText, Color.FromName(symbols[1]), DashStyle.Solid, symbols[2], symbols[3] });
 							}
 							else
 								grdDptEntry.Rows.Add(new object[] { symbols[0], Color.FromName(symbols[1]), DashStyle.Solid, symbols[2], symbols[3] });
 						}
 						else if (symbols.Length == 5)
 						{
-							long glInuxID = Convert.ToInt64(symbols[4]);
+							long lineIndex = Convert.ToInt64(symbols[4]);
 
-							if (_indexCounter < glInuxID)
-								_indexCounter		= glInuxID;
+							if (_indexCounter < lineIndex)
+								_indexCounter		= lineIndex;
 
 							if (!symbols[0].Contains('\''))
 								grdDptEntry.Rows.Add(new object[] { _instrument.MasterInstrument.FormatPrice(Convert.ToDouble(symbols[0])), Color.FromName(symbols[1]), (DashStyle)Enum.Parse(typeof(DashStyle), symbols[2]), symbols[3], symbols[4] });
@@ -387,13 +385,13 @@ namespace NinjaTrader.TORDETOR
 				for(int index = 0; index < _dptLines.Count; index++)
 				{
 					DPTLine dptLine	= _dptLines[index];
-					long glInuxID	= dptLine.Index;
+					long lineIndex	= dptLine.Index;
 
-					if (_indexCounter < glInuxID)
-						_indexCounter	= glInuxID;
+					if (_indexCounter < lineIndex)
+						_indexCounter	= lineIndex;
 
-					string tesvr = _instrument.MasterInstrument.FormatPrice(dptLine.Price);
-					grdDptEntry.Rows.Add(new object[] { tesvr, dptLine.Color, dptLine.Style, dptLine.Notes, dptLine.Index });
+					string priceText = _instrument.MasterInstrument.FormatPrice(dptLine.Price);
+					grdDptEntry.Rows.Add(new object[] { priceText, dptLine.Color, dptLine.Style, dptLine.Notes, dptLine.Index });
 				}
 				ValidateTextBoxNotes();
 				if (_dptLines.Count > 0)
@@ -487,7 +485,7 @@ namespace NinjaTrader.TORDETOR
 			return fileName;
 		}
 
-		private void ColorPickerColumn()
+		private void AddColorPickerColumn()
 		{
 		    ColorPickerColumn colorColumn = new ColorPickerColumn
 		                                    {
@@ -501,7 +499,7 @@ namespace NinjaTrader.TORDETOR
 			grdDptEntry.Rows[0].Cells["Color"].Value	= _defaultColor;
 		}
 
-		private void LineStylePickerColumn()
+		private void AddLineStylePickerColumn()
 		{
 		    LineStylePickerColumn lineStyleColumn = new LineStylePickerColumn
 		                                            {
@@ -517,8 +515,7 @@ namespace NinjaTrader.TORDETOR
 
 		private void btnLoad_Click(object sender, System.EventArgs e)
 		{
-			string fileName = "";
-			fileName = DisplayOpenFileDialog();
+			string fileName = DisplayOpenFileDialog();
 
 			if (fileName != string.Empty && File.Exists(fileName))
 			{
@@ -581,10 +578,10 @@ namespace NinjaTrader.TORDETOR
 						}
 						else if (symbols.Length == 4)
 						{
-							long glInuxID = Convert.ToInt64(symbols[3]);
+							long lineIndex = Convert.ToInt64(symbols[3]);
 
-							if (_indexCounter < glInuxID)
-								_indexCounter		= glInuxID;
+							if (_indexCounter < lineIndex)
+								_indexCounter		= lineIndex;
 
 							double price			= 0;
 							if (symbols[0].Contains("'"))
@@ -603,9 +600,9 @@ namespace NinjaTrader.TORDETOR
 						}
 						else if (symbols.Length == 5)
 						{
-							long glInuxID			= Convert.ToInt64(symbols[4]);
-							if (_indexCounter < glInuxID)
-								_indexCounter		= glInuxID;
+							long lineIndex			= Convert.ToInt64(symbols[4]);
+							if (_indexCounter < lineIndex)
+								_indexCounter		= lineIndex;
 
 							double price			= 0;
 							if (symbols[0].Contains("'"))
@@ -644,11 +641,11 @@ namespace NinjaTrader.TORDETOR
 		
 		private void OFADPTDialog_Load(object sender, System.EventArgs e)
 		{
-			ColorPickerColumn();
-			LineStylePickerColumn();
+			AddColorPickerColumn();
+			AddLineStylePickerColumn();
 			DPTDialogLoad();
 			CheckNewRow();
-			CheckNewRow1();
+			CheckNewRowStyle();
 		}
 
 		private void CheckNewRow()
@@ -664,7 +661,7 @@ namespace NinjaTrader.TORDETOR
 			}
 		}
 
-		private void CheckNewRow1()
+		private void CheckNewRowStyle()
 		{
 			int count = grdDptEntry.Rows.Count;
 
