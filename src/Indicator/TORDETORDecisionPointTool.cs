@@ -342,22 +342,22 @@ namespace NinjaTrader.Indicator
 		/// <returns></returns>
 		public override object Clone() 
 		{
-			TORDETORDecisionPointTool toolStripButtonDecisionPoints = (TORDETORDecisionPointTool)base.Clone();
-			toolStripButtonDecisionPoints.NewLevelBand = _newLevelBand;
-			toolStripButtonDecisionPoints.PlanFile = _planFile;
-			toolStripButtonDecisionPoints.PlanAttachTo = _planAttachTo;
-			toolStripButtonDecisionPoints.ShowAdjustmentControls = _showAdjustmentControls;
-			toolStripButtonDecisionPoints.LevelBandFontSize = _levelBandFontSize;
-			toolStripButtonDecisionPoints.LevelBandHighlight = _levelBandHighlight;
-			toolStripButtonDecisionPoints.LevelBandHighlightOpacity = _levelBandHighlightOpacity;
-			toolStripButtonDecisionPoints.LevelBandHighlightStyle = _levelBandHighlightStyle;
-			toolStripButtonDecisionPoints.LevelBandHighlightWidth = _levelBandHighlightWidth;
-			toolStripButtonDecisionPoints.LabelTextColor = _labelTextColor;
-			toolStripButtonDecisionPoints.LevelBandOpacity = _levelBandOpacity;
-			toolStripButtonDecisionPoints.ShowHideParamWindowButton = _showHideParamWindowButton;
-			toolStripButtonDecisionPoints.ReloadButton = _reloadButton;
-			toolStripButtonDecisionPoints.ShowHidePriceLevelButton = _showHidePriceLevelButton;
-			return toolStripButtonDecisionPoints; 
+			TORDETORDecisionPointTool clone = (TORDETORDecisionPointTool)base.Clone();
+			clone.NewLevelBand = _newLevelBand;
+			clone.PlanFile = _planFile;
+			clone.PlanAttachTo = _planAttachTo;
+			clone.ShowAdjustmentControls = _showAdjustmentControls;
+			clone.LevelBandFontSize = _levelBandFontSize;
+			clone.LevelBandHighlight = _levelBandHighlight;
+			clone.LevelBandHighlightOpacity = _levelBandHighlightOpacity;
+			clone.LevelBandHighlightStyle = _levelBandHighlightStyle;
+			clone.LevelBandHighlightWidth = _levelBandHighlightWidth;
+			clone.LabelTextColor = _labelTextColor;
+			clone.LevelBandOpacity = _levelBandOpacity;
+			clone.ShowHideParamWindowButton = _showHideParamWindowButton;
+			clone.ReloadButton = _reloadButton;
+			clone.ShowHidePriceLevelButton = _showHidePriceLevelButton;
+			return clone; 
 		}
 		#endregion
 		
@@ -475,14 +475,14 @@ namespace NinjaTrader.Indicator
 		void PlanDraw(Graphics graphics, Rectangle rec, int yLine, double price, string notes, Color color)
 		{
 			Font font = new Font(ChartControl.Font.FontFamily, (float)_levelBandFontSize);
-			string left = Instrument.MasterInstrument.FormatPrice(price) + " *";
+			string priceText = Instrument.MasterInstrument.FormatPrice(price) + " *";
 			Point point = new Point();
 			switch (_dPTLabelAlignment)
 			{
 				case  DPTLabelAlignment.PriceOnRightNoteOnLeft:
 				{
 					point = new Point(rec.Width, yLine - (font.Height / 2));
-					PriceLabel(graphics, point, left, color, font);
+					PriceLabel(graphics, point, priceText, color, font);
 					if (!String.IsNullOrEmpty(notes))
 					{					
 						point = new Point(rec.X, yLine - (font.Height / 2));																	
@@ -494,7 +494,7 @@ namespace NinjaTrader.Indicator
 				{					
 
 					point = new Point(rec.X, yLine - (font.Height / 2));																	
-					NotesLabel(graphics, point, left, color, font);                                                                   					
+					NotesLabel(graphics, point, priceText, color, font);                                                                   					
 					if (!String.IsNullOrEmpty(notes))
 					{
 						point = new Point(rec.Width, yLine - (font.Height / 2));
@@ -505,7 +505,7 @@ namespace NinjaTrader.Indicator
 				case DPTLabelAlignment.PriceNoteOnRight:
 				{
 					point = new Point(rec.Width, yLine - (font.Height / 2));
-					int x = PriceLabel(graphics, point,  left, color, font);
+					int x = PriceLabel(graphics, point,  priceText, color, font);
 					if (!String.IsNullOrEmpty(notes))
 					{
 						point = new Point(rec.Width - x, yLine - (font.Height / 2));
@@ -516,7 +516,7 @@ namespace NinjaTrader.Indicator
 				case DPTLabelAlignment.PriceNoteOnLeft:
 				{														
 					point = new Point(rec.X, yLine - (font.Height / 2));
-					int x = NotesLabel(graphics, point,left, color, font);                                                                   
+					int x = NotesLabel(graphics, point,priceText, color, font);                                                                   
 					if (!String.IsNullOrEmpty(notes))
 					{
 						point = new Point(rec.X + x, yLine - (font.Height / 2));																					
@@ -561,41 +561,41 @@ namespace NinjaTrader.Indicator
 			font.Dispose();
 		}
 
-        int PriceLabel(Graphics graphics, Point point1, String price1, Color color ,Font font)
+        int PriceLabel(Graphics graphics, Point point, String label, Color color ,Font font)
         {
-            SizeF size = graphics.MeasureString(price1, font);
+            SizeF size = graphics.MeasureString(label, font);
             int width = (int)size.Width;            
             List<Point> myArray = new List<Point>();
-            myArray.Add(point1);
-            myArray.Add(new Point(point1.X, point1.Y + font.Height));
-            myArray.Add(new Point(point1.X - width, point1.Y + font.Height));
-            myArray.Add(new Point(point1.X - width - (font.Height / 2), point1.Y + (font.Height / 2)));
-            myArray.Add(new Point(point1.X - width, point1.Y));
+            myArray.Add(point);
+            myArray.Add(new Point(point.X, point.Y + font.Height));
+            myArray.Add(new Point(point.X - width, point.Y + font.Height));
+            myArray.Add(new Point(point.X - width - (font.Height / 2), point.Y + (font.Height / 2)));
+            myArray.Add(new Point(point.X - width, point.Y));
             using (SolidBrush back = new SolidBrush(ChartControl.BackColor))
                 graphics.FillPolygon(back, myArray.ToArray());
             using (Pen pen = new Pen(color))
                 graphics.DrawPolygon(pen, myArray.ToArray());
             using (SolidBrush text = new SolidBrush(_labelTextColor))
-                graphics.DrawString(price1,font, text, new Point(point1.X - width, point1.Y));
+                graphics.DrawString(label,font, text, new Point(point.X - width, point.Y));
             return width + (font.Height / 2);
         }
-		int NotesLabel(Graphics graphics, Point point1, String price1, Color color,Font font)
+		int NotesLabel(Graphics graphics, Point point, String label, Color color,Font font)
         {
-			SizeF size = graphics.MeasureString(price1, font);
+			SizeF size = graphics.MeasureString(label, font);
             int width = (int)size.Width;            
 			List<Point> myArray = new List<Point>();
 	   
-			myArray.Add(point1);
-			myArray.Add(new Point(point1.X, point1.Y + font.Height));
-			myArray.Add(new Point(point1.X + width, point1.Y + font.Height));
-			myArray.Add(new Point(point1.X + width + (font.Height / 2), point1.Y + (font.Height / 2)));
-			myArray.Add(new Point(point1.X + width, point1.Y));
+			myArray.Add(point);
+			myArray.Add(new Point(point.X, point.Y + font.Height));
+			myArray.Add(new Point(point.X + width, point.Y + font.Height));
+			myArray.Add(new Point(point.X + width + (font.Height / 2), point.Y + (font.Height / 2)));
+			myArray.Add(new Point(point.X + width, point.Y));
 			using (SolidBrush back = new SolidBrush(ChartControl.BackColor))
 				graphics.FillPolygon(back, myArray.ToArray());
 			using (Pen pen = new Pen(color))
 				graphics.DrawPolygon(pen, myArray.ToArray());
 			using (SolidBrush text = new SolidBrush(_labelTextColor))
-				graphics.DrawString(price1,font, text, new Point(point1.X, point1.Y));
+				graphics.DrawString(label,font, text, new Point(point.X, point.Y));
             return width + (font.Height / 2);
         }
 
@@ -810,16 +810,16 @@ namespace NinjaTrader.Indicator
 			{
 				if (Item[0] is OFADPTDialog)
 			    {
-						OFADPTDialog OFADPTDialog = (Item[0] as OFADPTDialog);
-						if (OFADPTDialog != null )
+						OFADPTDialog dialog = (Item[0] as OFADPTDialog);
+						if (dialog != null )
 						{
-					        if (OFADPTDialog.FileName != string.Empty)
+					        if (dialog.FileName != string.Empty)
 					        {
 								_dptLines.Clear();
-				    			LoadDPTLines(OFADPTDialog.FileName);
+				    			LoadDPTLines(dialog.FileName);
 				
 						    }
-							OFADPTDialog.DPTDialogLoad();
+							dialog.DPTDialogLoad();
 					    }
 			    }
 			}
@@ -831,11 +831,9 @@ namespace NinjaTrader.Indicator
 			_showPriceLevelLines = !_showPriceLevelLines;
 		}
 		
-		decimal GetBinaryFormat(string priceString)
+		decimal TickValueToDecimalValue(string text)
 		{
-			string text = priceString;
 			int fractional = Convert.ToInt32(text.Substring(text.IndexOf('\'') + 1));
-			string dashText = text.Substring(text.IndexOf('\''));
 			double tickSize =  Bars.Instrument.MasterInstrument.TickSize;
 
 			int wholeNum = Convert.ToInt32(text.Substring(0, text.IndexOf('\'')));
@@ -866,7 +864,7 @@ namespace NinjaTrader.Indicator
         					double priceLine = 0;
         					if (param[0].Contains("'"))
         					{
-								  priceLine = Convert.ToDouble(GetBinaryFormat(param[0]));
+								  priceLine = Convert.ToDouble(TickValueToDecimalValue(param[0]));
 							}
 							else
 							{
@@ -885,7 +883,7 @@ namespace NinjaTrader.Indicator
 							double priceLine = 0;
         					if (param[0].Contains("'"))
         					{
-								  priceLine = Convert.ToDouble(GetBinaryFormat(param[0]));
+								  priceLine = Convert.ToDouble(TickValueToDecimalValue(param[0]));
 							}
 							else
 							{
@@ -903,7 +901,7 @@ namespace NinjaTrader.Indicator
 							double priceLine = 0;
 							if (param[0].Contains("'"))
 							{
-							  priceLine = Convert.ToDouble(GetBinaryFormat(param[0]));
+							  priceLine = Convert.ToDouble(TickValueToDecimalValue(param[0]));
 							}
 							else
 							{
