@@ -1881,7 +1881,7 @@ namespace NinjaTrader.Indicator
         #region TORDETOR SC logic data classification
         private void GetChartSetting(NinjaTrader.Data.TORDETORBarsType barsType)
         {
-            barsType.TORDETORLogicObject.Boolean_0 = showHighlightBBOLT;
+            barsType.TORDETORLogicObject.ShowHighlightBBOLT = showHighlightBBOLT;
             barsType.TORDETORLogicObject.ShowHighlightLastTrade = showHighlightLastTrade;
             barsType.TORDETORLogicObject.LastTradeColor = lastTradeColor;
             barsType.TORDETORLogicObject.LastTradeOpacity = lastTradeOpacity;

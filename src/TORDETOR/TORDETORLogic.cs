@@ -141,7 +141,7 @@ namespace NinjaTrader.TORDETOR
         public double InitiatingThreshold { get { return _dcITV; } }
         public double TerminatingThreshold { get { return _dcTTV; } }
         private bool _showHBBOLT;
-        public bool Boolean_0
+        public bool ShowHighlightBBOLT
         {
             set { _showHBBOLT = value; }
         }
