@@ -44,7 +44,7 @@ namespace NinjaTrader.TORDETOR
 		private void OFADCColorDialog_Load(object sender, EventArgs e)
 		{
 			OFADCColorParameter p = _parameterValue;
-			int[] sizes = { p.SizeColor1, p.SizeColor2, p.SizeColor3, p.SizeColor4, p.SizeColor5, p.SizeColor6, p.SizeColor7, p.SizeColor8, p.SizeColor9, p.Int32_0 };
+			int[] sizes = { p.SizeColor1, p.SizeColor2, p.SizeColor3, p.SizeColor4, p.SizeColor5, p.SizeColor6, p.SizeColor7, p.SizeColor8, p.SizeColor9, p.SizeColor10 };
 			bool[] shows = { p.ShowZeroColor, p.ShowStrongColor, p.ShowWeakColor, p.ShowPositiveColor, p.ShowNegativeColor };
 
 			for (int i = 0; i < 10; i++)
@@ -113,7 +113,7 @@ namespace NinjaTrader.TORDETOR
 				SizeColor7 = (int)_sizeBoxes[6].Value,
 				SizeColor8 = (int)_sizeBoxes[7].Value,
 				SizeColor9 = (int)_sizeBoxes[8].Value,
-				Int32_0 = (int)_sizeBoxes[9].Value,
+				SizeColor10 = (int)_sizeBoxes[9].Value,
 				ShowZeroColor = _showBoxes[0].Checked,
 				ShowStrongColor = _showBoxes[1].Checked,
 				ShowWeakColor = _showBoxes[2].Checked,

@@ -31,7 +31,7 @@ namespace NinjaTrader.TORDETOR
 			SizeColor7 = 8;
 			SizeColor8 = 8;
 			SizeColor9 = 8;
-			Int32_0 = 8;
+			SizeColor10 = 8;
 
 			ShowZeroColor = true;
 			ShowStrongColor = true;
@@ -101,7 +101,8 @@ namespace NinjaTrader.TORDETOR
 		public int SizeColor9 { get; set; }
 
 		private int sizeColor10;
-		public int Int32_0 
+		[System.Xml.Serialization.XmlElement("Int32_0")]
+		public int SizeColor10
 		{
 			get { return sizeColor10; }
 			set { sizeColor10 = value; }

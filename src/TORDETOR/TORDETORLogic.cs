@@ -686,7 +686,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color10);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.Int32_0, chartControl.Font.Style);
+                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor10, chartControl.Font.Style);
                 }
 
                 int rowY = chartControl.GetYByValue(bars, row.PriceScale) - yMargin;
