@@ -1762,13 +1762,13 @@ namespace NinjaTrader.Indicator
                 #region TORDETOR SC logic data classification
                 if (ChartControl != null && Bars != null)
                 {
-                    int num = 0;
+                    int ninjaCount = 0;
                     for (int i = 0; i < ChartControl.Indicators.Length; i++)
                     {
                         if (ChartControl.Indicators[i].Name == " TORDETOR/Ninja")
                         {
-                            num++;
-                            if (num > 1)
+                            ninjaCount++;
+                            if (ninjaCount > 1)
                             {
                                 _isDuplicate = true;
                                 return;
