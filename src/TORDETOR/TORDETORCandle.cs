@@ -125,14 +125,12 @@ namespace NinjaTrader.TORDETOR
         {
             int bottom = 0;
             long key = 0;
-            double test = 0;
 
             if (last > _close)
             {
                 bottom = System.Convert.ToInt32((last - _close) / tick);
                 for (int i = 1; i < bottom; i++)
                 {
-                    test = (_close + (tick * i));
                     key = System.Convert.ToInt64((_close + (tick * i)) * MULTIPLR);
 
                     TORDETORCandleRow row = new TORDETORCandleRow();
@@ -155,7 +153,6 @@ namespace NinjaTrader.TORDETOR
                     bottom = System.Convert.ToInt32((_close - last) / tick);
                     for (int i = 1; i < bottom; i++)
                     {
-                        test = (_close - (tick * i));
                         key = System.Convert.ToInt64((_close - (tick * i)) * MULTIPLR);
 
                         TORDETORCandleRow row = new TORDETORCandleRow();
