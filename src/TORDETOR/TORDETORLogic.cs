@@ -516,7 +516,7 @@ namespace NinjaTrader.TORDETOR
                 if (_dcBodyDownBackgroundColor != Color.Transparent)
                     if (_showGradientColorNinja)
                     {
-                        brush = new LinearGradientBrush(bodyRect, _dcBodyDownBackgroundColor, Color.White, ((float)0));
+                        brush = new LinearGradientBrush(bodyRect, _dcBodyDownBackgroundColor, Color.White, 0f);
                     }
                     else
                     {
@@ -1582,10 +1582,8 @@ namespace NinjaTrader.TORDETOR
 
             int barX = chartControl.GetXByBarIdx(bars, barIndex) - halfWidth;
 
-            foreach (double rowPriceScale in prices)
+            foreach (double price in prices)
             {
-                double price = (double)rowPriceScale;
-
                 int rowY = chartControl.GetYByValue(bars, price) - yMargin;
                 Rectangle rowRect = new Rectangle(barX, rowY, halfWidth * 2, height);
                 float gradientAngle = 183;
@@ -2048,9 +2046,8 @@ namespace NinjaTrader.TORDETOR
                 {
                     bgColor = VolumeClusterColors.VANeutralColor;
                 }
-                foreach (double rowPriceScale in valueAreaPrices)
+                foreach (double price in valueAreaPrices)
                 {
-                    double price = (double)rowPriceScale;
                     SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
@@ -2073,9 +2070,8 @@ namespace NinjaTrader.TORDETOR
                 {
                     bgColor = VolumeClusterColors.ClusterNeutralColor;
                 }
-                foreach (double rowPriceScale in clusterAreaPrices)
+                foreach (double price in clusterAreaPrices)
                 {
-                    double price = (double)rowPriceScale;
                     SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
@@ -2167,18 +2163,12 @@ namespace NinjaTrader.TORDETOR
         {
             primaryPrices = new List<double>();
 
-            double val1 = 0;
-            val = val1;
-            double val2 = 0;
-            cal = val2;
-            double val3 = 0;
-            cah = val3;
-            double val4 = 0;
-            vah = val4;
-            double val5 = 0;
-            vwap = val5;
-            double val6 = 0;
-            vpoc = val6;
+            val = 0;
+            cal = 0;
+            cah = 0;
+            vah = 0;
+            vwap = 0;
+            vpoc = 0;
             CalucateProfile(barIndex, TickSize, candle, vap, vca, bars, out vpoc, out vwap, out vah, out val, out cah, out cal, out clusterAreaPrices, out valueAreaPrices);
 
 
@@ -2279,14 +2269,12 @@ namespace NinjaTrader.TORDETOR
 
         private double GetHigh(Bars bars, int index)
         {
-            double retVal = bars.GetHigh(index);
-            return retVal;
+            return bars.GetHigh(index);
         }
 
         private double GetLow(Bars bars, int index)
         {
-            double retVal = bars.GetLow(index);
-            return retVal;
+            return bars.GetLow(index);
         }
 
         private void CalucateProfile(int barIndex, double instrumentTickSize, TORDETORCandle candle, int vap, int vca, Bars bars, out double vpoc, out double vwap, out double vah, out double val, out double cah, out double cal, out List<double> clusterAreaPrices, out List<double> valueAreaPrices)
@@ -2457,14 +2445,14 @@ namespace NinjaTrader.TORDETOR
             if (indexUp >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(indexUp);
-                vah = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                vah = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             val = 0;
             if (indexDn >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(indexDn);
-                val = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                val = volumeProfileRowAdd.Key / MULTIPLR;
             }
             for (int y = 0; y <= (indexUp - indexDn); y++)
             {
@@ -2475,7 +2463,7 @@ namespace NinjaTrader.TORDETOR
             if (pocindex >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(pocindex);
-                vpoc = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                vpoc = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             vwap = 0;
@@ -2488,14 +2476,14 @@ namespace NinjaTrader.TORDETOR
             if (currentIndex >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(currentIndex);
-                cah = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                cah = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             cal = 0;
             if (currentIndexLow >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(currentIndexLow);
-                cal = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                cal = volumeProfileRowAdd.Key / MULTIPLR;
             }
             for (int y = 0; y <= (currentIndex - currentIndexLow); y++)
             {
