@@ -1939,7 +1939,7 @@ namespace NinjaTrader.TORDETOR
 
         }
 
-        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool _showGradientColor, OFAVC2ColorLogic _vc2ColorLogic, bool _showPOC, bool _showCluster, bool _showValueArea, bool _showVWAP, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
+        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool showGradientColor, OFAVC2ColorLogic colorLogic, bool showPOC, bool showCluster, bool showValueArea, bool showVWAP, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
         {
             Brush brush = null;
 
@@ -1958,7 +1958,7 @@ namespace NinjaTrader.TORDETOR
             Color bgColor = OFAVC2ColorPrameter.Primery;
             string color = string.Empty;
 
-            switch (_vc2ColorLogic)
+            switch (colorLogic)
             {
                 #region ClusterLogic
                 case OFAVC2ColorLogic.ClusterLogic:
@@ -2028,9 +2028,9 @@ namespace NinjaTrader.TORDETOR
                     #endregion
             }
 
-            if (_showValueArea)
+            if (showValueArea)
             {
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.Color_1;
                 }
@@ -2048,13 +2048,13 @@ namespace NinjaTrader.TORDETOR
                 }
                 foreach (double price in valueAreaPrices)
                 {
-                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
+                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
 
-            if (_showCluster)
+            if (showCluster)
             {
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.ClusterBuyColor;
                 }
@@ -2072,11 +2072,11 @@ namespace NinjaTrader.TORDETOR
                 }
                 foreach (double price in clusterAreaPrices)
                 {
-                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
+                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
 
-            if (_showPOC)
+            if (showPOC)
             {
                 if (color.Equals("Buy"))
                 {
@@ -2091,15 +2091,15 @@ namespace NinjaTrader.TORDETOR
                     bgColor = VolumeClusterColors.POCNeutralColor;
                 }
 
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.Color_0;
                 }
 
-                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);
+                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);
             }
 
-            if (_showVWAP)
+            if (showVWAP)
             {
                 if (color.Equals("Buy"))
                 {
@@ -2114,17 +2114,17 @@ namespace NinjaTrader.TORDETOR
                     bgColor = VolumeClusterColors.VwapNeutralColor;
                 }
 
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.VwapBuyColor;
                 }
 
-                if ((vwap == vpoc && _showPOC) || (vwap == cah && _showCluster || vwap == cal && _showCluster))
+                if ((vwap == vpoc && showPOC) || (vwap == cah && showCluster || vwap == cal && showCluster))
                 {
                     halfWidth = halfWidth / 2;
                 }
 
-                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, vwap, bgColor);
+                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, vwap, bgColor);
             }
         }
 
