@@ -599,8 +599,8 @@ namespace NinjaTrader.TORDETOR
             if (_dcIsNarrow)
                 return;
 
-            Font netFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
-            Font cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
+            Font bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
+            Font askFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
@@ -617,21 +617,21 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color1);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor1, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor1, chartControl.Font.Style);
                 }
                 else if (row.BidRatio >= _dcITV && _dcColors.ShowStrongColor)
                 {
                     isBidColorified = true;
 
                     bidBrush = new SolidBrush(_dcColors.Color2);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor2, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor2, chartControl.Font.Style);
                 }
                 else if (row.BidRatio <= _dcTTV && _dcColors.ShowWeakColor)
                 {
                     isBidColorified = true;
 
                     bidBrush = new SolidBrush(_dcColors.Color3);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor3, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor3, chartControl.Font.Style);
                 }
                 else if (row.BidRatio > 0 && row.BidRatio < _dcITV && _dcColors.ShowPositiveColor)
                 {
@@ -639,7 +639,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color4);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor4, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor4, chartControl.Font.Style);
                 }
                 else if (row.BidRatio > _dcTTV && row.BidRatio < 0 && _dcColors.ShowNegativeColor)
                 {
@@ -647,7 +647,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color5);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor5, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor5, chartControl.Font.Style);
                 }
 
                 if (row.AskRatio == 0 && _dcColors.ShowZeroColor)
@@ -656,21 +656,21 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color6);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor6, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor6, chartControl.Font.Style);
                 }
                 else if (row.AskRatio >= _dcITV && _dcColors.ShowStrongColor)
                 {
                     isAskColorified = true;
 
                     askBrush = new SolidBrush(_dcColors.Color7);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor7, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor7, chartControl.Font.Style);
                 }
                 else if (row.AskRatio <= _dcTTV && _dcColors.ShowWeakColor)
                 {
                     isAskColorified = true;
 
                     askBrush = new SolidBrush(_dcColors.Color8);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor8, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor8, chartControl.Font.Style);
                 }
                 else if (row.AskRatio > 0 && row.AskRatio < _dcITV && _dcColors.ShowPositiveColor)
                 {
@@ -678,7 +678,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color9);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor9, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor9, chartControl.Font.Style);
                 }
                 else if (row.AskRatio > _dcTTV && row.AskRatio < 0 && _dcColors.ShowNegativeColor)
                 {
@@ -686,7 +686,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color10);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor10, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor10, chartControl.Font.Style);
                 }
 
                 int rowY = chartControl.GetYByValue(bars, row.PriceScale) - yMargin;
@@ -700,13 +700,13 @@ namespace NinjaTrader.TORDETOR
                         {
                             long bidValue = candle.CandleRowsTradeFilteredBid[key];
                             if (bidValue > 0)
-                                graphics.DrawString(bidValue.ToString(), netFont, bidBrush, requiredRect, sf);
+                                graphics.DrawString(bidValue.ToString(), bidFont, bidBrush, requiredRect, sf);
                         }
                     }
                     else
                     {
                         if (_dcShowZeroValues || row.BidVolume > 0)
-                            graphics.DrawString(row.BidVolume.ToString(), netFont, bidBrush, requiredRect, sf);
+                            graphics.DrawString(row.BidVolume.ToString(), bidFont, bidBrush, requiredRect, sf);
                     }
                 }
 
@@ -720,13 +720,13 @@ namespace NinjaTrader.TORDETOR
                         {
                             long askValue = candle.CandleRowsTradeFilteredAsk[key];
                             if (askValue > 0)
-                                graphics.DrawString(askValue.ToString(), cotFont, askBrush, requiredRect, sf);
+                                graphics.DrawString(askValue.ToString(), askFont, askBrush, requiredRect, sf);
                         }
                     }
                     else
                     {
                         if (_dcShowZeroValues || row.AskVolume > 0)
-                            graphics.DrawString(row.AskVolume.ToString(), cotFont, askBrush, requiredRect, sf);
+                            graphics.DrawString(row.AskVolume.ToString(), askFont, askBrush, requiredRect, sf);
                     }
                 }
             }
@@ -741,8 +741,8 @@ namespace NinjaTrader.TORDETOR
             }
             if (_dcShowNet)
             {
-                Font netFont1 = new System.Drawing.Font(chartControl.Font.FontFamily, NetFontSize, chartControl.Font.Style);
-                Brush netBrush1 = new SolidBrush(NetFontColor);
+                Font netFont = new System.Drawing.Font(chartControl.Font.FontFamily, NetFontSize, chartControl.Font.Style);
+                Brush netBrush = new SolidBrush(NetFontColor);
                 int net = candle.NetVolume;
                 string texttodraw = net.ToString();
 
@@ -753,13 +753,13 @@ namespace NinjaTrader.TORDETOR
                     requiredRect = new Rectangle(barX, lowY + height + 2, availableWidth, height);
 
                 graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect);
-                graphics.DrawString(texttodraw, netFont1, netBrush1, requiredRect, sf);
+                graphics.DrawString(texttodraw, netFont, netBrush, requiredRect, sf);
             }
             if (_dcShowCot)
             {
                 string texttodraw = "";
-                Font cotFont1 = new System.Drawing.Font(chartControl.Font.FontFamily, CotFontSize, chartControl.Font.Style);
-                Brush cotBrush1 = new SolidBrush(CotFontColor);
+                Font cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, CotFontSize, chartControl.Font.Style);
+                Brush cotBrush = new SolidBrush(CotFontColor);
 
                 string cot = candle.CotVolume.ToString();
 
@@ -769,7 +769,7 @@ namespace NinjaTrader.TORDETOR
                 {
                     texttodraw = "/";
                     Font axisFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
-                    Brush axisBrush1 = new SolidBrush(chartControl.AxisColor);
+                    Brush axisBrush = new SolidBrush(chartControl.AxisColor);
 
                     if (candle.ProbeDirection == TORDETORDirection.Up)
                         requiredRect1 = new Rectangle(barX + availableWidth, highY - height, 6, height - 2);
@@ -777,7 +777,7 @@ namespace NinjaTrader.TORDETOR
                         requiredRect1 = new Rectangle(barX + availableWidth, lowY + height + 2, 6, height);
 
                     graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect1);
-                    graphics.DrawString(texttodraw, axisFont, axisBrush1, requiredRect1, sf);
+                    graphics.DrawString(texttodraw, axisFont, axisBrush, requiredRect1, sf);
 
                     availableWidth += 6;
                 }
@@ -788,7 +788,7 @@ namespace NinjaTrader.TORDETOR
                     requiredRect1 = new Rectangle(barX + availableWidth, lowY + height + 2, widthFromPercentage, height);
 
                 graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect1);
-                graphics.DrawString(cot, cotFont1, cotBrush1, requiredRect1, sf);
+                graphics.DrawString(cot, cotFont, cotBrush, requiredRect1, sf);
             }
         }
 
