@@ -1762,13 +1762,13 @@ namespace NinjaTrader.Indicator
                 #region TORDETOR SC logic data classification
                 if (ChartControl != null && Bars != null)
                 {
-                    int num = 0;
+                    int ninjaCount = 0;
                     for (int i = 0; i < ChartControl.Indicators.Length; i++)
                     {
                         if (ChartControl.Indicators[i].Name == " TORDETOR/Ninja")
                         {
-                            num++;
-                            if (num > 1)
+                            ninjaCount++;
+                            if (ninjaCount > 1)
                             {
                                 _isDuplicate = true;
                                 return;
@@ -1881,7 +1881,7 @@ namespace NinjaTrader.Indicator
         #region TORDETOR SC logic data classification
         private void GetChartSetting(NinjaTrader.Data.TORDETORBarsType barsType)
         {
-            barsType.TORDETORLogicObject.Boolean_0 = showHighlightBBOLT;
+            barsType.TORDETORLogicObject.ShowHighlightBBOLT = showHighlightBBOLT;
             barsType.TORDETORLogicObject.ShowHighlightLastTrade = showHighlightLastTrade;
             barsType.TORDETORLogicObject.LastTradeColor = lastTradeColor;
             barsType.TORDETORLogicObject.LastTradeOpacity = lastTradeOpacity;

@@ -141,7 +141,7 @@ namespace NinjaTrader.TORDETOR
         public double InitiatingThreshold { get { return _dcITV; } }
         public double TerminatingThreshold { get { return _dcTTV; } }
         private bool _showHBBOLT;
-        public bool Boolean_0
+        public bool ShowHighlightBBOLT
         {
             set { _showHBBOLT = value; }
         }
@@ -516,7 +516,7 @@ namespace NinjaTrader.TORDETOR
                 if (_dcBodyDownBackgroundColor != Color.Transparent)
                     if (_showGradientColorNinja)
                     {
-                        brush = new LinearGradientBrush(bodyRect, _dcBodyDownBackgroundColor, Color.White, ((float)0));
+                        brush = new LinearGradientBrush(bodyRect, _dcBodyDownBackgroundColor, Color.White, 0f);
                     }
                     else
                     {
@@ -599,8 +599,8 @@ namespace NinjaTrader.TORDETOR
             if (_dcIsNarrow)
                 return;
 
-            Font netFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
-            Font cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
+            Font bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
+            Font askFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
             StringFormat sf = new StringFormat();
             sf.Alignment = StringAlignment.Center;
             sf.LineAlignment = StringAlignment.Center;
@@ -617,21 +617,21 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color1);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor1, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor1, chartControl.Font.Style);
                 }
                 else if (row.BidRatio >= _dcITV && _dcColors.ShowStrongColor)
                 {
                     isBidColorified = true;
 
                     bidBrush = new SolidBrush(_dcColors.Color2);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor2, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor2, chartControl.Font.Style);
                 }
                 else if (row.BidRatio <= _dcTTV && _dcColors.ShowWeakColor)
                 {
                     isBidColorified = true;
 
                     bidBrush = new SolidBrush(_dcColors.Color3);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor3, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor3, chartControl.Font.Style);
                 }
                 else if (row.BidRatio > 0 && row.BidRatio < _dcITV && _dcColors.ShowPositiveColor)
                 {
@@ -639,7 +639,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color4);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor4, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor4, chartControl.Font.Style);
                 }
                 else if (row.BidRatio > _dcTTV && row.BidRatio < 0 && _dcColors.ShowNegativeColor)
                 {
@@ -647,7 +647,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         bidBrush = new SolidBrush(_dcColors.Color5);
-                    netFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor5, chartControl.Font.Style);
+                    bidFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor5, chartControl.Font.Style);
                 }
 
                 if (row.AskRatio == 0 && _dcColors.ShowZeroColor)
@@ -656,21 +656,21 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color6);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor6, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor6, chartControl.Font.Style);
                 }
                 else if (row.AskRatio >= _dcITV && _dcColors.ShowStrongColor)
                 {
                     isAskColorified = true;
 
                     askBrush = new SolidBrush(_dcColors.Color7);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor7, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor7, chartControl.Font.Style);
                 }
                 else if (row.AskRatio <= _dcTTV && _dcColors.ShowWeakColor)
                 {
                     isAskColorified = true;
 
                     askBrush = new SolidBrush(_dcColors.Color8);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor8, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor8, chartControl.Font.Style);
                 }
                 else if (row.AskRatio > 0 && row.AskRatio < _dcITV && _dcColors.ShowPositiveColor)
                 {
@@ -678,7 +678,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color9);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor9, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor9, chartControl.Font.Style);
                 }
                 else if (row.AskRatio > _dcTTV && row.AskRatio < 0 && _dcColors.ShowNegativeColor)
                 {
@@ -686,7 +686,7 @@ namespace NinjaTrader.TORDETOR
 
                     if (_dcColors.ColorCode == ColorCodeType.Custom)
                         askBrush = new SolidBrush(_dcColors.Color10);
-                    cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.Int32_0, chartControl.Font.Style);
+                    askFont = new System.Drawing.Font(chartControl.Font.FontFamily, _dcColors.SizeColor10, chartControl.Font.Style);
                 }
 
                 int rowY = chartControl.GetYByValue(bars, row.PriceScale) - yMargin;
@@ -700,13 +700,13 @@ namespace NinjaTrader.TORDETOR
                         {
                             long bidValue = candle.CandleRowsTradeFilteredBid[key];
                             if (bidValue > 0)
-                                graphics.DrawString(bidValue.ToString(), netFont, bidBrush, requiredRect, sf);
+                                graphics.DrawString(bidValue.ToString(), bidFont, bidBrush, requiredRect, sf);
                         }
                     }
                     else
                     {
                         if (_dcShowZeroValues || row.BidVolume > 0)
-                            graphics.DrawString(row.BidVolume.ToString(), netFont, bidBrush, requiredRect, sf);
+                            graphics.DrawString(row.BidVolume.ToString(), bidFont, bidBrush, requiredRect, sf);
                     }
                 }
 
@@ -720,13 +720,13 @@ namespace NinjaTrader.TORDETOR
                         {
                             long askValue = candle.CandleRowsTradeFilteredAsk[key];
                             if (askValue > 0)
-                                graphics.DrawString(askValue.ToString(), cotFont, askBrush, requiredRect, sf);
+                                graphics.DrawString(askValue.ToString(), askFont, askBrush, requiredRect, sf);
                         }
                     }
                     else
                     {
                         if (_dcShowZeroValues || row.AskVolume > 0)
-                            graphics.DrawString(row.AskVolume.ToString(), cotFont, askBrush, requiredRect, sf);
+                            graphics.DrawString(row.AskVolume.ToString(), askFont, askBrush, requiredRect, sf);
                     }
                 }
             }
@@ -741,8 +741,8 @@ namespace NinjaTrader.TORDETOR
             }
             if (_dcShowNet)
             {
-                Font netFont1 = new System.Drawing.Font(chartControl.Font.FontFamily, NetFontSize, chartControl.Font.Style);
-                Brush netBrush1 = new SolidBrush(NetFontColor);
+                Font netFont = new System.Drawing.Font(chartControl.Font.FontFamily, NetFontSize, chartControl.Font.Style);
+                Brush netBrush = new SolidBrush(NetFontColor);
                 int net = candle.NetVolume;
                 string texttodraw = net.ToString();
 
@@ -753,13 +753,13 @@ namespace NinjaTrader.TORDETOR
                     requiredRect = new Rectangle(barX, lowY + height + 2, availableWidth, height);
 
                 graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect);
-                graphics.DrawString(texttodraw, netFont1, netBrush1, requiredRect, sf);
+                graphics.DrawString(texttodraw, netFont, netBrush, requiredRect, sf);
             }
             if (_dcShowCot)
             {
                 string texttodraw = "";
-                Font cotFont1 = new System.Drawing.Font(chartControl.Font.FontFamily, CotFontSize, chartControl.Font.Style);
-                Brush cotBrush1 = new SolidBrush(CotFontColor);
+                Font cotFont = new System.Drawing.Font(chartControl.Font.FontFamily, CotFontSize, chartControl.Font.Style);
+                Brush cotBrush = new SolidBrush(CotFontColor);
 
                 string cot = candle.CotVolume.ToString();
 
@@ -769,7 +769,7 @@ namespace NinjaTrader.TORDETOR
                 {
                     texttodraw = "/";
                     Font axisFont = new System.Drawing.Font(chartControl.Font.FontFamily, chartControl.Font.Size, chartControl.Font.Style);
-                    Brush axisBrush1 = new SolidBrush(chartControl.AxisColor);
+                    Brush axisBrush = new SolidBrush(chartControl.AxisColor);
 
                     if (candle.ProbeDirection == TORDETORDirection.Up)
                         requiredRect1 = new Rectangle(barX + availableWidth, highY - height, 6, height - 2);
@@ -777,7 +777,7 @@ namespace NinjaTrader.TORDETOR
                         requiredRect1 = new Rectangle(barX + availableWidth, lowY + height + 2, 6, height);
 
                     graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect1);
-                    graphics.DrawString(texttodraw, axisFont, axisBrush1, requiredRect1, sf);
+                    graphics.DrawString(texttodraw, axisFont, axisBrush, requiredRect1, sf);
 
                     availableWidth += 6;
                 }
@@ -788,7 +788,7 @@ namespace NinjaTrader.TORDETOR
                     requiredRect1 = new Rectangle(barX + availableWidth, lowY + height + 2, widthFromPercentage, height);
 
                 graphics.FillRectangle(new SolidBrush(chartControl.BackColor), requiredRect1);
-                graphics.DrawString(cot, cotFont1, cotBrush1, requiredRect1, sf);
+                graphics.DrawString(cot, cotFont, cotBrush, requiredRect1, sf);
             }
         }
 
@@ -1582,10 +1582,8 @@ namespace NinjaTrader.TORDETOR
 
             int barX = chartControl.GetXByBarIdx(bars, barIndex) - halfWidth;
 
-            foreach (double rowPriceScale in prices)
+            foreach (double price in prices)
             {
-                double price = (double)rowPriceScale;
-
                 int rowY = chartControl.GetYByValue(bars, price) - yMargin;
                 Rectangle rowRect = new Rectangle(barX, rowY, halfWidth * 2, height);
                 float gradientAngle = 183;
@@ -1941,7 +1939,7 @@ namespace NinjaTrader.TORDETOR
 
         }
 
-        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool _showGradientColor, OFAVC2ColorLogic _vc2ColorLogic, bool _showPOC, bool _showCluster, bool _showValueArea, bool _showVWAP, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
+        public void DrawVolumeClusterColor2(int colorCode, Bars bars, ChartControl chartControl, Graphics graphics, int barIndex, List<double> prices, TORDETORCandle candle, OFAVC2ColorPrameter VolumeClusterColors, bool showGradientColor, OFAVC2ColorLogic colorLogic, bool showPOC, bool showCluster, bool showValueArea, bool showVWAP, double vpoc, double vwap, double vah, double val, double cah, double cal, List<double> clusterAreaPrices, List<double> valueAreaPrices)
         {
             Brush brush = null;
 
@@ -1960,7 +1958,7 @@ namespace NinjaTrader.TORDETOR
             Color bgColor = OFAVC2ColorPrameter.Primery;
             string color = string.Empty;
 
-            switch (_vc2ColorLogic)
+            switch (colorLogic)
             {
                 #region ClusterLogic
                 case OFAVC2ColorLogic.ClusterLogic:
@@ -2030,9 +2028,9 @@ namespace NinjaTrader.TORDETOR
                     #endregion
             }
 
-            if (_showValueArea)
+            if (showValueArea)
             {
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.Color_1;
                 }
@@ -2048,16 +2046,15 @@ namespace NinjaTrader.TORDETOR
                 {
                     bgColor = VolumeClusterColors.VANeutralColor;
                 }
-                foreach (double rowPriceScale in valueAreaPrices)
+                foreach (double price in valueAreaPrices)
                 {
-                    double price = (double)rowPriceScale;
-                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
+                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
 
-            if (_showCluster)
+            if (showCluster)
             {
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.ClusterBuyColor;
                 }
@@ -2073,14 +2070,13 @@ namespace NinjaTrader.TORDETOR
                 {
                     bgColor = VolumeClusterColors.ClusterNeutralColor;
                 }
-                foreach (double rowPriceScale in clusterAreaPrices)
+                foreach (double price in clusterAreaPrices)
                 {
-                    double price = (double)rowPriceScale;
-                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
+                    SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, price, bgColor);
                 }
             }
 
-            if (_showPOC)
+            if (showPOC)
             {
                 if (color.Equals("Buy"))
                 {
@@ -2095,15 +2091,15 @@ namespace NinjaTrader.TORDETOR
                     bgColor = VolumeClusterColors.POCNeutralColor;
                 }
 
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.Color_0;
                 }
 
-                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);
+                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);
             }
 
-            if (_showVWAP)
+            if (showVWAP)
             {
                 if (color.Equals("Buy"))
                 {
@@ -2118,17 +2114,17 @@ namespace NinjaTrader.TORDETOR
                     bgColor = VolumeClusterColors.VwapNeutralColor;
                 }
 
-                if (_vc2ColorLogic == OFAVC2ColorLogic.None)
+                if (colorLogic == OFAVC2ColorLogic.None)
                 {
                     bgColor = VolumeClusterColors.VwapBuyColor;
                 }
 
-                if ((vwap == vpoc && _showPOC) || (vwap == cah && _showCluster || vwap == cal && _showCluster))
+                if ((vwap == vpoc && showPOC) || (vwap == cah && showCluster || vwap == cal && showCluster))
                 {
                     halfWidth = halfWidth / 2;
                 }
 
-                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, vwap, bgColor);
+                SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, vwap, bgColor);
             }
         }
 
@@ -2167,18 +2163,12 @@ namespace NinjaTrader.TORDETOR
         {
             primaryPrices = new List<double>();
 
-            double val1 = 0;
-            val = val1;
-            double val2 = 0;
-            cal = val2;
-            double val3 = 0;
-            cah = val3;
-            double val4 = 0;
-            vah = val4;
-            double val5 = 0;
-            vwap = val5;
-            double val6 = 0;
-            vpoc = val6;
+            val = 0;
+            cal = 0;
+            cah = 0;
+            vah = 0;
+            vwap = 0;
+            vpoc = 0;
             CalucateProfile(barIndex, TickSize, candle, vap, vca, bars, out vpoc, out vwap, out vah, out val, out cah, out cal, out clusterAreaPrices, out valueAreaPrices);
 
 
@@ -2279,14 +2269,12 @@ namespace NinjaTrader.TORDETOR
 
         private double GetHigh(Bars bars, int index)
         {
-            double retVal = bars.GetHigh(index);
-            return retVal;
+            return bars.GetHigh(index);
         }
 
         private double GetLow(Bars bars, int index)
         {
-            double retVal = bars.GetLow(index);
-            return retVal;
+            return bars.GetLow(index);
         }
 
         private void CalucateProfile(int barIndex, double instrumentTickSize, TORDETORCandle candle, int vap, int vca, Bars bars, out double vpoc, out double vwap, out double vah, out double val, out double cah, out double cal, out List<double> clusterAreaPrices, out List<double> valueAreaPrices)
@@ -2457,14 +2445,14 @@ namespace NinjaTrader.TORDETOR
             if (indexUp >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(indexUp);
-                vah = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                vah = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             val = 0;
             if (indexDn >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(indexDn);
-                val = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                val = volumeProfileRowAdd.Key / MULTIPLR;
             }
             for (int y = 0; y <= (indexUp - indexDn); y++)
             {
@@ -2475,7 +2463,7 @@ namespace NinjaTrader.TORDETOR
             if (pocindex >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(pocindex);
-                vpoc = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                vpoc = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             vwap = 0;
@@ -2488,14 +2476,14 @@ namespace NinjaTrader.TORDETOR
             if (currentIndex >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(currentIndex);
-                cah = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                cah = volumeProfileRowAdd.Key / MULTIPLR;
             }
 
             cal = 0;
             if (currentIndexLow >= 0)
             {
                 KeyValuePair<long, long> volumeProfileRowAdd = volumeProfile.ElementAt(currentIndexLow);
-                cal = (double)volumeProfileRowAdd.Key / (double)MULTIPLR;
+                cal = volumeProfileRowAdd.Key / MULTIPLR;
             }
             for (int y = 0; y <= (currentIndex - currentIndexLow); y++)
             {
