@@ -1613,11 +1613,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_0);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_0, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1626,11 +1626,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_3);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_3, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1663,11 +1663,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_6);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_6, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1676,11 +1676,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_9);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_9, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1707,11 +1707,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_1);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_1, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1720,11 +1720,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_4);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_4, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1757,11 +1757,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_7);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_7, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1770,11 +1770,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_10);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_10, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1801,11 +1801,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_2);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_2, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1814,11 +1814,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_5);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_5, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1853,11 +1853,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_8);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_8, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1865,11 +1865,11 @@ namespace NinjaTrader.TORDETOR
                             case TORDETORPeriodClassificationType.NAD:
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_11);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_11, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor3, Color.White, gradientAngle);
                                 }
 
                                 break;

@@ -165,6 +165,20 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
+		public void SavedColourCodesKeepTheirElementNamesAndLoadBack()
+		{
+			// workspaces saved before the colours were named hold them as Color_0 .. Color_11
+			OFAVCColorPrameter vc = new OFAVCColorPrameter { BITColor1 = Color.Lime, SITColor3 = Color.Red, NAUColor1 = Color.Blue, NADColor3 = Color.Gold };
+			StringWriter xml = new StringWriter();
+			new XmlSerializer(typeof(OFAVCColorPrameter)).Serialize(xml, vc);
+			foreach (string element in new[] { "Color_0", "Color_5", "Color_6", "Color_11" })
+				Assert.Contains("<" + element + ">", xml.ToString());
+			OFAVCColorPrameter loaded = (OFAVCColorPrameter)new XmlSerializer(typeof(OFAVCColorPrameter)).Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(new[] { Color.Lime.ToArgb(), Color.Red.ToArgb(), Color.Blue.ToArgb(), Color.Gold.ToArgb() },
+				new[] { loaded.BITColor1.ToArgb(), loaded.SITColor3.ToArgb(), loaded.NAUColor1.ToArgb(), loaded.NADColor3.ToArgb() });
+		}
+
+		[Fact]
 		public void TheLevelConverterShowsLevelsAsDigits()
 		{
 			TypeConverter converter = TypeDescriptor.GetProperties(new TORDETORVolumeCluster())["ClusterConcentration"].Converter;
@@ -206,9 +220,9 @@ namespace TORDETOR.Tests
 			return new OFAVCColorPrameter
 			{
 				ColorCode = ColorCodeType.Custom,
-				Color_0 = color, Color_1 = color, Color_2 = color, Color_3 = color, Color_4 = color, Color_5 = color,
+				BITColor1 = color, BITColor2 = color, BITColor3 = color, SITColor1 = color, SITColor2 = color, SITColor3 = color,
 				RSColor1 = color, RSColor2 = color, RSColor3 = color, RBColor1 = color, RBColor2 = color, RBColor3 = color,
-				Color_6 = color, Color_7 = color, Color_8 = color, Color_9 = color, Color_10 = color, Color_11 = color
+				NAUColor1 = color, NAUColor2 = color, NAUColor3 = color, NADColor1 = color, NADColor2 = color, NADColor3 = color
 			};
 		}
 
@@ -334,7 +348,7 @@ namespace TORDETOR.Tests
 			OFAVCColorPrameter custom = Assert.IsType<OFAVCColorPrameter>(edited);
 			Assert.NotSame(old, custom);
 			Assert.Equal(ColorCodeType.Custom, custom.ColorCode);
-			Assert.Equal(ClusterColor.ToArgb(), custom.Color_0.ToArgb());
+			Assert.Equal(ClusterColor.ToArgb(), custom.BITColor1.ToArgb());
 			Assert.Equal(Color.FromArgb(64, 0, 0).ToArgb(), custom.RSColor1.ToArgb());
 			Assert.Equal(ColorCodeType.Universal, old.ColorCode);
 

@@ -160,13 +160,13 @@ namespace NinjaTrader.TORDETOR
             {
                 if (_parameterValue.ColorCode == ColorCodeType.Custom)
                 {
-                    btnBIT1.BackColor = _parameterValue.Color_0;
-                    btnBIT2.BackColor = _parameterValue.Color_1;
-                    btnBIT3.BackColor = _parameterValue.Color_2;
+                    btnBIT1.BackColor = _parameterValue.BITColor1;
+                    btnBIT2.BackColor = _parameterValue.BITColor2;
+                    btnBIT3.BackColor = _parameterValue.BITColor3;
 
-                    btnSIT1.BackColor = _parameterValue.Color_3;
-                    btnSIT2.BackColor = _parameterValue.Color_4;
-                    btnSIT3.BackColor = _parameterValue.Color_5;
+                    btnSIT1.BackColor = _parameterValue.SITColor1;
+                    btnSIT2.BackColor = _parameterValue.SITColor2;
+                    btnSIT3.BackColor = _parameterValue.SITColor3;
 
                     btnRS1.BackColor = _parameterValue.RSColor1;
                     btnRS2.BackColor = _parameterValue.RSColor2;
@@ -176,13 +176,13 @@ namespace NinjaTrader.TORDETOR
                     btnRB2.BackColor = _parameterValue.RBColor2;
                     btnRB3.BackColor = _parameterValue.RBColor3;
 
-                    btnNAU1.BackColor = _parameterValue.Color_6;
-                    btnNAU2.BackColor = _parameterValue.Color_7;
-                    btnNAU3.BackColor = _parameterValue.Color_8;
+                    btnNAU1.BackColor = _parameterValue.NAUColor1;
+                    btnNAU2.BackColor = _parameterValue.NAUColor2;
+                    btnNAU3.BackColor = _parameterValue.NAUColor3;
 
-                    btnNAD1.BackColor = _parameterValue.Color_9;
-                    btnNAD2.BackColor = _parameterValue.Color_10;
-                    btnNAD3.BackColor = _parameterValue.Color_11;
+                    btnNAD1.BackColor = _parameterValue.NADColor1;
+                    btnNAD2.BackColor = _parameterValue.NADColor2;
+                    btnNAD3.BackColor = _parameterValue.NADColor3;
                 }
                 else
                 {
@@ -223,24 +223,24 @@ namespace NinjaTrader.TORDETOR
             else
                 _parameterValue.ColorCode = ColorCodeType.Custom;
 
-            _parameterValue.Color_0 = btnBIT1.BackColor;
-            _parameterValue.Color_1 = btnBIT2.BackColor;
-            _parameterValue.Color_2 = btnBIT3.BackColor;
-            _parameterValue.Color_3 = btnSIT1.BackColor;
-            _parameterValue.Color_4 = btnSIT2.BackColor;
-            _parameterValue.Color_5 = btnSIT3.BackColor;
+            _parameterValue.BITColor1 = btnBIT1.BackColor;
+            _parameterValue.BITColor2 = btnBIT2.BackColor;
+            _parameterValue.BITColor3 = btnBIT3.BackColor;
+            _parameterValue.SITColor1 = btnSIT1.BackColor;
+            _parameterValue.SITColor2 = btnSIT2.BackColor;
+            _parameterValue.SITColor3 = btnSIT3.BackColor;
             _parameterValue.RSColor1 = btnRS1.BackColor;
             _parameterValue.RSColor2 = btnRS2.BackColor;
             _parameterValue.RSColor3 = btnRS3.BackColor;
             _parameterValue.RBColor1 = btnRB1.BackColor;
             _parameterValue.RBColor2 = btnRB2.BackColor;
             _parameterValue.RBColor3 = btnRB3.BackColor;
-            _parameterValue.Color_6 = btnNAU1.BackColor;
-            _parameterValue.Color_7 = btnNAU2.BackColor;
-            _parameterValue.Color_8 = btnNAU3.BackColor;
-            _parameterValue.Color_9 = btnNAD1.BackColor;
-            _parameterValue.Color_10 = btnNAD2.BackColor;
-            _parameterValue.Color_11 = btnNAD3.BackColor;
+            _parameterValue.NAUColor1 = btnNAU1.BackColor;
+            _parameterValue.NAUColor2 = btnNAU2.BackColor;
+            _parameterValue.NAUColor3 = btnNAU3.BackColor;
+            _parameterValue.NADColor1 = btnNAD1.BackColor;
+            _parameterValue.NADColor2 = btnNAD2.BackColor;
+            _parameterValue.NADColor3 = btnNAD3.BackColor;
             _parameterValue.CustomColor = colorArr;
         }
 
