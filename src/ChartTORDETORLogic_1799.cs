@@ -2034,15 +2034,15 @@ namespace NinjaTrader.TORDETOR
             {
                 if (_vc2ColorLogic == OFAVC2ColorLogic.None)
                 {
-                    bgColor = VolumeClusterColors.Color_1;
+                    bgColor = VolumeClusterColors.VABuyColor;
                 }
                 else if (color.Equals("Buy"))
                 {
-                    bgColor = VolumeClusterColors.Color_1;
+                    bgColor = VolumeClusterColors.VABuyColor;
                 }
                 else if (color.Equals("Sell"))
                 {
-                    bgColor = VolumeClusterColors.Color_2;
+                    bgColor = VolumeClusterColors.VASellColor;
                 }
                 else
                 {
@@ -2084,7 +2084,7 @@ namespace NinjaTrader.TORDETOR
             {
                 if (color.Equals("Buy"))
                 {
-                    bgColor = VolumeClusterColors.Color_0;
+                    bgColor = VolumeClusterColors.POCBuyColor;
                 }
                 else if (color.Equals("Sell"))
                 {
@@ -2097,7 +2097,7 @@ namespace NinjaTrader.TORDETOR
 
                 if (_vc2ColorLogic == OFAVC2ColorLogic.None)
                 {
-                    bgColor = VolumeClusterColors.Color_0;
+                    bgColor = VolumeClusterColors.POCBuyColor;
                 }
 
                 SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, _showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);

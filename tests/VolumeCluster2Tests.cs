@@ -23,7 +23,7 @@ namespace TORDETOR.Tests
 
 		private static TORDETORVolumeCluster2 PocOnly(OFAVC2ColorLogic logic)
 		{
-			OFAVC2ColorPrameter colors = new OFAVC2ColorPrameter { Color_0 = Buy, POCSellColor = Sell, POCNeutralColor = Neutral };
+			OFAVC2ColorPrameter colors = new OFAVC2ColorPrameter { POCBuyColor = Buy, POCSellColor = Sell, POCNeutralColor = Neutral };
 			return new TORDETORVolumeCluster2 { ClusterPercent = 50, ValueAreaPercent = 60, ColorLogic = logic, VolumeClusterColors = colors, UseGradientColor = false, ShowCluster = false, ShowValueArea = false, ShowVWAP = false };
 		}
 
@@ -142,15 +142,15 @@ namespace TORDETOR.Tests
 		[Fact]
 		public void ColorDialogOkTakesTheNewColoursAndCancelKeepsThem()
 		{
-			OFAVC2ColorPrameter colors = new OFAVC2ColorPrameter { Color_0 = Neutral, Color_1 = Color.Gold, Color_2 = Color.Silver };
+			OFAVC2ColorPrameter colors = new OFAVC2ColorPrameter { POCBuyColor = Neutral, VABuyColor = Color.Gold, VASellColor = Color.Silver };
 			Color[] shown;
 
 			Assert.Same(colors, Edit(colors, "btnCancel", out shown));
 			Assert.Equal(new[] { Neutral, Color.Gold, Color.Silver }.Select(c => c.ToArgb()), shown.Select(c => c.ToArgb()));
-			Assert.Equal(Neutral, colors.Color_0);
+			Assert.Equal(Neutral, colors.POCBuyColor);
 
 			OFAVC2ColorPrameter edited = Edit(colors, "btnOk", out shown);
-			Assert.Equal(new[] { Buy, Color.Gold, Sell }, new[] { edited.Color_0, edited.Color_1, edited.Color_2 });
+			Assert.Equal(new[] { Buy, Color.Gold, Sell }, new[] { edited.POCBuyColor, edited.VABuyColor, edited.VASellColor });
 		}
 	}
 }

@@ -167,7 +167,7 @@ namespace TORDETOR.Tests
 		[Fact]
 		public void SavedColourCodesKeepTheirElementNamesAndLoadBack()
 		{
-			// workspaces saved before the colours were named hold them as Color_0 .. Color_11
+			// workspaces saved before the colours were named hold them as Color_0 .. Color_11 (VCA) and Color_0 .. Color_2 (VCA2)
 			OFAVCColorPrameter vc = new OFAVCColorPrameter { BITColor1 = Color.Lime, SITColor3 = Color.Red, NAUColor1 = Color.Blue, NADColor3 = Color.Gold };
 			StringWriter xml = new StringWriter();
 			new XmlSerializer(typeof(OFAVCColorPrameter)).Serialize(xml, vc);
@@ -176,6 +176,15 @@ namespace TORDETOR.Tests
 			OFAVCColorPrameter loaded = (OFAVCColorPrameter)new XmlSerializer(typeof(OFAVCColorPrameter)).Deserialize(new StringReader(xml.ToString()));
 			Assert.Equal(new[] { Color.Lime.ToArgb(), Color.Red.ToArgb(), Color.Blue.ToArgb(), Color.Gold.ToArgb() },
 				new[] { loaded.BITColor1.ToArgb(), loaded.SITColor3.ToArgb(), loaded.NAUColor1.ToArgb(), loaded.NADColor3.ToArgb() });
+
+			OFAVC2ColorPrameter vc2 = new OFAVC2ColorPrameter { POCBuyColor = Color.Lime, VABuyColor = Color.Red, VASellColor = Color.Blue };
+			xml = new StringWriter();
+			new XmlSerializer(typeof(OFAVC2ColorPrameter)).Serialize(xml, vc2);
+			foreach (string element in new[] { "Color_0", "Color_1", "Color_2" })
+				Assert.Contains("<" + element + ">", xml.ToString());
+			OFAVC2ColorPrameter loaded2 = (OFAVC2ColorPrameter)new XmlSerializer(typeof(OFAVC2ColorPrameter)).Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(new[] { Color.Lime.ToArgb(), Color.Red.ToArgb(), Color.Blue.ToArgb() },
+				new[] { loaded2.POCBuyColor.ToArgb(), loaded2.VABuyColor.ToArgb(), loaded2.VASellColor.ToArgb() });
 		}
 
 		[Fact]

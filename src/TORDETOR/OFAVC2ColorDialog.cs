@@ -95,7 +95,7 @@ namespace NinjaTrader.TORDETOR
 		}
 		private void ColorSet()
 		{
-			btnPOCBuy.BackColor = _parameterValue.Color_0;
+			btnPOCBuy.BackColor = _parameterValue.POCBuyColor;
 			btnPOCSell.BackColor = _parameterValue.POCSellColor;
 			btnPOCNeutral.BackColor = _parameterValue.POCNeutralColor;
 
@@ -103,8 +103,8 @@ namespace NinjaTrader.TORDETOR
 			btnClusterSell.BackColor = _parameterValue.ClusterSellColor;
 			btnClusterNeutral.BackColor = _parameterValue.ClusterNeutralColor;
 
-			btnVABuy.BackColor = _parameterValue.Color_1;
-			btnVASell.BackColor = _parameterValue.Color_2;
+			btnVABuy.BackColor = _parameterValue.VABuyColor;
+			btnVASell.BackColor = _parameterValue.VASellColor;
 			btnVANeutral.BackColor = _parameterValue.VANeutralColor;
 
 			btnVWAPBuy.BackColor = _parameterValue.VwapBuyColor;
@@ -140,14 +140,14 @@ namespace NinjaTrader.TORDETOR
                 _parameterValue.ColorCode = ColorCodeType.Custom;
             }
 
-			_parameterValue.Color_0 = btnPOCBuy.BackColor;
+			_parameterValue.POCBuyColor = btnPOCBuy.BackColor;
 			_parameterValue.POCSellColor = btnPOCSell.BackColor;
 			_parameterValue.POCNeutralColor = btnPOCNeutral.BackColor;
 			_parameterValue.ClusterBuyColor = btnClusterBuy.BackColor;
 			_parameterValue.ClusterSellColor = btnClusterSell.BackColor;
 			_parameterValue.ClusterNeutralColor = btnClusterNeutral.BackColor;
-			_parameterValue.Color_1 = btnVABuy.BackColor;
-			_parameterValue.Color_2 = btnVASell.BackColor;
+			_parameterValue.VABuyColor = btnVABuy.BackColor;
+			_parameterValue.VASellColor = btnVASell.BackColor;
 			_parameterValue.VANeutralColor = btnVANeutral.BackColor;
 			_parameterValue.VwapBuyColor = btnVWAPBuy.BackColor;
 			_parameterValue.VwapSellColor = btnVWAPSell.BackColor;

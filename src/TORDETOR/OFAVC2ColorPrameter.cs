@@ -20,7 +20,7 @@ namespace NinjaTrader.TORDETOR
 
 		public OFAVC2ColorPrameter()
 		{
-			Color_0 = Color.Orange;
+			POCBuyColor = Color.Orange;
 			POCSellColor = Color.Orange;
 			POCNeutralColor = Color.Orange;
 
@@ -28,8 +28,8 @@ namespace NinjaTrader.TORDETOR
 			ClusterSellColor = ControlPaint.Light(Color.Orange);
 			ClusterNeutralColor = ControlPaint.Light(Color.Orange);
 
-			Color_1 = ControlPaint.LightLight(Color.Orange);
-			Color_2 = ControlPaint.LightLight(Color.Orange);
+			VABuyColor = ControlPaint.LightLight(Color.Orange);
+			VASellColor = ControlPaint.LightLight(Color.Orange);
 			VANeutralColor = ControlPaint.LightLight(Color.Orange);
 
 			VwapBuyColor = Color.Yellow;
@@ -70,8 +70,8 @@ namespace NinjaTrader.TORDETOR
 		#region Stacked Colors
 
 		private Color pocBuyColor;
-		[System.Xml.Serialization.XmlElement(typeof(XmlColor))]
-		public Color Color_0 
+		[System.Xml.Serialization.XmlElement("Color_0", typeof(XmlColor))]
+		public Color POCBuyColor 
 		{
 			get { return pocBuyColor; }
 			set { pocBuyColor = value ;}
@@ -93,16 +93,16 @@ namespace NinjaTrader.TORDETOR
 		public Color ClusterNeutralColor { get; set; }
 
 		private Color vaBuyColor;
-		[System.Xml.Serialization.XmlElement(typeof(XmlColor))]
-		public Color Color_1 
+		[System.Xml.Serialization.XmlElement("Color_1", typeof(XmlColor))]
+		public Color VABuyColor 
 		{
 			get { return vaBuyColor; }
 			set { vaBuyColor = value ;}
 		}
 
 		private Color vaSellColor;
-		[System.Xml.Serialization.XmlElement(typeof(XmlColor))]
-		public Color Color_2
+		[System.Xml.Serialization.XmlElement("Color_2", typeof(XmlColor))]
+		public Color VASellColor
 		{
 			get { return vaSellColor; }
 			set { vaSellColor = value ;}
