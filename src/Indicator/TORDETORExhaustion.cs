@@ -25,7 +25,7 @@ namespace NinjaTrader.Indicator
 
         [Browsable(false)]
         [XmlIgnore()]
-        public bool bool_0 = true;
+        public bool AttachToBars = true;
 
         private Pen    _exhaustionHighColor = new Pen(Color.White, 2);
         private int    _exhaustionHighColorOpacity = 255;
