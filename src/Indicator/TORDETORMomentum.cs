@@ -130,7 +130,7 @@ namespace NinjaTrader.Indicator
    {
       [Browsable(false)]
       [XmlIgnore()]
-      public bool bool_0 = true;
+      public bool AttachToBars = true;
 
       private EXAMOALogic _moaLogic;
       private TORDETORMomentumPattern _momentumPattern;
@@ -551,12 +551,12 @@ namespace NinjaTrader.Indicator
             int width = barWidth / 2;
 
             TORDETORBarsType.chartFind();
-            List<double> priceList = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthHighList(tordetorCandle) : GetBuyingMomentum(candleData, initiatingThreshold, terminatingThreshold);
-            List<double> list2 = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthLowList(tordetorCandle) : GetSellingMomentum(candleData, initiatingThreshold, terminatingThreshold);
+            List<double> buyingPriceList = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthHighList(tordetorCandle) : GetBuyingMomentum(candleData, initiatingThreshold, terminatingThreshold);
+            List<double> sellingPriceList = (EXAMOALogic.Auto == MOALogic) ? getAutoLogicMomentumStrengthLowList(tordetorCandle) : GetSellingMomentum(candleData, initiatingThreshold, terminatingThreshold);
 
-            if (priceList.Count > 0)
+            if (buyingPriceList.Count > 0)
             {
-               foreach (double price in priceList)
+               foreach (double price in buyingPriceList)
                {
                   Brush brush = new SolidBrush(Color.FromArgb(this.BuyingMomentumColorOpacity, this.BuyingMomentumColor));
                   int y = base.ChartControl.GetYByValue(this, price) - ((int) halfRowHeight);
@@ -573,9 +573,9 @@ namespace NinjaTrader.Indicator
                   brush.Dispose();
                }
             }
-            if (list2.Count > 0)
+            if (sellingPriceList.Count > 0)
             {
-               foreach (double price2 in list2)
+               foreach (double price2 in sellingPriceList)
                {
                   Brush brush2 = new SolidBrush(Color.FromArgb(this.SellingMomentumColorOpacity, this.SellingMomentumColor));
                   int y2 = base.ChartControl.GetYByValue(this, price2) - ((int) halfRowHeight);
