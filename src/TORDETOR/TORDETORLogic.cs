@@ -1611,11 +1611,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_0);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_0, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1624,11 +1624,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_3);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_3, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1661,11 +1661,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_6);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_6, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1674,11 +1674,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_9);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor1);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_9, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor1, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1705,11 +1705,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_1);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_1, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1718,11 +1718,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_4);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_4, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1755,11 +1755,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_7);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_7, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1768,11 +1768,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_10);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor2);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_10, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor2, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1799,11 +1799,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_2);
+                                    brush = new SolidBrush(VolumeClusterColors.BITColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_2, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.BITColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1812,11 +1812,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_5);
+                                    brush = new SolidBrush(VolumeClusterColors.SITColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_5, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.SITColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1851,11 +1851,11 @@ namespace NinjaTrader.TORDETOR
 
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_8);
+                                    brush = new SolidBrush(VolumeClusterColors.NAUColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_8, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NAUColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -1863,11 +1863,11 @@ namespace NinjaTrader.TORDETOR
                             case TORDETORPeriodClassificationType.NAD:
                                 if (!_showGradientColor)
                                 {
-                                    brush = new SolidBrush(VolumeClusterColors.Color_11);
+                                    brush = new SolidBrush(VolumeClusterColors.NADColor3);
                                 }
                                 else if (halfWidth > 0)
                                 {
-                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.Color_11, Color.White, gradientAngle);
+                                    brush = new LinearGradientBrush(rowRect, VolumeClusterColors.NADColor3, Color.White, gradientAngle);
                                 }
 
                                 break;
@@ -2032,15 +2032,15 @@ namespace NinjaTrader.TORDETOR
             {
                 if (colorLogic == OFAVC2ColorLogic.None)
                 {
-                    bgColor = VolumeClusterColors.Color_1;
+                    bgColor = VolumeClusterColors.VABuyColor;
                 }
                 else if (color.Equals("Buy"))
                 {
-                    bgColor = VolumeClusterColors.Color_1;
+                    bgColor = VolumeClusterColors.VABuyColor;
                 }
                 else if (color.Equals("Sell"))
                 {
-                    bgColor = VolumeClusterColors.Color_2;
+                    bgColor = VolumeClusterColors.VASellColor;
                 }
                 else
                 {
@@ -2080,7 +2080,7 @@ namespace NinjaTrader.TORDETOR
             {
                 if (color.Equals("Buy"))
                 {
-                    bgColor = VolumeClusterColors.Color_0;
+                    bgColor = VolumeClusterColors.POCBuyColor;
                 }
                 else if (color.Equals("Sell"))
                 {
@@ -2093,7 +2093,7 @@ namespace NinjaTrader.TORDETOR
 
                 if (colorLogic == OFAVC2ColorLogic.None)
                 {
-                    bgColor = VolumeClusterColors.Color_0;
+                    bgColor = VolumeClusterColors.POCBuyColor;
                 }
 
                 SetBrushForColorCode(colorCode, bars, chartControl, graphics, candle, showGradientColor, ref brush, height, halfWidth, yMargin, barX, vpoc, bgColor);
