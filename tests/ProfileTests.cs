@@ -1,8 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using NinjaTrader.Cbi;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
@@ -64,7 +66,7 @@ namespace TORDETOR.Tests
 
 		private static TORDETORVolumeProfile Vpa()
 		{
-			return new TORDETORVolumeProfile { VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red, Color_0 = Color.Lime, VWAPLine = new Pen(Color.Black, 2) };
+			return new TORDETORVolumeProfile { VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red, VPOCColor = Color.Lime, VWAPLine = new Pen(Color.Black, 2) };
 		}
 
 		// after the seed tick: 4500.25 x1, 4500.5 x3, 4501 x4 (POC), 4501.5 x1 (+1 live), nothing traded at 4500.75 and 4501.25:
@@ -76,7 +78,7 @@ namespace TORDETOR.Tests
 			return new TORDETORCompositeProfile
 			{
 				LiveProfiles = liveProfiles, Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red,
-				ShowVWAPLine = true, Color_0 = Color.Black, PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
+				ShowVWAPLine = true, VWAPColor = Color.Black, PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
 			};
 		}
 
@@ -206,8 +208,8 @@ namespace TORDETOR.Tests
 			ChartControl chart = TestChart.Build(bars, KnownProfile, new TORDETORDataClassification());
 			TORDETORCompositeProfile cpa = new TORDETORCompositeProfile
 			{
-				Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red, ShowVPOC = true, Color_1 = Color.Lime,
-				ShowVWAPLine = true, Color_0 = Color.Black, PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
+				Alignment = Alignment.LeftToRight, VolumeProfileColor = Color.Blue, VolumeAreaColor = Color.Red, ShowVPOC = true, VPOCColor = Color.Lime,
+				ShowVWAPLine = true, VWAPColor = Color.Black, PeakValleyShowPriceLabel = false, PeakValleyShowPriceLines = false
 			};
 			// as a user adds it to the running chart: the candles are there
 			chart.AddIndicator(cpa);
@@ -308,6 +310,28 @@ namespace TORDETOR.Tests
 			Assert.Equal(Alignment.LeftToRight, vpa["Alignment"].Converter.ConvertFromString("Left to Right"));
 			Assert.Equal("None", vpa["LiveAlignment"].Converter.ConvertToString(LiveAlignment.None));
 			Assert.Equal(LiveAlignment.RightToLeft, vpa["LiveAlignment"].Converter.ConvertFromString("Right to Left"));
+		}
+
+		[Fact]
+		public void SavedProfileSettingsKeepTheirStoredNamesAndLoadBack()
+		{
+			// NinjaTrader saves an indicator's settings with the XmlSerializer: workspaces saved before keep loading
+			XmlSerializer cpaSerializer = new XmlSerializer(typeof(TORDETORCompositeProfile));
+			StringWriter cpaXml = new StringWriter();
+			cpaSerializer.Serialize(cpaXml, new TORDETORCompositeProfile { ShowVAHLine = true, ShowVALLine = true, VWAPColor = Color.Black, VPOCColor = Color.Lime });
+			Assert.Contains("<Boolean_0>true</Boolean_0>", cpaXml.ToString());
+			Assert.Contains("<Boolean_1>true</Boolean_1>", cpaXml.ToString());
+			TORDETORCompositeProfile cpa = (TORDETORCompositeProfile)cpaSerializer.Deserialize(new StringReader(cpaXml.ToString()));
+			Assert.True(cpa.ShowVAHLine);
+			Assert.True(cpa.ShowVALLine);
+			Assert.Equal(Color.Black.ToArgb(), cpa.VWAPColor.ToArgb());
+			Assert.Equal(Color.Lime.ToArgb(), cpa.VPOCColor.ToArgb());
+
+			XmlSerializer vpaSerializer = new XmlSerializer(typeof(TORDETORVolumeProfile));
+			StringWriter vpaXml = new StringWriter();
+			vpaSerializer.Serialize(vpaXml, new TORDETORVolumeProfile { VPOCColor = Color.Lime });
+			TORDETORVolumeProfile vpa = (TORDETORVolumeProfile)vpaSerializer.Deserialize(new StringReader(vpaXml.ToString()));
+			Assert.Equal(Color.Lime.ToArgb(), vpa.VPOCColor.ToArgb());
 		}
 	}
 }

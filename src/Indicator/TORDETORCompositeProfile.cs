@@ -110,7 +110,8 @@ namespace NinjaTrader.Indicator
         [GridCategory("Parameters")]
         [Description("Show VAH Color")]
         [DisplayName("\r\r\r\r\r\r\rShow VAH Line")]
-        public bool Boolean_0
+        [XmlElement("Boolean_0")]
+        public bool ShowVAHLine
         {
             get { return _showVAHLine; }
             set { _showVAHLine = value; }
@@ -140,7 +141,8 @@ namespace NinjaTrader.Indicator
         [GridCategory("Parameters")]
         [Description("Show VAL Color")]
         [DisplayName("\r\r\r\r\r\rShow VAL Line")]
-        public bool Boolean_1
+        [XmlElement("Boolean_1")]
+        public bool ShowVALLine
         {
             get { return _showVALLine; }
             set { _showVALLine = value; }
@@ -197,7 +199,7 @@ namespace NinjaTrader.Indicator
         [Description("VWAP Color")]
         [DisplayName("\r\r\rVWAP Color")]
         [XmlIgnore()]
-        public Color Color_0
+        public Color VWAPColor
         {
             get { return _VWAPColor; }
             set { _VWAPColor = value; }
@@ -242,7 +244,7 @@ namespace NinjaTrader.Indicator
         [Description("VPOC bar color")]
         [DisplayName("\r\r\r\r\rVPOC Bar")]
         [XmlIgnore()]
-        public Color Color_1
+        public Color VPOCColor
         {
             get { return _VPOCColor; }
             set { _VPOCColor = value; }
@@ -532,10 +534,10 @@ namespace NinjaTrader.Indicator
             clone.VALColor = _VALColor;
             clone.VWAPLine = VWAPLine;
             clone.ShowVWAPLine = _showVWAPLine;
-            clone.Color_0 = Color_0;
+            clone.VWAPColor = VWAPColor;
 
             clone.ShowVPOC = _showVPOC;
-            clone.Color_1 = _VPOCColor;
+            clone.VPOCColor = _VPOCColor;
             clone.VPOCLine = _VPOCLine;
             clone.SelectionLine = _selectionLine;
 
@@ -1020,7 +1022,7 @@ namespace NinjaTrader.Indicator
                         Color fillColor = (snum < minVolumePriceIndex || snum > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
                         if (snum == poc && _showVPOC)
                         {
-                            fillColor = Color_1;
+                            fillColor = VPOCColor;
                         }
                         LinearGradientBrush linearGradientBrush = new LinearGradientBrush(rect, fillColor, fillColor, 90);
                         ColorBlend colorBlend = new ColorBlend(3);
@@ -1109,12 +1111,12 @@ namespace NinjaTrader.Indicator
                     }
                     if (this.ShowVWAPLine)
                     {
-                        using (Pen linePen = new Pen(this.Color_0, 2))
+                        using (Pen linePen = new Pen(this.VWAPColor, 2))
                             graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (this._showArrowLabels)
                     {
-                        DrawArrowLabel(graphics, new Point(startPoint.X, vwapY), new Point(endPoint.X, vwapY), valueToPrint, this.Color_0);
+                        DrawArrowLabel(graphics, new Point(startPoint.X, vwapY), new Point(endPoint.X, vwapY), valueToPrint, this.VWAPColor);
                     }
                 }
                 if (_volumeProfiles.Count > 0)
@@ -1351,7 +1353,7 @@ namespace NinjaTrader.Indicator
                         Color fillColor = (snum < minVolumePriceIndex || snum > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
                         if (snum == poc && ShowVPOC)
                         {
-                            fillColor = Color_1;
+                            fillColor = VPOCColor;
                         }
                         LinearGradientBrush linearGradientBrush = new LinearGradientBrush(rect, fillColor, fillColor, 90);
                         ColorBlend colorBlend = new ColorBlend(3);
@@ -1442,12 +1444,12 @@ namespace NinjaTrader.Indicator
                     }
                     if (ShowVWAPLine)
                     {
-                        using (Pen linePen = new Pen(Color_0, 2))
+                        using (Pen linePen = new Pen(VWAPColor, 2))
                             graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (_showArrowLabels)
                     {
-                        DrawArrowLabel(graphics, new Point(startPoint.X, yVWAP), new Point(endPoint.X, yVWAP), valueToPrint, Color_0);
+                        DrawArrowLabel(graphics, new Point(startPoint.X, yVWAP), new Point(endPoint.X, yVWAP), valueToPrint, VWAPColor);
                     }
                 }
                 if (sortedDictionary.Count > 0)

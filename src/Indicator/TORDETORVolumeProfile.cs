@@ -409,7 +409,7 @@ namespace NinjaTrader.Indicator {
         [GridCategory("Parameters")]
         [XmlIgnore]
         [Gui.Design.DisplayName("\r\r\r\r\r\r\r\r\r\r\rVPOC Bar")]
-        public System.Drawing.Color Color_0 {
+        public System.Drawing.Color VPOCColor {
             get { return _VPOCColor; }
             set { _VPOCColor = value; }
         }
@@ -886,7 +886,7 @@ namespace NinjaTrader.Indicator {
             c.VolumeProfileButton = this._volumeProfileButton;
             c.VPShowHideButton = this._vPShowHideButton;
             c.LiveAlignment = _livealignment;
-            c.Color_0 = _VPOCColor;
+            c.VPOCColor = _VPOCColor;
             c.ShowVPOC = _showVPOC;
 
 
@@ -1581,7 +1581,7 @@ namespace NinjaTrader.Indicator {
                             {
 
                                 if (_showVPOC) {
-                                    fillColor = this.Color_0;
+                                    fillColor = this.VPOCColor;
                                 } else {
                                     if (ShowCluster) {
                                         fillColor = VolumeClusterColor;
