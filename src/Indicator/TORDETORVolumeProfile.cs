@@ -1437,97 +1437,97 @@ namespace NinjaTrader.Indicator {
 
             #region prepare POC
             int pocIndex = GetPointOfControl(volumeProfile);
-            int cpocIndex = pocIndex;
-            int pocIndex1 = pocIndex;
-            int index1 = pocIndex;
-            int index2 = pocIndex;
-            int greaterThan = 2;
+            int valueAreaHighIndex = pocIndex;
+            int valueAreaLowIndex = pocIndex;
+            int clusterHighIndex = pocIndex;
+            int clusterLowIndex = pocIndex;
+            int levelsPerStep = 2;
 
             long totalVolume = volumeProfile.Values.Sum();
             long valueAreaVolume = totalVolume * VolumeAreaPercent / 100;
-            long min_vol = volumeProfile.ElementAt(pocIndex).Value;
+            long areaVolume = volumeProfile.ElementAt(pocIndex).Value;
             long clusterVolume = totalVolume * VolumeClusterPercent / 100;
 
-            while (min_vol < valueAreaVolume) {
+            while (areaVolume < valueAreaVolume) {
                 int countThreshold = 0;
                 long increaseVolume = 0;
                 long decreaseVolume = 0;
-                while (countThreshold < greaterThan) {
+                while (countThreshold < levelsPerStep) {
                     countThreshold++;
-                    increaseVolume += cpocIndex + countThreshold < volumeProfile.Count
-                                    ? volumeProfile.ElementAt(cpocIndex + countThreshold).Value
+                    increaseVolume += valueAreaHighIndex + countThreshold < volumeProfile.Count
+                                    ? volumeProfile.ElementAt(valueAreaHighIndex + countThreshold).Value
                                     : 0;
-                    decreaseVolume += pocIndex1 - countThreshold < 0
+                    decreaseVolume += valueAreaLowIndex - countThreshold < 0
                                     ? 0
-                                    : volumeProfile.ElementAt(pocIndex1 - countThreshold).Value;
+                                    : volumeProfile.ElementAt(valueAreaLowIndex - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (cpocIndex + countThreshold < volumeProfile.Count)
-                        cpocIndex += countThreshold;
+                    if (valueAreaHighIndex + countThreshold < volumeProfile.Count)
+                        valueAreaHighIndex += countThreshold;
                     else
-                        pocIndex1 -= countThreshold;
+                        valueAreaLowIndex -= countThreshold;
                 } else if (increaseVolume > decreaseVolume) {
-                    if (min_vol + increaseVolume > valueAreaVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + increaseVolume > valueAreaVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    cpocIndex += (cpocIndex + countThreshold < volumeProfile.Count)
+                    valueAreaHighIndex += (valueAreaHighIndex + countThreshold < volumeProfile.Count)
                                     ? countThreshold
                                     : 1;
-                    min_vol += increaseVolume;
+                    areaVolume += increaseVolume;
                 } else {
-                    if (min_vol + decreaseVolume > valueAreaVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + decreaseVolume > valueAreaVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    pocIndex1 -= (pocIndex1 - countThreshold >= 0) ? countThreshold : 1;
+                    valueAreaLowIndex -= (valueAreaLowIndex - countThreshold >= 0) ? countThreshold : 1;
 
-                    min_vol += decreaseVolume;
+                    areaVolume += decreaseVolume;
                 }
-                if (cpocIndex + countThreshold >= volumeProfile.Count && pocIndex1 < 0) {
-                    cpocIndex = volumeProfile.Count - 1;
-                    pocIndex1 = 0;
+                if (valueAreaHighIndex + countThreshold >= volumeProfile.Count && valueAreaLowIndex < 0) {
+                    valueAreaHighIndex = volumeProfile.Count - 1;
+                    valueAreaLowIndex = 0;
                     break;
                 }
             }
-            min_vol = volumeProfile.ElementAt(pocIndex).Value;
-            greaterThan = 2;
-            while (min_vol < clusterVolume) {
+            areaVolume = volumeProfile.ElementAt(pocIndex).Value;
+            levelsPerStep = 2;
+            while (areaVolume < clusterVolume) {
                 int countThreshold = 0;
                 long increaseVolume = 0;
                 long decreaseVolume = 0;
-                while (countThreshold < greaterThan) {
+                while (countThreshold < levelsPerStep) {
                     countThreshold++;
-                    increaseVolume += index1 + countThreshold < volumeProfile.Count
-                                    ? volumeProfile.ElementAt(index1 + countThreshold).Value
+                    increaseVolume += clusterHighIndex + countThreshold < volumeProfile.Count
+                                    ? volumeProfile.ElementAt(clusterHighIndex + countThreshold).Value
                                     : 0;
-                    decreaseVolume += index2 - countThreshold < 0
+                    decreaseVolume += clusterLowIndex - countThreshold < 0
                                     ? 0
-                                    : volumeProfile.ElementAt(index2 - countThreshold).Value;
+                                    : volumeProfile.ElementAt(clusterLowIndex - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (index1 + countThreshold < volumeProfile.Count)
-                        index1 += countThreshold;
+                    if (clusterHighIndex + countThreshold < volumeProfile.Count)
+                        clusterHighIndex += countThreshold;
                     else
-                        index2 -= countThreshold;
+                        clusterLowIndex -= countThreshold;
                 } else if (increaseVolume > decreaseVolume) {
-                    if (min_vol + increaseVolume > clusterVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + increaseVolume > clusterVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    index1 += (index1 + countThreshold < volumeProfile.Count) ? countThreshold : 1;
-                    min_vol += increaseVolume;
+                    clusterHighIndex += (clusterHighIndex + countThreshold < volumeProfile.Count) ? countThreshold : 1;
+                    areaVolume += increaseVolume;
                 } else {
-                    if (min_vol + decreaseVolume > clusterVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + decreaseVolume > clusterVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    index2 -= (index2 - countThreshold >= 0) ? countThreshold : 1;
-                    min_vol += decreaseVolume;
+                    clusterLowIndex -= (clusterLowIndex - countThreshold >= 0) ? countThreshold : 1;
+                    areaVolume += decreaseVolume;
                 }
-                if (index1 + countThreshold >= volumeProfile.Count && index2 < 0) {
-                    index1 = volumeProfile.Count - 1;
-                    index2 = 0;
+                if (clusterHighIndex + countThreshold >= volumeProfile.Count && clusterLowIndex < 0) {
+                    clusterHighIndex = volumeProfile.Count - 1;
+                    clusterLowIndex = 0;
                     break;
                 }
             }
@@ -1591,7 +1591,7 @@ namespace NinjaTrader.Indicator {
                                         }
                                     }
                                 }
-                            } else if (i >= index2 && i <= index1) {
+                            } else if (i >= clusterLowIndex && i <= clusterHighIndex) {
                                 if (ShowCluster) {
                                     fillColor = VolumeClusterColor;
                                 } else {
@@ -1599,7 +1599,7 @@ namespace NinjaTrader.Indicator {
                                         fillColor = VolumeAreaColor;
                                     }
                                 }
-                            } else if (i >= pocIndex1 && i <= cpocIndex) {
+                            } else if (i >= valueAreaLowIndex && i <= valueAreaHighIndex) {
                                 if (ShowValueArea) {
                                     fillColor = VolumeAreaColor;
                                 }
@@ -1623,8 +1623,8 @@ namespace NinjaTrader.Indicator {
 
                 #region Find Value Area
                 double upperValue = 0;
-                if (cpocIndex >= 0) {
-                    upperValue = (double)volumeProfile.ElementAt(cpocIndex).Key / MULTIPLR;
+                if (valueAreaHighIndex >= 0) {
+                    upperValue = (double)volumeProfile.ElementAt(valueAreaHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperValue);
                     if (_showUpperValueLine) {
                         Color uColor = UpperValueLine.Color;
@@ -1638,8 +1638,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double lowerValue = 0;
-                if (pocIndex1 >= 0) {
-                    lowerValue = (double)volumeProfile.ElementAt(pocIndex1).Key / MULTIPLR;
+                if (valueAreaLowIndex >= 0) {
+                    lowerValue = (double)volumeProfile.ElementAt(valueAreaLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerValue);
                     if (_showLowerValueLine) {
                         Color lColor = LowerValueLine.Color;
@@ -1654,8 +1654,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double upperclusterValue = 0;
-                if (index1 >= 0) {
-                    upperclusterValue = (double)volumeProfile.ElementAt(index1).Key / MULTIPLR;
+                if (clusterHighIndex >= 0) {
+                    upperclusterValue = (double)volumeProfile.ElementAt(clusterHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperclusterValue);
                     if (_showUpperClusterLine) {
                         Color ucColor = UpperClusterLine.Color;
@@ -1669,8 +1669,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double lowerclusterValue = 0;
-                if (index2 >= 0) {
-                    lowerclusterValue = (double)volumeProfile.ElementAt(index2).Key / MULTIPLR;
+                if (clusterLowIndex >= 0) {
+                    lowerclusterValue = (double)volumeProfile.ElementAt(clusterLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerclusterValue);
                     if (_showLowerClusterLine) {
                         Color lcColor = LowerClusterLine.Color;
