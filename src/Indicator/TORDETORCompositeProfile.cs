@@ -589,7 +589,7 @@ namespace NinjaTrader.Indicator
             ZOrder = GetZOrder();
         }
 
-        private List<SessionBarData> sesBarCount = new List<SessionBarData>();
+        private List<SessionBarData> sessionBars = new List<SessionBarData>();
 
         /// <summary>
         /// Called on each bar update event (incoming tick)
@@ -617,13 +617,13 @@ namespace NinjaTrader.Indicator
                     {
                     }
 
-                    if (this.sesBarCount.FindIndex(x => x.sessionStartTime == beginTime) < 0)
+                    if (this.sessionBars.FindIndex(x => x.sessionStartTime == beginTime) < 0)
                     {
                         if (isTORDETORBarsType)
                         {
                             int startIndex = BarsArray[0].GetBar(beginTime);
                             int endIndex = BarsArray[0].GetBar(endTime);
-                            this.sesBarCount.Add(new SessionBarData { startIndex = startIndex, endIndex = endIndex, sessionStartTime = beginTime, sessionEndTime = endTime, baseStartIndex = startIndex, baseEndIndex = endIndex });
+                            this.sessionBars.Add(new SessionBarData { startIndex = startIndex, endIndex = endIndex, sessionStartTime = beginTime, sessionEndTime = endTime, baseStartIndex = startIndex, baseEndIndex = endIndex });
                         }
                         else
                         {
@@ -631,7 +631,7 @@ namespace NinjaTrader.Indicator
                             int endIndex = BarsArray[BarsArray.Length - 1].GetBar(endTime);
                             var baseStartIndex = BarsArray[0].GetBar(beginTime);
                             var baseEndIndex = BarsArray[0].GetBar(endTime);
-                            this.sesBarCount.Add(new SessionBarData { startIndex = startIndex, endIndex = endIndex, sessionStartTime = beginTime, sessionEndTime = endTime, baseStartIndex = baseStartIndex, baseEndIndex = baseEndIndex });
+                            this.sessionBars.Add(new SessionBarData { startIndex = startIndex, endIndex = endIndex, sessionStartTime = beginTime, sessionEndTime = endTime, baseStartIndex = baseStartIndex, baseEndIndex = baseEndIndex });
                         }
                     }
                 }
@@ -709,16 +709,16 @@ namespace NinjaTrader.Indicator
         {
             for (int candleCount = 0; candleCount < candles.Count; candleCount++)
             {
-                for (int neigho = 0; neigho < candles[candleCount].CandleRows.Count; neigho++)
+                for (int rowIndex = 0; rowIndex < candles[candleCount].CandleRows.Count; rowIndex++)
                 {
-                    var priceKey = Convert.ToInt64(candles[candleCount].CandleRows[neigho].PriceScale * MULTIPLR);
+                    var priceKey = Convert.ToInt64(candles[candleCount].CandleRows[rowIndex].PriceScale * MULTIPLR);
                     if (_volumeProfiles.ContainsKey(priceKey))
                     {
-                        _volumeProfiles[priceKey] = _volumeProfiles[priceKey] + (candles[candleCount].CandleRows[neigho].AskVolume + candles[candleCount].CandleRows[neigho].BidVolume);
+                        _volumeProfiles[priceKey] = _volumeProfiles[priceKey] + (candles[candleCount].CandleRows[rowIndex].AskVolume + candles[candleCount].CandleRows[rowIndex].BidVolume);
                     }
                     else
                     {
-                        _volumeProfiles.Add(priceKey, candles[candleCount].CandleRows[neigho].AskVolume + candles[candleCount].CandleRows[neigho].BidVolume);
+                        _volumeProfiles.Add(priceKey, candles[candleCount].CandleRows[rowIndex].AskVolume + candles[candleCount].CandleRows[rowIndex].BidVolume);
                     }
                 }
 
@@ -742,67 +742,67 @@ namespace NinjaTrader.Indicator
                     {
                         DrawCompositeProfile(graphics, 0, 0, new Point(0, 0), new Point(bounds.Width, bounds.Height));
                     }
-                    else if (sesBarCount.Count > 0)
+                    else if (sessionBars.Count > 0)
                     {
-                        int sessionCount = sesBarCount.Count;
+                        int sessionCount = sessionBars.Count;
                         if (_alignment == Alignment.LeftToRight)
                         {
-                            int x = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionStartTime);
+                            int x = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionStartTime);
                             if (this.isTORDETORBarsType)
                             {
-                                DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, CurrentBar, new Point(x, 0), new Point(bounds.Width, bounds.Height));
+                                DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, CurrentBar, new Point(x, 0), new Point(bounds.Width, bounds.Height));
                             }
                             else
                             {
-                                DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, BarsArray[BarsArray.Length - 1].CurrentBar, new Point(x, 0), new Point(bounds.Width, bounds.Height));
+                                DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, BarsArray[BarsArray.Length - 1].CurrentBar, new Point(x, 0), new Point(bounds.Width, bounds.Height));
                             }
                         }
                         else
                         {
-                            int x = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionStartTime);
+                            int x = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionStartTime);
                             int x1 = bounds.Width;
                             if (isTORDETORBarsType)
                             {
-                                DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, CurrentBar, new Point(x, bounds.Height), new Point(x1, 0));
+                                DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, CurrentBar, new Point(x, bounds.Height), new Point(x1, 0));
                             }
                             else
                             {
-                                DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, BarsArray[BarsArray.Length - 1].CurrentBar, new Point(x, bounds.Height), new Point(x1, 0));
+                                DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, BarsArray[BarsArray.Length - 1].CurrentBar, new Point(x, bounds.Height), new Point(x1, 0));
                             }
                         }
                     }
                     if (_showHistoricalProfiles)
                     {
-                        for (int sessionCount = this.sesBarCount.Count; sessionCount > 0; sessionCount--)
+                        for (int sessionCount = this.sessionBars.Count; sessionCount > 0; sessionCount--)
                         {
                             if (_alignment == Alignment.LeftToRight)
                             {
-                                if (sesBarCount[sessionCount - 1].baseStartIndex >= ChartControl.FirstBarPainted && sesBarCount[sessionCount - 1].baseStartIndex <= ChartControl.LastBarPainted)
+                                if (sessionBars[sessionCount - 1].baseStartIndex >= ChartControl.FirstBarPainted && sessionBars[sessionCount - 1].baseStartIndex <= ChartControl.LastBarPainted)
                                 {
-                                    int xStart = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionStartTime);
-                                    int xEnd = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionEndTime);
-                                    if (sessionCount != sesBarCount.Count)
+                                    int xStart = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionStartTime);
+                                    int xEnd = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionEndTime);
+                                    if (sessionCount != sessionBars.Count)
                                     {
-                                        DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, sesBarCount[sessionCount - 1].endIndex - 1, new Point(xStart, 0), new Point(xEnd, bounds.Height));
+                                        DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, sessionBars[sessionCount - 1].endIndex - 1, new Point(xStart, 0), new Point(xEnd, bounds.Height));
                                     }
                                 }
                             }
                             else
                             {
-                                if ((sesBarCount[sessionCount - 1].baseEndIndex <= ChartControl.LastBarPainted && sesBarCount[sessionCount - 1].baseEndIndex >= ChartControl.FirstBarPainted)
-                                        || ((sesBarCount[sessionCount - 1].baseStartIndex >= ChartControl.FirstBarPainted && sesBarCount[sessionCount - 1].baseStartIndex <= ChartControl.LastBarPainted)
-                                        || (sesBarCount[sessionCount - 1].baseStartIndex <= ChartControl.FirstBarPainted && sesBarCount[sessionCount - 1].baseEndIndex >= ChartControl.LastBarPainted)))
+                                if ((sessionBars[sessionCount - 1].baseEndIndex <= ChartControl.LastBarPainted && sessionBars[sessionCount - 1].baseEndIndex >= ChartControl.FirstBarPainted)
+                                        || ((sessionBars[sessionCount - 1].baseStartIndex >= ChartControl.FirstBarPainted && sessionBars[sessionCount - 1].baseStartIndex <= ChartControl.LastBarPainted)
+                                        || (sessionBars[sessionCount - 1].baseStartIndex <= ChartControl.FirstBarPainted && sessionBars[sessionCount - 1].baseEndIndex >= ChartControl.LastBarPainted)))
                                 {
                                     int xStart = 0;
                                     int xEnd = 0;
-                                    if (sessionCount != sesBarCount.Count)
+                                    if (sessionCount != sessionBars.Count)
                                     {
-                                        xStart = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionStartTime);
-                                        xEnd = ChartControl.GetXByTime(sesBarCount[sessionCount - 1].sessionEndTime);
+                                        xStart = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionStartTime);
+                                        xEnd = ChartControl.GetXByTime(sessionBars[sessionCount - 1].sessionEndTime);
                                     }
-                                    if (sessionCount != sesBarCount.Count)
+                                    if (sessionCount != sessionBars.Count)
                                     {
-                                        DrawSessionProfile(graphics, sesBarCount[sessionCount - 1].startIndex, sesBarCount[sessionCount - 1].endIndex - 1, new Point(xStart, bounds.Height), new Point(xEnd, 0));
+                                        DrawSessionProfile(graphics, sessionBars[sessionCount - 1].startIndex, sessionBars[sessionCount - 1].endIndex - 1, new Point(xStart, bounds.Height), new Point(xEnd, 0));
                                     }
                                 }
                             }
@@ -933,8 +933,8 @@ namespace NinjaTrader.Indicator
             int levelsPerStep = 2; //number of price levels to include
             long totalVol = _volumeProfiles.Values.Sum();
             long volumeArea = Convert.ToInt64(totalVol * ((double)this.VolumeAreaPercent / 100));
-            long obs = _volumeProfiles.ElementAt(poc).Value;
-            while (obs < volumeArea)
+            long areaVolume = _volumeProfiles.ElementAt(poc).Value;
+            while (areaVolume < volumeArea)
             {
                 int step = 0;
                 long valPlusOne = 0L;
@@ -962,23 +962,23 @@ namespace NinjaTrader.Indicator
                     if (valPlusOne > valMinusOne)
                     {
                         //start using price levels above
-                        if (obs + valPlusOne > volumeArea && levelsPerStep != 1)
+                        if (areaVolume + valPlusOne > volumeArea && levelsPerStep != 1)
                         {
                             levelsPerStep = 1;
                             continue;
                         }
                         maxVolumePriceIndex += maxVolumePriceIndex + step < _volumeProfiles.Count ? step : 1;
-                        obs += valPlusOne;
+                        areaVolume += valPlusOne;
                     }
                     else
                     {
-                        if (obs + valMinusOne > volumeArea && levelsPerStep != 1)
+                        if (areaVolume + valMinusOne > volumeArea && levelsPerStep != 1)
                         {
                             levelsPerStep = 1;
                             continue;
                         }
                         minVolumePriceIndex -= minVolumePriceIndex - step >= 0 ? step : 1;
-                        obs += valMinusOne;
+                        areaVolume += valMinusOne;
                     }
                 }
 
@@ -999,10 +999,10 @@ namespace NinjaTrader.Indicator
 
             if (_volumeProfiles.Count > 0)
             {
-                for (int snum = 0; snum < _volumeProfiles.Count; snum++)
+                for (int priceIndex = 0; priceIndex < _volumeProfiles.Count; priceIndex++)
                 {
-                    long vol = _volumeProfiles.ElementAt(snum).Value;
-                    double price = _volumeProfiles.ElementAt(snum).Key / MULTIPLR;
+                    long vol = _volumeProfiles.ElementAt(priceIndex).Value;
+                    double price = _volumeProfiles.ElementAt(priceIndex).Key / MULTIPLR;
                     if (vol > 0)
                     {
                         int barX = (this._alignment == Alignment.LeftToRight) ? startPoint.X : ChartControl.CanvasRight;
@@ -1019,8 +1019,8 @@ namespace NinjaTrader.Indicator
                             rect = new Rectangle(barX - barWidth, y, barWidth, barHeight);
                         }
                         Color tmpCol = Color.FromArgb(_profileColorOpacity, VolumeProfileColor);
-                        Color fillColor = (snum < minVolumePriceIndex || snum > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
-                        if (snum == poc && _showVPOC)
+                        Color fillColor = (priceIndex < minVolumePriceIndex || priceIndex > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
+                        if (priceIndex == poc && _showVPOC)
                         {
                             fillColor = VPOCColor;
                         }
@@ -1041,54 +1041,54 @@ namespace NinjaTrader.Indicator
                 {
                     double valueX = _volumeProfiles.ElementAt(maxVolumePriceIndex).Key / MULTIPLR;
                     string valueToPrint = Instrument.MasterInstrument.FormatPrice(valueX) + " VAH ";
-                    int wth = ChartControl.GetYByValue(Bars, valueX);
-                    Point x = new Point(startPoint.X, wth);
-                    Point point2 = new Point(endPoint.X, wth);
+                    int valueY = ChartControl.GetYByValue(Bars, valueX);
+                    Point pointStart = new Point(startPoint.X, valueY);
+                    Point pointEnd = new Point(endPoint.X, valueY);
                     SizeF size = graphics.MeasureString(valueToPrint, ChartControl.Font);
                     int textWidth = (int)size.Width;
                     if (_alignment == Alignment.LeftToRight)
                     {
-                        x = new Point(startPoint.X + textWidth + 4, wth);
+                        pointStart = new Point(startPoint.X + textWidth + 4, valueY);
                     }
                     else
                     {
-                        point2 = new Point(endPoint.X - (textWidth + 6), wth);
+                        pointEnd = new Point(endPoint.X - (textWidth + 6), valueY);
                     }
                     if (this._showVAHLine)
                     {
                         using (Pen linePen = new Pen(this.VAHColor, 2))
-                            graphics.DrawLine(linePen, x, point2);
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (this._showArrowLabels)
                     {
-                        DrawArrowLabel(graphics, new Point(startPoint.X, wth), new Point(endPoint.X, wth), valueToPrint, this.VAHColor);
+                        DrawArrowLabel(graphics, new Point(startPoint.X, valueY), new Point(endPoint.X, valueY), valueToPrint, this.VAHColor);
                     }
                 }
                 if (minVolumePriceIndex >= 0)
                 {
                     double valueX = _volumeProfiles.ElementAt(minVolumePriceIndex).Key / MULTIPLR;
                     string valueToPrint = Instrument.MasterInstrument.FormatPrice(valueX) + " VAL ";
-                    int wth = ChartControl.GetYByValue(Bars, valueX);
-                    Point point3 = new Point(startPoint.X, wth);
-                    Point point4 = new Point(endPoint.X, wth);
+                    int valueY = ChartControl.GetYByValue(Bars, valueX);
+                    Point pointStart = new Point(startPoint.X, valueY);
+                    Point pointEnd = new Point(endPoint.X, valueY);
                     SizeF size = graphics.MeasureString(valueToPrint, ChartControl.Font);
                     int textWidth = (int)size.Width;
                     if (this._alignment == Alignment.LeftToRight)
                     {
-                        point3 = new Point(startPoint.X + textWidth + 4, wth);
+                        pointStart = new Point(startPoint.X + textWidth + 4, valueY);
                     }
                     else
                     {
-                        point4 = new Point(endPoint.X - (textWidth + 6), wth);
+                        pointEnd = new Point(endPoint.X - (textWidth + 6), valueY);
                     }
                     if (this._showVALLine)
                     {
                         using (Pen linePen = new Pen(this.VALColor, 2))
-                            graphics.DrawLine(linePen, point3, point4);
+                            graphics.DrawLine(linePen, pointStart, pointEnd);
                     }
                     if (this._showArrowLabels)
                     {
-                        DrawArrowLabel(graphics, new Point(startPoint.X, wth), new Point(endPoint.X, wth), valueToPrint, this.VALColor);
+                        DrawArrowLabel(graphics, new Point(startPoint.X, valueY), new Point(endPoint.X, valueY), valueToPrint, this.VALColor);
                     }
                 }
                 if (_volumeProfiles.Count > 0)
@@ -1192,15 +1192,15 @@ namespace NinjaTrader.Indicator
                 tmpPrice += TickSize;
             } while (tmpPrice <= high);
 
-            TORDETORBarsType d = this.Bars.BarsType as TORDETORBarsType;
+            TORDETORBarsType barsType = this.Bars.BarsType as TORDETORBarsType;
 
-            if (d != null && d.TORDETORLogicObject.Candles.Count > 0)
+            if (barsType != null && barsType.TORDETORLogicObject.Candles.Count > 0)
             {
                 for (int barNo = startBar; barNo <= endBar; barNo++)
                 {
-                    if (barNo < d.TORDETORLogicObject.Candles.Count)
+                    if (barNo < barsType.TORDETORLogicObject.Candles.Count)
                     {
-                        foreach (TORDETORCandleRow current in d.TORDETORLogicObject.Candles[barNo].CandleRows)
+                        foreach (TORDETORCandleRow current in barsType.TORDETORLogicObject.Candles[barNo].CandleRows)
                         {
                             if (current.PriceScale >= low && current.PriceScale <= high && sortedDictionary.ContainsKey(current.Key))
                             {
@@ -1261,9 +1261,9 @@ namespace NinjaTrader.Indicator
             int levelsPerStep = 2;
             var totalVol = sortedDictionary.Values.Sum();
             var volumeArea = Convert.ToInt64(totalVol * ((double)this.VolumeAreaPercent / 100));
-            var obs = sortedDictionary.ElementAt(poc).Value;
+            var areaVolume = sortedDictionary.ElementAt(poc).Value;
 
-            while (obs < volumeArea)
+            while (areaVolume < volumeArea)
             {
                 var step = 0;
                 long valPlusOne = 0L;
@@ -1291,10 +1291,10 @@ namespace NinjaTrader.Indicator
                     if (valPlusOne > valMinusOne)
                     {
                         //start using price levels above
-                        obs += valPlusOne;
-                        if (obs > volumeArea && levelsPerStep != 1)
+                        areaVolume += valPlusOne;
+                        if (areaVolume > volumeArea && levelsPerStep != 1)
                         {
-                            obs -= valPlusOne;
+                            areaVolume -= valPlusOne;
                             levelsPerStep = 1;
                             continue;
                         }
@@ -1302,10 +1302,10 @@ namespace NinjaTrader.Indicator
                     }
                     else
                     {
-                        obs += valMinusOne;
-                        if (obs > volumeArea && levelsPerStep != 1)
+                        areaVolume += valMinusOne;
+                        if (areaVolume > volumeArea && levelsPerStep != 1)
                         {
-                            obs -= valMinusOne;
+                            areaVolume -= valMinusOne;
                             levelsPerStep = 1;
                             continue;
                         }
@@ -1330,10 +1330,10 @@ namespace NinjaTrader.Indicator
 
             if (sortedDictionary.Count > 0)
             {
-                for (var snum = 0; snum < sortedDictionary.Count; snum++)
+                for (var priceIndex = 0; priceIndex < sortedDictionary.Count; priceIndex++)
                 {
-                    var vol = sortedDictionary.ElementAt(snum).Value;
-                    var price = sortedDictionary.ElementAt(snum).Key / MULTIPLR;
+                    var vol = sortedDictionary.ElementAt(priceIndex).Value;
+                    var price = sortedDictionary.ElementAt(priceIndex).Key / MULTIPLR;
                     if (vol > 0)
                     {
                         var barX = (_alignment == Alignment.LeftToRight) ? startPoint.X : endPoint.X;
@@ -1350,8 +1350,8 @@ namespace NinjaTrader.Indicator
                             rect = new Rectangle(barX - barWidth, y, barWidth, barHeight);
                         }
                         Color tmpCol = Color.FromArgb(_profileColorOpacity, VolumeProfileColor);
-                        Color fillColor = (snum < minVolumePriceIndex || snum > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
-                        if (snum == poc && ShowVPOC)
+                        Color fillColor = (priceIndex < minVolumePriceIndex || priceIndex > maxVolumePriceIndex) ? tmpCol : VolumeAreaColor;
+                        if (priceIndex == poc && ShowVPOC)
                         {
                             fillColor = VPOCColor;
                         }
@@ -1370,9 +1370,9 @@ namespace NinjaTrader.Indicator
 
                 if (maxVolumePriceIndex >= 0)
                 {
-                    var obm = sortedDictionary.ElementAt(maxVolumePriceIndex).Key / MULTIPLR;
-                    int valueY = ChartControl.GetYByValue(Bars, obm);
-                    string valueToPrint = Instrument.MasterInstrument.FormatPrice(obm) + " VAH ";
+                    var valueAreaHigh = sortedDictionary.ElementAt(maxVolumePriceIndex).Key / MULTIPLR;
+                    int valueY = ChartControl.GetYByValue(Bars, valueAreaHigh);
+                    string valueToPrint = Instrument.MasterInstrument.FormatPrice(valueAreaHigh) + " VAH ";
                     int x0 = 0;
                     Point pointStart = new Point(startPoint.X, valueY);
                     Point pointEnd = new Point(endPoint.X, valueY);
@@ -1398,9 +1398,9 @@ namespace NinjaTrader.Indicator
                 }
                 if (minVolumePriceIndex >= 0)
                 {
-                    var dcc = sortedDictionary.ElementAt(minVolumePriceIndex).Key / MULTIPLR;
-                    var valueY = ChartControl.GetYByValue(Bars, dcc);
-                    string valueToPrint = Instrument.MasterInstrument.FormatPrice(dcc) + " VAL ";
+                    var valueAreaLow = sortedDictionary.ElementAt(minVolumePriceIndex).Key / MULTIPLR;
+                    var valueY = ChartControl.GetYByValue(Bars, valueAreaLow);
+                    string valueToPrint = Instrument.MasterInstrument.FormatPrice(valueAreaLow) + " VAL ";
                     int x0 = 0;
                     Point pointStart = new Point(startPoint.X, valueY);
                     Point pointEnd = new Point(endPoint.X, valueY);
