@@ -699,7 +699,7 @@ namespace NinjaTrader.Indicator
                         _volumeProfiles.Add(priceKey, tmpVolPerPrice);
                     }
 
-                    usedVolume = usedVolume + (long)volumePerPrice;
+                    usedVolume = usedVolume + volumePerPrice;
                 }
 
             }
@@ -818,16 +818,9 @@ namespace NinjaTrader.Indicator
 
         private int GetZOrder()
         {
-            bool alwaysTrue = true;
-            bool localVariable = _behindBars;
-
-            if (!localVariable)
+            if (!_behindBars)
             {
                 return 10000;
-            }
-            else if (localVariable == alwaysTrue)
-            {
-                return 50;
             }
             else
             {
@@ -865,9 +858,9 @@ namespace NinjaTrader.Indicator
             double weightedSum = 0.0;
             foreach (KeyValuePair<long, long> current in volumeProfile)
             {
-                weightedSum += ((double)current.Key / MULTIPLR) * (double)current.Value;
+                weightedSum += (current.Key / MULTIPLR) * current.Value;
             }
-            double vwap = weightedSum / (double)totalVolume;
+            double vwap = weightedSum / totalVolume;
             double remainder = vwap % this.TickSize;
             if (remainder < this.TickSize / 2.0)
             {
@@ -932,7 +925,7 @@ namespace NinjaTrader.Indicator
             int minVolumePriceIndex = poc;
             int levelsPerStep = 2; //number of price levels to include
             long totalVol = _volumeProfiles.Values.Sum();
-            long volumeArea = Convert.ToInt64(totalVol * ((double)this.VolumeAreaPercent / 100));
+            long volumeArea = Convert.ToInt64(totalVol * (this.VolumeAreaPercent / 100));
             long areaVolume = _volumeProfiles.ElementAt(poc).Value;
             while (areaVolume < volumeArea)
             {
@@ -1168,11 +1161,11 @@ namespace NinjaTrader.Indicator
 
                         foreach (long key in peakList)
                         {
-                            this.DrawPeakValleyLine((double)key, graphics, startPoint, endPoint, this._peakLine);
+                            this.DrawPeakValleyLine(key, graphics, startPoint, endPoint, this._peakLine);
                         }
                         foreach (long key in valleyList)
                         {
-                            this.DrawPeakValleyLine((double)key, graphics, startPoint, endPoint, this._valleyLine);
+                            this.DrawPeakValleyLine(key, graphics, startPoint, endPoint, this._valleyLine);
                         }
                     }
                 }
@@ -1250,7 +1243,7 @@ namespace NinjaTrader.Indicator
                             sortedDictionary.Add(priceKey, tmpVolPerPrice);
                         }
 
-                        tmpUsedVol = tmpUsedVol + (long)barVolumePerPrice;
+                        tmpUsedVol = tmpUsedVol + barVolumePerPrice;
                     }
                 }
             }
@@ -1260,7 +1253,7 @@ namespace NinjaTrader.Indicator
             int minVolumePriceIndex = poc;
             int levelsPerStep = 2;
             var totalVol = sortedDictionary.Values.Sum();
-            var volumeArea = Convert.ToInt64(totalVol * ((double)this.VolumeAreaPercent / 100));
+            var volumeArea = Convert.ToInt64(totalVol * (this.VolumeAreaPercent / 100));
             var areaVolume = sortedDictionary.ElementAt(poc).Value;
 
             while (areaVolume < volumeArea)
@@ -1500,11 +1493,11 @@ namespace NinjaTrader.Indicator
 
                         foreach (long key in peakList)
                         {
-                            this.DrawPeakValleyLine((double)key, graphics, startPoint, endPoint, this._peakLine);
+                            this.DrawPeakValleyLine(key, graphics, startPoint, endPoint, this._peakLine);
                         }
                         foreach (long key in valleyList)
                         {
-                            this.DrawPeakValleyLine((double)key, graphics, startPoint, endPoint, this._valleyLine);
+                            this.DrawPeakValleyLine(key, graphics, startPoint, endPoint, this._valleyLine);
                         }
                     }
                 }
@@ -1515,7 +1508,7 @@ namespace NinjaTrader.Indicator
         {
             int tmpYVal = ChartControl.GetYByValue(Bars, priceKey / MULTIPLR);
             Font font = new Font(ChartControl.Font.FontFamily, (float)this._peakValleyLabelFontSize);
-            String tmpMsg = Instrument.MasterInstrument.FormatPrice(((double)priceKey / MULTIPLR)).ToString();
+            String tmpMsg = Instrument.MasterInstrument.FormatPrice(priceKey / MULTIPLR);
             SizeF valWptPixel = graphics.MeasureString(tmpMsg, font);
             int textWidth = (int)valWptPixel.Width;
 

@@ -1126,7 +1126,7 @@ namespace NinjaTrader.Indicator {
             int startIndex = ChartControl.FirstBarPainted;
             int xx = ChartControl.GetXByBarIdx(Bars, startIndex);
             int sp = ChartControl.BarSpace;
-            int barIndex = (int)((x + sp / 2 - xx) / sp + startIndex);
+            int barIndex = (x + sp / 2 - xx) / sp + startIndex;
 
             return barIndex;
         }
@@ -1137,7 +1137,6 @@ namespace NinjaTrader.Indicator {
         /// <param name="volumeProfile"></param>
         /// <returns></returns>
         private int GetPointOfControl(Dictionary<long, long> volumeProfile) {
-            int pointOfControlIndex = 0;
             int maxPOCIndex = 0;
 
             for (int i = 0; i < volumeProfile.Count; i++) {
@@ -1152,8 +1151,7 @@ namespace NinjaTrader.Indicator {
                     }
                 }
             }
-            pointOfControlIndex = maxPOCIndex;
-            return pointOfControlIndex;
+            return maxPOCIndex;
         }
         /// <summary>
         /// Standard Deviation calculation
@@ -1168,10 +1166,10 @@ namespace NinjaTrader.Indicator {
             double sumTimePrice = 0;
             stdDev = 0;
             foreach (KeyValuePair<long, long> point in volumeProfile) {
-                sumTimePrice += (1.0 * point.Key / MULTIPLR) * point.Value;
+                sumTimePrice += (point.Key / MULTIPLR) * point.Value;
             }
 
-            mean = sumTimePrice / (double)sum;
+            mean = sumTimePrice / sum;
 
             double modulo = mean % TickSize;
 
@@ -1187,7 +1185,7 @@ namespace NinjaTrader.Indicator {
             }
 
             if (volumeProfile.Count > 1)
-                stdDev = Math.Sqrt((double)volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
+                stdDev = Math.Sqrt(volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
 
             return mean;
         }
@@ -1551,13 +1549,13 @@ namespace NinjaTrader.Indicator {
                 if (_showProfile) {
                     for (int i = 0; i < volumeProfile.Count; i++) {
                         long pVol = volumeProfile.ElementAt(i).Value;
-                        double pLow = (double)volumeProfile.ElementAt(i).Key / MULTIPLR;
+                        double pLow = volumeProfile.ElementAt(i).Key / MULTIPLR;
                         if (pVol > 0) {
                             int x = point1.X;
                             int y = ChartControl.GetYByValue(Bars, pLow) - rectangleHeight / 2;
 
 
-                            double cw = (double)pVol / maxVolume;
+                            double cw = pVol / maxVolume;
                             int vw = Math.Max(1, Convert.ToInt32(cw * width));
                             Rectangle rc = new System.Drawing.Rectangle();
 
@@ -1624,7 +1622,7 @@ namespace NinjaTrader.Indicator {
                 #region Find Value Area
                 double upperValue = 0;
                 if (valueAreaHighIndex >= 0) {
-                    upperValue = (double)volumeProfile.ElementAt(valueAreaHighIndex).Key / MULTIPLR;
+                    upperValue = volumeProfile.ElementAt(valueAreaHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperValue);
                     if (_showUpperValueLine) {
                         Color uColor = UpperValueLine.Color;
@@ -1639,7 +1637,7 @@ namespace NinjaTrader.Indicator {
 
                 double lowerValue = 0;
                 if (valueAreaLowIndex >= 0) {
-                    lowerValue = (double)volumeProfile.ElementAt(valueAreaLowIndex).Key / MULTIPLR;
+                    lowerValue = volumeProfile.ElementAt(valueAreaLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerValue);
                     if (_showLowerValueLine) {
                         Color lColor = LowerValueLine.Color;
@@ -1655,7 +1653,7 @@ namespace NinjaTrader.Indicator {
 
                 double upperclusterValue = 0;
                 if (clusterHighIndex >= 0) {
-                    upperclusterValue = (double)volumeProfile.ElementAt(clusterHighIndex).Key / MULTIPLR;
+                    upperclusterValue = volumeProfile.ElementAt(clusterHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperclusterValue);
                     if (_showUpperClusterLine) {
                         Color ucColor = UpperClusterLine.Color;
@@ -1670,7 +1668,7 @@ namespace NinjaTrader.Indicator {
 
                 double lowerclusterValue = 0;
                 if (clusterLowIndex >= 0) {
-                    lowerclusterValue = (double)volumeProfile.ElementAt(clusterLowIndex).Key / MULTIPLR;
+                    lowerclusterValue = volumeProfile.ElementAt(clusterLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerclusterValue);
                     if (_showLowerClusterLine) {
                         Color lcColor = LowerClusterLine.Color;
@@ -1685,7 +1683,7 @@ namespace NinjaTrader.Indicator {
 
                 double vpocValue = 0;
                 if (pocIndex >= 0) {
-                    vpocValue = (double)volumeProfile.ElementAt(pocIndex).Key / MULTIPLR;
+                    vpocValue = volumeProfile.ElementAt(pocIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, vpocValue);
                     if (_showVPOCLine) {
                         Color vpocColor = VPOCLine.Color;
