@@ -998,11 +998,11 @@ namespace NinjaTrader.Indicator {
 
                                     if (!ChartControl.ChartPanel.Controls.Contains(volumeProfileChart.LeftDragButton)) {
                                         ChartControl.ChartPanel.Controls.Add(volumeProfileChart.LeftDragButton);
-                                        volumeProfileChart.LeftDragButton.MouseUp += leftButton_MouseMove;
+                                        volumeProfileChart.LeftDragButton.MouseUp += leftButton_MouseUp;
                                     }
                                     if (!ChartControl.ChartPanel.Controls.Contains(volumeProfileChart.RightDragButton)) {
                                         ChartControl.ChartPanel.Controls.Add(volumeProfileChart.RightDragButton);
-                                        volumeProfileChart.RightDragButton.MouseUp += rightButton_MouseMove;
+                                        volumeProfileChart.RightDragButton.MouseUp += rightButton_MouseUp;
                                     }
                                     if (volumeProfileChart.IsDynamic && _livealignment != LiveAlignment.None) {
                                         endX = bounds.Width;
@@ -1066,7 +1066,7 @@ namespace NinjaTrader.Indicator {
             }
         }
 
-        private void rightButton_MouseMove(object sender, MouseEventArgs e) {
+        private void rightButton_MouseUp(object sender, MouseEventArgs e) {
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
             TORDETORVolumeProfileChart volumeProfileChartData = _volumeProfileCharts.Find(v => v.GUID.Equals(button.Tag));
@@ -1087,7 +1087,7 @@ namespace NinjaTrader.Indicator {
             }
         }
 
-        private void leftButton_MouseMove(object sender, MouseEventArgs e) {
+        private void leftButton_MouseUp(object sender, MouseEventArgs e) {
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
             TORDETORVolumeProfileChart volumeProfileData = _volumeProfileCharts.Find(v => v.GUID.Equals(button.Tag));
@@ -1843,8 +1843,8 @@ namespace NinjaTrader.Indicator {
                         ChartControl.ChartPanel.MouseClick -= chartPanel_MouseUp;
                         foreach (TORDETORVolumeProfileChart ctls in _volumeProfileCharts) {
                             ctls.CloseButton.Click -= ctlCloseButton_MouseClick;
-                            ctls.LeftDragButton.MouseUp -= leftButton_MouseMove;
-                            ctls.RightDragButton.MouseUp -= rightButton_MouseMove;
+                            ctls.LeftDragButton.MouseUp -= leftButton_MouseUp;
+                            ctls.RightDragButton.MouseUp -= rightButton_MouseUp;
                             ChartControl.ChartPanel.Controls.Remove(ctls.CloseButton);
                             ChartControl.ChartPanel.Controls.Remove(ctls.LeftDragButton);
                             ChartControl.ChartPanel.Controls.Remove(ctls.RightDragButton);
