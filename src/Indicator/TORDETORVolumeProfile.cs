@@ -409,7 +409,7 @@ namespace NinjaTrader.Indicator {
         [GridCategory("Parameters")]
         [XmlIgnore]
         [Gui.Design.DisplayName("\r\r\r\r\r\r\r\r\r\r\rVPOC Bar")]
-        public System.Drawing.Color Color_0 {
+        public System.Drawing.Color VPOCColor {
             get { return _VPOCColor; }
             set { _VPOCColor = value; }
         }
@@ -886,7 +886,7 @@ namespace NinjaTrader.Indicator {
             c.VolumeProfileButton = this._volumeProfileButton;
             c.VPShowHideButton = this._vPShowHideButton;
             c.LiveAlignment = _livealignment;
-            c.Color_0 = _VPOCColor;
+            c.VPOCColor = _VPOCColor;
             c.ShowVPOC = _showVPOC;
 
 
@@ -998,11 +998,11 @@ namespace NinjaTrader.Indicator {
 
                                     if (!ChartControl.ChartPanel.Controls.Contains(volumeProfileChart.LeftDragButton)) {
                                         ChartControl.ChartPanel.Controls.Add(volumeProfileChart.LeftDragButton);
-                                        volumeProfileChart.LeftDragButton.MouseUp += leftButton_MouseMove;
+                                        volumeProfileChart.LeftDragButton.MouseUp += leftButton_MouseUp;
                                     }
                                     if (!ChartControl.ChartPanel.Controls.Contains(volumeProfileChart.RightDragButton)) {
                                         ChartControl.ChartPanel.Controls.Add(volumeProfileChart.RightDragButton);
-                                        volumeProfileChart.RightDragButton.MouseUp += rightButton_MouseMove;
+                                        volumeProfileChart.RightDragButton.MouseUp += rightButton_MouseUp;
                                     }
                                     if (volumeProfileChart.IsDynamic && _livealignment != LiveAlignment.None) {
                                         endX = bounds.Width;
@@ -1066,7 +1066,7 @@ namespace NinjaTrader.Indicator {
             }
         }
 
-        private void rightButton_MouseMove(object sender, MouseEventArgs e) {
+        private void rightButton_MouseUp(object sender, MouseEventArgs e) {
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
             TORDETORVolumeProfileChart volumeProfileChartData = _volumeProfileCharts.Find(v => v.GUID.Equals(button.Tag));
@@ -1087,7 +1087,7 @@ namespace NinjaTrader.Indicator {
             }
         }
 
-        private void leftButton_MouseMove(object sender, MouseEventArgs e) {
+        private void leftButton_MouseUp(object sender, MouseEventArgs e) {
             System.Windows.Forms.Button button = (System.Windows.Forms.Button)sender;
 
             TORDETORVolumeProfileChart volumeProfileData = _volumeProfileCharts.Find(v => v.GUID.Equals(button.Tag));
@@ -1126,7 +1126,7 @@ namespace NinjaTrader.Indicator {
             int startIndex = ChartControl.FirstBarPainted;
             int xx = ChartControl.GetXByBarIdx(Bars, startIndex);
             int sp = ChartControl.BarSpace;
-            int barIndex = (int)((x + sp / 2 - xx) / sp + startIndex);
+            int barIndex = (x + sp / 2 - xx) / sp + startIndex;
 
             return barIndex;
         }
@@ -1137,7 +1137,6 @@ namespace NinjaTrader.Indicator {
         /// <param name="volumeProfile"></param>
         /// <returns></returns>
         private int GetPointOfControl(Dictionary<long, long> volumeProfile) {
-            int pointOfControlIndex = 0;
             int maxPOCIndex = 0;
 
             for (int i = 0; i < volumeProfile.Count; i++) {
@@ -1152,8 +1151,7 @@ namespace NinjaTrader.Indicator {
                     }
                 }
             }
-            pointOfControlIndex = maxPOCIndex;
-            return pointOfControlIndex;
+            return maxPOCIndex;
         }
         /// <summary>
         /// Standard Deviation calculation
@@ -1168,10 +1166,10 @@ namespace NinjaTrader.Indicator {
             double sumTimePrice = 0;
             stdDev = 0;
             foreach (KeyValuePair<long, long> point in volumeProfile) {
-                sumTimePrice += (1.0 * point.Key / MULTIPLR) * point.Value;
+                sumTimePrice += (point.Key / MULTIPLR) * point.Value;
             }
 
-            mean = sumTimePrice / (double)sum;
+            mean = sumTimePrice / sum;
 
             double modulo = mean % TickSize;
 
@@ -1187,7 +1185,7 @@ namespace NinjaTrader.Indicator {
             }
 
             if (volumeProfile.Count > 1)
-                stdDev = Math.Sqrt((double)volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
+                stdDev = Math.Sqrt(volumeProfile.Count * sumPower / (sum * (volumeProfile.Count - 1)));
 
             return mean;
         }
@@ -1437,97 +1435,97 @@ namespace NinjaTrader.Indicator {
 
             #region prepare POC
             int pocIndex = GetPointOfControl(volumeProfile);
-            int cpocIndex = pocIndex;
-            int pocIndex1 = pocIndex;
-            int index1 = pocIndex;
-            int index2 = pocIndex;
-            int greaterThan = 2;
+            int valueAreaHighIndex = pocIndex;
+            int valueAreaLowIndex = pocIndex;
+            int clusterHighIndex = pocIndex;
+            int clusterLowIndex = pocIndex;
+            int levelsPerStep = 2;
 
             long totalVolume = volumeProfile.Values.Sum();
             long valueAreaVolume = totalVolume * VolumeAreaPercent / 100;
-            long min_vol = volumeProfile.ElementAt(pocIndex).Value;
+            long areaVolume = volumeProfile.ElementAt(pocIndex).Value;
             long clusterVolume = totalVolume * VolumeClusterPercent / 100;
 
-            while (min_vol < valueAreaVolume) {
+            while (areaVolume < valueAreaVolume) {
                 int countThreshold = 0;
                 long increaseVolume = 0;
                 long decreaseVolume = 0;
-                while (countThreshold < greaterThan) {
+                while (countThreshold < levelsPerStep) {
                     countThreshold++;
-                    increaseVolume += cpocIndex + countThreshold < volumeProfile.Count
-                                    ? volumeProfile.ElementAt(cpocIndex + countThreshold).Value
+                    increaseVolume += valueAreaHighIndex + countThreshold < volumeProfile.Count
+                                    ? volumeProfile.ElementAt(valueAreaHighIndex + countThreshold).Value
                                     : 0;
-                    decreaseVolume += pocIndex1 - countThreshold < 0
+                    decreaseVolume += valueAreaLowIndex - countThreshold < 0
                                     ? 0
-                                    : volumeProfile.ElementAt(pocIndex1 - countThreshold).Value;
+                                    : volumeProfile.ElementAt(valueAreaLowIndex - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (cpocIndex + countThreshold < volumeProfile.Count)
-                        cpocIndex += countThreshold;
+                    if (valueAreaHighIndex + countThreshold < volumeProfile.Count)
+                        valueAreaHighIndex += countThreshold;
                     else
-                        pocIndex1 -= countThreshold;
+                        valueAreaLowIndex -= countThreshold;
                 } else if (increaseVolume > decreaseVolume) {
-                    if (min_vol + increaseVolume > valueAreaVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + increaseVolume > valueAreaVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    cpocIndex += (cpocIndex + countThreshold < volumeProfile.Count)
+                    valueAreaHighIndex += (valueAreaHighIndex + countThreshold < volumeProfile.Count)
                                     ? countThreshold
                                     : 1;
-                    min_vol += increaseVolume;
+                    areaVolume += increaseVolume;
                 } else {
-                    if (min_vol + decreaseVolume > valueAreaVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + decreaseVolume > valueAreaVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    pocIndex1 -= (pocIndex1 - countThreshold >= 0) ? countThreshold : 1;
+                    valueAreaLowIndex -= (valueAreaLowIndex - countThreshold >= 0) ? countThreshold : 1;
 
-                    min_vol += decreaseVolume;
+                    areaVolume += decreaseVolume;
                 }
-                if (cpocIndex + countThreshold >= volumeProfile.Count && pocIndex1 < 0) {
-                    cpocIndex = volumeProfile.Count - 1;
-                    pocIndex1 = 0;
+                if (valueAreaHighIndex + countThreshold >= volumeProfile.Count && valueAreaLowIndex < 0) {
+                    valueAreaHighIndex = volumeProfile.Count - 1;
+                    valueAreaLowIndex = 0;
                     break;
                 }
             }
-            min_vol = volumeProfile.ElementAt(pocIndex).Value;
-            greaterThan = 2;
-            while (min_vol < clusterVolume) {
+            areaVolume = volumeProfile.ElementAt(pocIndex).Value;
+            levelsPerStep = 2;
+            while (areaVolume < clusterVolume) {
                 int countThreshold = 0;
                 long increaseVolume = 0;
                 long decreaseVolume = 0;
-                while (countThreshold < greaterThan) {
+                while (countThreshold < levelsPerStep) {
                     countThreshold++;
-                    increaseVolume += index1 + countThreshold < volumeProfile.Count
-                                    ? volumeProfile.ElementAt(index1 + countThreshold).Value
+                    increaseVolume += clusterHighIndex + countThreshold < volumeProfile.Count
+                                    ? volumeProfile.ElementAt(clusterHighIndex + countThreshold).Value
                                     : 0;
-                    decreaseVolume += index2 - countThreshold < 0
+                    decreaseVolume += clusterLowIndex - countThreshold < 0
                                     ? 0
-                                    : volumeProfile.ElementAt(index2 - countThreshold).Value;
+                                    : volumeProfile.ElementAt(clusterLowIndex - countThreshold).Value;
                 }
                 if ((increaseVolume <= 0) && (decreaseVolume <= 0)) {
-                    if (index1 + countThreshold < volumeProfile.Count)
-                        index1 += countThreshold;
+                    if (clusterHighIndex + countThreshold < volumeProfile.Count)
+                        clusterHighIndex += countThreshold;
                     else
-                        index2 -= countThreshold;
+                        clusterLowIndex -= countThreshold;
                 } else if (increaseVolume > decreaseVolume) {
-                    if (min_vol + increaseVolume > clusterVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + increaseVolume > clusterVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    index1 += (index1 + countThreshold < volumeProfile.Count) ? countThreshold : 1;
-                    min_vol += increaseVolume;
+                    clusterHighIndex += (clusterHighIndex + countThreshold < volumeProfile.Count) ? countThreshold : 1;
+                    areaVolume += increaseVolume;
                 } else {
-                    if (min_vol + decreaseVolume > clusterVolume && greaterThan != 1) {
-                        greaterThan = 1;
+                    if (areaVolume + decreaseVolume > clusterVolume && levelsPerStep != 1) {
+                        levelsPerStep = 1;
                         continue;
                     }
-                    index2 -= (index2 - countThreshold >= 0) ? countThreshold : 1;
-                    min_vol += decreaseVolume;
+                    clusterLowIndex -= (clusterLowIndex - countThreshold >= 0) ? countThreshold : 1;
+                    areaVolume += decreaseVolume;
                 }
-                if (index1 + countThreshold >= volumeProfile.Count && index2 < 0) {
-                    index1 = volumeProfile.Count - 1;
-                    index2 = 0;
+                if (clusterHighIndex + countThreshold >= volumeProfile.Count && clusterLowIndex < 0) {
+                    clusterHighIndex = volumeProfile.Count - 1;
+                    clusterLowIndex = 0;
                     break;
                 }
             }
@@ -1551,13 +1549,13 @@ namespace NinjaTrader.Indicator {
                 if (_showProfile) {
                     for (int i = 0; i < volumeProfile.Count; i++) {
                         long pVol = volumeProfile.ElementAt(i).Value;
-                        double pLow = (double)volumeProfile.ElementAt(i).Key / MULTIPLR;
+                        double pLow = volumeProfile.ElementAt(i).Key / MULTIPLR;
                         if (pVol > 0) {
                             int x = point1.X;
                             int y = ChartControl.GetYByValue(Bars, pLow) - rectangleHeight / 2;
 
 
-                            double cw = (double)pVol / maxVolume;
+                            double cw = pVol / maxVolume;
                             int vw = Math.Max(1, Convert.ToInt32(cw * width));
                             Rectangle rc = new System.Drawing.Rectangle();
 
@@ -1581,7 +1579,7 @@ namespace NinjaTrader.Indicator {
                             {
 
                                 if (_showVPOC) {
-                                    fillColor = this.Color_0;
+                                    fillColor = this.VPOCColor;
                                 } else {
                                     if (ShowCluster) {
                                         fillColor = VolumeClusterColor;
@@ -1591,7 +1589,7 @@ namespace NinjaTrader.Indicator {
                                         }
                                     }
                                 }
-                            } else if (i >= index2 && i <= index1) {
+                            } else if (i >= clusterLowIndex && i <= clusterHighIndex) {
                                 if (ShowCluster) {
                                     fillColor = VolumeClusterColor;
                                 } else {
@@ -1599,7 +1597,7 @@ namespace NinjaTrader.Indicator {
                                         fillColor = VolumeAreaColor;
                                     }
                                 }
-                            } else if (i >= pocIndex1 && i <= cpocIndex) {
+                            } else if (i >= valueAreaLowIndex && i <= valueAreaHighIndex) {
                                 if (ShowValueArea) {
                                     fillColor = VolumeAreaColor;
                                 }
@@ -1623,8 +1621,8 @@ namespace NinjaTrader.Indicator {
 
                 #region Find Value Area
                 double upperValue = 0;
-                if (cpocIndex >= 0) {
-                    upperValue = (double)volumeProfile.ElementAt(cpocIndex).Key / MULTIPLR;
+                if (valueAreaHighIndex >= 0) {
+                    upperValue = volumeProfile.ElementAt(valueAreaHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperValue);
                     if (_showUpperValueLine) {
                         Color uColor = UpperValueLine.Color;
@@ -1638,8 +1636,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double lowerValue = 0;
-                if (pocIndex1 >= 0) {
-                    lowerValue = (double)volumeProfile.ElementAt(pocIndex1).Key / MULTIPLR;
+                if (valueAreaLowIndex >= 0) {
+                    lowerValue = volumeProfile.ElementAt(valueAreaLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerValue);
                     if (_showLowerValueLine) {
                         Color lColor = LowerValueLine.Color;
@@ -1654,8 +1652,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double upperclusterValue = 0;
-                if (index1 >= 0) {
-                    upperclusterValue = (double)volumeProfile.ElementAt(index1).Key / MULTIPLR;
+                if (clusterHighIndex >= 0) {
+                    upperclusterValue = volumeProfile.ElementAt(clusterHighIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, upperclusterValue);
                     if (_showUpperClusterLine) {
                         Color ucColor = UpperClusterLine.Color;
@@ -1669,8 +1667,8 @@ namespace NinjaTrader.Indicator {
                 }
 
                 double lowerclusterValue = 0;
-                if (index2 >= 0) {
-                    lowerclusterValue = (double)volumeProfile.ElementAt(index2).Key / MULTIPLR;
+                if (clusterLowIndex >= 0) {
+                    lowerclusterValue = volumeProfile.ElementAt(clusterLowIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, lowerclusterValue);
                     if (_showLowerClusterLine) {
                         Color lcColor = LowerClusterLine.Color;
@@ -1685,7 +1683,7 @@ namespace NinjaTrader.Indicator {
 
                 double vpocValue = 0;
                 if (pocIndex >= 0) {
-                    vpocValue = (double)volumeProfile.ElementAt(pocIndex).Key / MULTIPLR;
+                    vpocValue = volumeProfile.ElementAt(pocIndex).Key / MULTIPLR;
                     int renderPoint = ChartControl.GetYByValue(Bars, vpocValue);
                     if (_showVPOCLine) {
                         Color vpocColor = VPOCLine.Color;
@@ -1845,8 +1843,8 @@ namespace NinjaTrader.Indicator {
                         ChartControl.ChartPanel.MouseClick -= chartPanel_MouseUp;
                         foreach (TORDETORVolumeProfileChart ctls in _volumeProfileCharts) {
                             ctls.CloseButton.Click -= ctlCloseButton_MouseClick;
-                            ctls.LeftDragButton.MouseUp -= leftButton_MouseMove;
-                            ctls.RightDragButton.MouseUp -= rightButton_MouseMove;
+                            ctls.LeftDragButton.MouseUp -= leftButton_MouseUp;
+                            ctls.RightDragButton.MouseUp -= rightButton_MouseUp;
                             ChartControl.ChartPanel.Controls.Remove(ctls.CloseButton);
                             ChartControl.ChartPanel.Controls.Remove(ctls.LeftDragButton);
                             ChartControl.ChartPanel.Controls.Remove(ctls.RightDragButton);
