@@ -30,7 +30,7 @@ namespace NinjaTrader.Indicator
         private SortedDictionary<long, long> _volumeProfiles = new SortedDictionary<long, long>();
         [Browsable(false)]
         [XmlIgnore()]
-        public bool bool_0 = true;
+        public bool AttachToBars = true;
         private double _volumeAreaPercent = 70;
 
         /// <summary>

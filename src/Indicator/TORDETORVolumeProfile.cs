@@ -82,7 +82,7 @@ namespace NinjaTrader.Indicator {
 
         [Browsable(false)]
         [XmlIgnore]
-        public bool bool_0 = true;
+        public bool AttachToBars = true;
 
         #endregion
 
