@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Serialization;
 using NinjaTrader.Data;
 using NinjaTrader.Gui.Chart;
 using NinjaTrader.Indicator;
@@ -225,6 +227,17 @@ namespace TORDETOR.Tests
 			logic.CalculateVolumeCluster2(0, 0.25, logic.Candles[0], 70, 70, bars, out primary, out poc, out vwap, out vah, out val, out cah, out cal, out clusterArea, out valueArea);
 
 			Assert.Equal(new[] { 4500, 4500.75, 4500, 4500.75 }, new[] { cal, cah, val, vah });
+		}
+
+		[Fact]
+		public void SavedColorCodesKeepTheAskNegativeFontSizeUnderItsStoredName()
+		{
+			// workspaces saved before the size was named hold it as Int32_0
+			StringWriter xml = new StringWriter();
+			new XmlSerializer(typeof(OFADCColorParameter)).Serialize(xml, new OFADCColorParameter { SizeColor10 = 13 });
+			Assert.Contains("<Int32_0>13</Int32_0>", xml.ToString());
+			OFADCColorParameter loaded = (OFADCColorParameter)new XmlSerializer(typeof(OFADCColorParameter)).Deserialize(new StringReader(xml.ToString()));
+			Assert.Equal(13, loaded.SizeColor10);
 		}
 
 		private static int Differences(Bitmap a, Bitmap b)
